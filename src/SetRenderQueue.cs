@@ -1,0 +1,17 @@
+using UnityEngine;
+
+[AddComponentMenu("Rendering/SetRenderQueue")]
+public class SetRenderQueue : MonoBehaviour {
+  [SerializeField]
+  protected int [] m_queues = new int[] { 3000 };
+
+  protected void Awake ()
+  {
+    // Renderer.materials hands back per-renderer copies, so shared materials stay as they are.
+    // Unmatched materials or queue entries are ignored.
+    Material[] materials = GetComponent<Renderer>().materials;
+    for (int i = 0; i < materials.Length && i < m_queues.Length; ++i) {
+      materials[i].renderQueue = m_queues[i];
+		}
+  }
+}
