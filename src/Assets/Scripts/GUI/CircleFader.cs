@@ -31,7 +31,6 @@ namespace Assets.Scripts.GUI
 
 		private void Awake()
 		{
-			if(Loading.Loader)
 			{
 				Loading.Loader.CircleFader = this;
 			}

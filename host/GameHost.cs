@@ -1,0 +1,81 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// Starts the game at the scene startup, as the engine would, and carries out the input commands.
+/// </summary>
+public static class GameHost
+{
+    public static void Start()
+    {
+        Scenes.Register();
+        SceneManager.LoadScene("startup");
+        Engine.Step();
+    }
+
+    /// <summary>Runs one command; false for quit.</summary>
+    public static bool Execute(string line, TextWriter output)
+    {
+        string[] parts = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+        if (parts.Length == 0)
+            return true;
+        string arg = parts.Length > 1 ? parts[1].Trim() : string.Empty;
+        switch (parts[0])
+        {
+            case "wait":
+                Engine.Run(float.Parse(arg, CultureInfo.InvariantCulture));
+                break;
+            case "key":
+                if (!Enum.TryParse(arg, true, out KeyCode key))
+                {
+                    output.WriteLine("no key named " + arg);
+                    break;
+                }
+                Input.PressKey(key);
+                Engine.Step();
+                break;
+            case "click":
+                GameObject target = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(go => go.name == arg);
+                if (target == null)
+                {
+                    output.WriteLine("no active object named " + arg);
+                    break;
+                }
+                Engine.Click(target);
+                Engine.Step();
+                break;
+            case "screen":
+                output.Write(Screen());
+                break;
+            case "quit":
+                return false;
+            default:
+                output.WriteLine("commands: wait S, key NAME, click NAME, screen, quit");
+                break;
+        }
+        return !Application.QuitRequested;
+    }
+
+    /// <summary>The active scene's name and the text of every visible label, Text and button.</summary>
+    public static string Screen()
+    {
+        var sb = new System.Text.StringBuilder();
+        sb.AppendLine("scene: " + SceneManager.GetActiveScene().name);
+        foreach (Component c in UnityEngine.Object.FindObjectsOfType<Component>())
+        {
+            if (c is UnityEngine.UI.Text text && text.isActiveAndEnabled && text.text.Length > 0)
+                sb.AppendLine(text.name + ": " + text.text);
+            else if (c is UnityEngine.UI.Button button && button.isActiveAndEnabled)
+                sb.AppendLine("[button " + button.name + (button.interactable ? "]" : ", disabled]"));
+            else if (c is dfLabel label && label.IsVisible && label.Text.Length > 0)
+                sb.AppendLine(label.name + ": " + label.Text);
+            else if (c is dfButton dfb && dfb.IsVisible)
+                sb.AppendLine("[button " + dfb.name + (dfb.IsEnabled ? "" : ", disabled") + "] " + dfb.Text);
+        }
+        return sb.ToString();
+    }
+}

@@ -1,0 +1,210 @@
+// Stand-in for the df GUI library: controls as MonoBehaviours with visibility, opacity, text, child
+// controls, layout values and the mouse events that a click raises; tweens that play for their length
+// of time. Nothing is drawn.
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+public class dfMouseEventArgs
+{
+    public dfMouseEventArgs(dfControl source) { Source = source; }
+    public dfControl Source { get; private set; }
+    public Vector2 Position { get; set; }
+    public bool Used { get; private set; }
+    public void Use() { Used = true; }
+}
+
+public delegate void MouseEventHandler(dfControl control, dfMouseEventArgs mouseEvent);
+public delegate void PropertyChangedEventHandler<T>(dfControl control, T value);
+
+public enum dfPivotPoint { TopLeft, TopCenter, TopRight, MiddleLeft, MiddleCenter, MiddleRight, BottomLeft, BottomCenter, BottomRight }
+
+public class dfControl : MonoBehaviour
+{
+    [SerializeField]
+    protected bool isVisible = true;
+    [SerializeField]
+    protected bool isEnabled = true;
+    [SerializeField]
+    protected float opacity = 1f;
+    [SerializeField]
+    protected Vector2 size;
+    [SerializeField]
+    protected string tooltip;
+
+    public event MouseEventHandler MouseDown;
+    public event MouseEventHandler MouseUp;
+    public event MouseEventHandler Click;
+    public event MouseEventHandler DoubleClick;
+    public event MouseEventHandler MouseEnter;
+    public event MouseEventHandler MouseLeave;
+    public event PropertyChangedEventHandler<bool> IsVisibleChanged;
+
+    /// <summary>Visible when its own flag is set, its object is active and its parent control is visible.</summary>
+    public bool IsVisible
+    {
+        get { return isVisible && gameObject.activeInHierarchy && (Parent == null || Parent.IsVisible); }
+        set
+        {
+            if (isVisible == value) return;
+            isVisible = value;
+            IsVisibleChanged?.Invoke(this, value);
+        }
+    }
+
+    public bool IsEnabled { get { return isEnabled && (Parent == null || Parent.IsEnabled); } set { isEnabled = value; } }
+    public bool IsInteractive { get; set; } = true;
+    public float Opacity { get { return opacity; } set { opacity = Mathf.Clamp01(value); } }
+    public Color32 Color { get; set; } = UnityEngine.Color.white;
+    public string Tooltip { get { return tooltip; } set { tooltip = value; } }
+    public object Tag { get; set; }
+    public int ZOrder { get; set; }
+    public dfPivotPoint Pivot { get; set; }
+    public Vector2 Size { get { return size; } set { size = value; } }
+    public float Width { get { return size.x; } set { size.x = value; } }
+    public float Height { get { return size.y; } set { size.y = value; } }
+    /// <summary>Position in screen units: x right, y up, as the control's transform holds it.</summary>
+    public Vector3 Position { get { return transform.localPosition; } set { transform.localPosition = value; } }
+    /// <summary>Position from the parent's top left corner: x right, y down.</summary>
+    public Vector3 RelativePosition { get { Vector3 p = transform.localPosition; return new Vector3(p.x, -p.y, p.z); } set { transform.localPosition = new Vector3(value.x, -value.y, value.z); } }
+
+    public dfControl Parent { get { return transform.parent == null ? null : transform.parent.GetComponent<dfControl>(); } }
+
+    public IList<dfControl> Controls
+    {
+        get { return transform.Cast<Transform>().Select(t => t.GetComponent<dfControl>()).Where(c => c != null).ToList(); }
+    }
+
+    public void Show() { IsVisible = true; }
+    public void Hide() { IsVisible = false; }
+    public void Enable() { IsEnabled = true; }
+    public void Disable() { IsEnabled = false; }
+    public void BringToFront() { transform.SetAsLastSibling(); }
+    public void SendToBack() { transform.SetAsFirstSibling(); }
+    public void ResetLayout() { }
+    public void PerformLayout() { }
+    public void Invalidate() { }
+    public void Focus() { }
+    public void Unfocus() { }
+    public dfGUIManager GetManager() { return FindObjectOfType<dfGUIManager>(); }
+
+    /// <summary>Finds a child control at any depth by its object's name.</summary>
+    public dfControl Find(string name) { return Find<dfControl>(name); }
+
+    public T Find<T>(string name) where T : dfControl
+    {
+        foreach (Transform child in transform)
+        {
+            if (child.name == name && child.GetComponent<T>() != null) return child.GetComponent<T>();
+            dfControl control = child.GetComponent<dfControl>();
+            T found = control != null ? control.Find<T>(name) : null;
+            if (found != null) return found;
+        }
+        return null;
+    }
+
+    public T AddControl<T>() where T : dfControl
+    {
+        var go = new GameObject(typeof(T).Name);
+        go.transform.SetParent(transform, false);
+        return go.AddComponent<T>();
+    }
+
+    public void AddControl(dfControl child) { child.transform.SetParent(transform, false); }
+    public void RemoveControl(dfControl child) { if (child.transform.parent == transform) child.transform.SetParent(null, false); }
+
+    /// <summary>A click: MouseDown, MouseUp and Click, while the control is visible and enabled.</summary>
+    internal void RaiseClick()
+    {
+        if (!IsVisible || !IsEnabled) return;
+        var args = new dfMouseEventArgs(this) { Position = Input.mousePosition };
+        MouseDown?.Invoke(this, args);
+        Engine.Call(this, "OnMouseDown", args);
+        MouseUp?.Invoke(this, args);
+        Click?.Invoke(this, args);
+        Engine.Call(this, "OnClick", args);
+    }
+
+    internal void RaiseDoubleClick() { DoubleClick?.Invoke(this, new dfMouseEventArgs(this)); }
+}
+
+public class dfGUIManager : MonoBehaviour
+{
+    public float UIScale { get; set; } = 1f;
+    public Vector2 GetScreenSize() { return new Vector2(Screen.width, Screen.height); }
+    public static dfControl ActiveControl { get { return null; } }
+}
+
+public class dfLabel : dfControl
+{
+    [SerializeField]
+    protected string text = string.Empty;
+    public string Text { get { return text; } set { text = value ?? string.Empty; } }
+    public float TextScale { get; set; } = 1f;
+    public bool WordWrap { get; set; }
+    public bool AutoSize { get; set; }
+    public bool AutoHeight { get; set; }
+}
+
+public class dfRichTextLabel : dfLabel
+{
+    public bool ForceWordwrap { get; set; }
+}
+
+public class dfButton : dfControl
+{
+    [SerializeField]
+    protected string text = string.Empty;
+    public string Text { get { return text; } set { text = value ?? string.Empty; } }
+    public string BackgroundSprite { get; set; }
+    public void DoClick() { RaiseClick(); }
+}
+
+public class dfPanel : dfControl
+{
+    public string BackgroundSprite { get; set; }
+    public Color32 BackgroundColor { get; set; }
+}
+
+public class dfTabContainer : dfControl
+{
+    public int SelectedIndex { get; set; }
+}
+
+public enum dfSpriteFlip { None = 0, FlipHorizontal = 1, FlipVertical = 2 }
+
+public class dfSprite : dfControl
+{
+    [SerializeField]
+    protected string spriteName = string.Empty;
+    public string SpriteName { get { return spriteName; } set { spriteName = value; } }
+    public dfSpriteFlip Flip { get; set; }
+    public float FillAmount { get; set; } = 1f;
+    public bool InvertFill { get; set; }
+}
+
+public class dfRadialSprite : dfSprite { }
+
+public class dfSlider : dfControl
+{
+    [SerializeField]
+    protected float minValue;
+    [SerializeField]
+    protected float maxValue = 100f;
+    [SerializeField]
+    protected float rawValue;
+    public event PropertyChangedEventHandler<float> ValueChanged;
+    public float MinValue { get { return minValue; } set { minValue = value; } }
+    public float MaxValue { get { return maxValue; } set { maxValue = value; } }
+    public float Value
+    {
+        get { return rawValue; }
+        set
+        {
+            float v = Mathf.Clamp(value, minValue, maxValue);
+            if (v == rawValue) return;
+            rawValue = v;
+            ValueChanged?.Invoke(this, v);
+        }
+    }
+}
