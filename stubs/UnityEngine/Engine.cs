@@ -62,6 +62,7 @@ namespace UnityEngine
             Application.ResetState();
             PlayerPrefs.Reload();
             SceneManagement.SceneManager.ResetState();
+            Analytics.Analytics.ResetState();
         }
 
         /// <summary>Builds objects as a scene does: their serialized fields are set before Awake runs.</summary>
