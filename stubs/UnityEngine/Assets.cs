@@ -71,6 +71,12 @@ namespace UnityEngine
     public class MeshRenderer : Renderer { }
     public class SpriteRenderer : Renderer { public Sprite sprite; public Color color = Color.white; }
 
+    /// <summary>Rendering is not rebuilt: a blit draws nothing.</summary>
+    public static class Graphics
+    {
+        public static void Blit(Texture source, RenderTexture dest, Material mat) { }
+    }
+
     public enum AudioRolloffMode { Logarithmic, Linear, Custom }
 
     /// <summary>Audio output is not rebuilt: a source only holds its clip, volume and playing state.</summary>
