@@ -26,6 +26,8 @@ public static partial class Scenes
         Add(Obj("ErrorReporter"), "Assets.Scripts.Utils.ErrorReporter", "url", Environment.GetEnvironmentVariable(ErrorReportUrlSetting) ?? string.Empty);
         Add<GameCenterManager>(Obj("GameCenterManager"));
         Add<ResolutionHandler>(Obj("ResolutionHandler"));
+        Add<Assets.Scripts.Utils.CanvasResolutionHandler>(Obj("CanvasResolutionHandler"));
+        Add(Obj("DeviceChange"), "Assets.Scripts.Utils.DeviceChange");
         GameObject startup = Obj("Startup");
         Add<global::Startup>(startup, "_errorText", Add<Text>(Obj("ErrorText", startup)));
     }
