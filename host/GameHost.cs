@@ -67,6 +67,8 @@ public static class GameHost
         sb.AppendLine("scene: " + SceneManager.GetActiveScene().name);
         foreach (Component c in UnityEngine.Object.FindObjectsOfType<Component>())
         {
+            if (!Engine.IsShown(c.gameObject))
+                continue;
             if (c is UnityEngine.UI.Text text && text.isActiveAndEnabled && text.text.Length > 0)
                 sb.AppendLine(text.name + ": " + text.text);
             else if (c is UnityEngine.UI.Button button && button.isActiveAndEnabled)

@@ -46,9 +46,4 @@ public static partial class Scenes
         }
         Add<LoadingSetup>(Obj("LoadingSetup"), "_loadingScreens", screens, "_backgroundImage", Add<Image>(Obj("Background")));
     }
-
-    private static void MainMenu()
-    {
-        Gui();
-    }
 }

@@ -2,17 +2,14 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using Assets.GUI;
-using DeadTrigger;
 using Loading;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Assets.GUI.MainMenu;
-using Assets.GUI.SimpleAnimations.Presenters;
 using Assets.Scripts.GUI;
 using Assets.Scripts.Utils;
-using SocialFacade = _SOCIAL.Scripts.Services.SocialFacade;
 
 // ReSharper disable once CheckNamespace
 

@@ -405,7 +405,7 @@ namespace UnityEngine
         public static void Click(GameObject go)
         {
             var es = Object.FindObjectOfType<EventSystems.EventSystem>();
-            bool ui = !es || es.enabled;
+            bool ui = (!es || es.enabled) && IsShown(go, true);
             var data = new EventSystems.PointerEventData(es) { position = Input.mousePosition, pointerPress = go };
             foreach (Component c in go.components.ToArray())
             {
@@ -418,6 +418,17 @@ namespace UnityEngine
                 if (c is MonoBehaviour mb && !(c is dfControl)) { Call(mb, "OnMouseDown"); Call(mb, "OnMouseUpAsButton"); Call(mb, "OnMouseUp"); }
                 if (c is dfControl control) control.RaiseClick();
             }
+        }
+
+        /// <summary>False under a CanvasGroup that hides its children (alpha 0), or, for clicks, blocks them.</summary>
+        public static bool IsShown(GameObject go, bool forClick = false)
+        {
+            for (Transform t = go.transform; t != null; t = t.parent)
+            {
+                var group = t.gameObject.GetComponent<CanvasGroup>();
+                if (group && group.enabled && (group.alpha <= 0f || (forClick && (!group.blocksRaycasts || !group.interactable)))) return false;
+            }
+            return true;
         }
         #endregion
     }

@@ -163,7 +163,7 @@ namespace UnityEngine
                 if (name.Contains("/"))
                 {
                     string[] parts = name.Trim('/').Split('/');
-                    if (go.name != parts[0] || go.transform.parent != null) continue;
+                    if (go.name != parts[0] || (name.StartsWith("/") && go.transform.parent != null)) continue;
                     Transform t = go.transform.Find(string.Join("/", parts.Skip(1)));
                     if (t && t.gameObject.activeInHierarchy) return t.gameObject;
                 }

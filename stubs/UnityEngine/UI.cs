@@ -52,6 +52,17 @@ namespace UnityEngine.EventSystems
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
 }
 
+namespace UnityEngine
+{
+    /// <summary>Hides (alpha 0) and blocks its children's GUI: the screen and clicks skip them.</summary>
+    public class CanvasGroup : Behaviour
+    {
+        public float alpha = 1f;
+        public bool interactable = true;
+        public bool blocksRaycasts = true;
+    }
+}
+
 namespace UnityEngine.UI
 {
     using UnityEngine.EventSystems;
@@ -190,13 +201,6 @@ namespace UnityEngine.UI
         public ScaleMode uiScaleMode = ScaleMode.ScaleWithScreenSize;
         public Vector2 referenceResolution = new Vector2(1920, 1080);
         public float matchWidthOrHeight;
-    }
-
-    public class CanvasGroup : Behaviour
-    {
-        public float alpha = 1f;
-        public bool interactable = true;
-        public bool blocksRaycasts = true;
     }
 
     public class LayoutElement : UIBehaviour { public float preferredHeight; public float preferredWidth; }

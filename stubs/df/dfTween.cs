@@ -1,12 +1,29 @@
-// Stand-in for the df GUI library's tweens: a tween plays for its length of time (IsPlaying), and an
-// event binding plays its tween when its source raises the named event. The easing functions are the
-// real formulas.
+// Stand-in for the df GUI library's tweens: a tween plays for its length of time (IsPlaying), moving
+// its target member (a field or property of a component) from the start to the end value; an event
+// binding plays its tween when its source raises the named event. The easing functions are the real
+// formulas.
 using System;
 using System.Reflection;
 using UnityEngine;
 
 public enum dfEasingType { Linear, QuadEaseIn, QuadEaseOut, CubicEaseIn, CubicEaseOut }
 public enum dfTweenLoopType { Once, Repeat, PingPong }
+
+public class dfComponentMemberInfo
+{
+    public Component Component;
+    public string MemberName;
+
+    internal void SetValue(object value)
+    {
+        if (Component == null || string.IsNullOrEmpty(MemberName)) return;
+        Type type = Component.GetType();
+        const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+        PropertyInfo p = type.GetProperty(MemberName, flags);
+        if (p != null) { p.SetValue(Component, value); return; }
+        type.GetField(MemberName, flags)?.SetValue(Component, value);
+    }
+}
 
 public abstract class dfTweenPlayableBase : MonoBehaviour
 {
@@ -35,6 +52,8 @@ public abstract class dfTweenComponent<T> : dfTweenPlayableBase
     protected dfTweenLoopType loopType;
     [SerializeField]
     protected bool autoRun;
+    [SerializeField]
+    protected dfComponentMemberInfo target;
 
     private float _startedAt = -1f;
 
@@ -48,30 +67,37 @@ public abstract class dfTweenComponent<T> : dfTweenPlayableBase
     public T EndValue { get { return endValue; } set { endValue = value; } }
     public dfTweenLoopType LoopType { get { return loopType; } set { loopType = value; } }
     public bool AutoRun { get { return autoRun; } set { autoRun = value; } }
+    public dfComponentMemberInfo Target { get { return target; } set { target = value; } }
+
+    protected abstract T Lerp(T from, T to, float t);
 
     public override bool IsPlaying { get { return _startedAt >= 0f && (loopType != dfTweenLoopType.Once || Time.realtimeSinceStartup - _startedAt < delayBeforeStarting + duration); } }
 
     public override void Play()
     {
         _startedAt = Time.realtimeSinceStartup;
+        target?.SetValue(startValue);
         TweenStarted?.Invoke(this);
     }
 
     public override void Stop() { _startedAt = -1f; }
-    public override void Reset() { _startedAt = -1f; }
+    public override void Reset() { _startedAt = -1f; target?.SetValue(startValue); }
 
     private void Start() { if (autoRun) Play(); }
 
     private void Update()
     {
-        if (_startedAt >= 0f && !IsPlaying) { _startedAt = -1f; TweenCompleted?.Invoke(this); }
+        if (_startedAt < 0f) return;
+        float t = duration <= 0f ? 1f : Mathf.Clamp01((Time.realtimeSinceStartup - _startedAt - delayBeforeStarting) / duration);
+        target?.SetValue(Lerp(startValue, endValue, loopType == dfTweenLoopType.Once ? t : Mathf.PingPong(t, 1f)));
+        if (!IsPlaying) { _startedAt = -1f; TweenCompleted?.Invoke(this); }
     }
 }
 
-public class dfTweenFloat : dfTweenComponent<float> { }
-public class dfTweenColor : dfTweenComponent<Color> { }
-public class dfTweenVector2 : dfTweenComponent<Vector2> { }
-public class dfTweenVector3 : dfTweenComponent<Vector3> { }
+public class dfTweenFloat : dfTweenComponent<float> { protected override float Lerp(float a, float b, float t) { return Mathf.Lerp(a, b, t); } }
+public class dfTweenColor : dfTweenComponent<Color> { protected override Color Lerp(Color a, Color b, float t) { return Color.Lerp(a, b, t); } }
+public class dfTweenVector2 : dfTweenComponent<Vector2> { protected override Vector2 Lerp(Vector2 a, Vector2 b, float t) { return Vector2.Lerp(a, b, t); } }
+public class dfTweenVector3 : dfTweenComponent<Vector3> { protected override Vector3 Lerp(Vector3 a, Vector3 b, float t) { return Vector3.Lerp(a, b, t); } }
 
 /// <summary>Plays Tween when EventSource raises the event named StartEvent (and stops it on StopEvent).</summary>
 public class dfTweenEventBinding : MonoBehaviour

@@ -1,0 +1,7 @@
+public enum EGameDifficulty
+{
+    NONE,
+    EASY,
+    NORMAL,
+    HARD,
+}

@@ -1,0 +1,7 @@
+public enum EGameType
+{
+    FULL,
+    SCAVENGE,
+    SURVIVAL,
+    TUTORIAL,
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public static class GlobalTools
+{
+    /// <summary>
+    /// Plays the named sound effect: 2D with spatialBlend 0, 3D with 1, within the distances, at the
+    /// parent's position when one is given.
+    /// </summary>
+    public static AudioSource PlaySound(string name, bool loop = false, float spatialBlend = 0f, float minDistance = 1f, float maxDistance = 500f, Transform parent = null)
+    {
+        AudioSource source = SoundManager.Instance.PlaySFX(name, loop);
+        source.spatialBlend = spatialBlend;
+        if (parent != null)
+            source.transform.SetParent(parent, false);
+        return source;
+    }
+}

@@ -1,0 +1,4 @@
+public interface ILanguageCustomizabe
+{
+    void LanguageCustomize(string languageCode);
+}

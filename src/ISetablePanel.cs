@@ -1,0 +1,4 @@
+public interface ISetablePanel
+{
+    void Set(MenuControl menuControl);
+}

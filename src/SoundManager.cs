@@ -1,0 +1,106 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The game's music and sound effects. One instance, kept across scenes; the effects are sources
+/// that GlobalTools.PlaySound starts.
+/// </summary>
+public class SoundManager : MonoBehaviour
+{
+    private static SoundManager _instance;
+
+    private AudioSource _music;
+    private readonly List<AudioSource> _sfx = new List<AudioSource>();
+    private float _sfxVolume = 1f;
+
+    public static SoundManager Instance
+    {
+        get
+        {
+            if (!_instance)
+            {
+                GameObject go = new GameObject("SoundManager");
+                DontDestroyOnLoad(go);
+                _instance = go.AddComponent<SoundManager>();
+            }
+            return _instance;
+        }
+    }
+
+    private void Awake()
+    {
+        _music = gameObject.AddComponent<AudioSource>();
+        _music.clip = Resources.Load<AudioClip>("Sounds/Music");
+        _music.loop = true;
+        _music.volume = Settings.Data.VolumeMusic;
+        _sfxVolume = Settings.Data.VolumeSfx;
+        _music.Play();
+    }
+
+    public float MusicVolume
+    {
+        get { return _music.volume; }
+        set { _music.volume = value; }
+    }
+
+    public float SfxVolume
+    {
+        get { return _sfxVolume; }
+        set
+        {
+            _sfxVolume = value;
+            foreach (AudioSource source in _sfx)
+                source.volume = value;
+        }
+    }
+
+    public bool IsMusicMuted { get { return _music.mute; } }
+
+    public void MuteMusic(bool mute)
+    {
+        _music.mute = mute;
+    }
+
+    /// <summary>
+    /// Stops the music and every effect.
+    /// </summary>
+    public void Stop()
+    {
+        _music.Stop();
+        StopSFX();
+    }
+
+    public void StopSFX()
+    {
+        foreach (AudioSource source in _sfx.ToArray())
+            StopSFXObject(source);
+    }
+
+    public void StopSFXObject(AudioSource source)
+    {
+        if (source)
+        {
+            source.Stop();
+            Destroy(source.gameObject);
+        }
+        _sfx.Remove(source);
+    }
+
+    /// <summary>
+    /// Starts an effect of the given clip name; it goes when it has played, unless it loops.
+    /// </summary>
+    public AudioSource PlaySFX(string name, bool loop)
+    {
+        _sfx.RemoveAll(x => !x);
+        GameObject go = new GameObject("Sound " + name);
+        AudioSource source = go.AddComponent<AudioSource>();
+        source.clip = Resources.Load<AudioClip>("Sounds/" + name);
+        source.loop = loop;
+        source.volume = _sfxVolume;
+        source.Play();
+        _sfx.Add(source);
+        if (!loop)
+            Destroy(go, source.clip.length);
+        return source;
+    }
+}
