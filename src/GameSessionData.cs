@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -47,6 +49,21 @@ public class GameSessionData : MonoBehaviour
     public int WaterCollected { get; private set; }
     public int FoodCollected { get; private set; }
 
+    /// <summary>
+    /// The shelter's items by name, with how many there are, and the damaged ones.
+    /// </summary>
+    private readonly Dictionary<string, int> _items = new Dictionary<string, int>();
+    private readonly List<string> _damagedItems = new List<string>();
+
+    public int DaysSurvived { get; set; }
+    public string DaysSurvivedStr { get { return DaysSurvived.ToString(); } }
+    public List<string> ReportedItems { get; private set; }
+
+    /// <summary>
+    /// Whether the player got into the shelter in time.
+    /// </summary>
+    public bool GotToBunker { get; set; }
+
     public static string SaveFilePath { get { return Path.Combine(Application.persistentDataPath, "survival.sav"); } }
 
     /// <summary>
@@ -57,6 +74,7 @@ public class GameSessionData : MonoBehaviour
     private void Awake()
     {
         Conclusion = new ConclusionData();
+        ReportedItems = new List<string>();
         Reset();
     }
 
@@ -69,6 +87,10 @@ public class GameSessionData : MonoBehaviour
         _gameTime = GLOBAL_GAME_TIME;
         EnableShelter = EnableSuitcase = false;
         ItemsCollected = FamilyMembersCollected = WaterCollected = FoodCollected = 0;
+        DaysSurvived = 0;
+        GotToBunker = true;
+        ReportedItems.Clear();
+        RemoveAllItems();
     }
 
     public GameSetup.Difficulty GetCurrentDifficulty()
@@ -113,4 +135,115 @@ public class GameSessionData : MonoBehaviour
         FoodCollected = food;
     }
 
+
+    /// <summary>
+    /// In the shelter; with includeExplorers, also in the bag of who is out on an expedition.
+    /// </summary>
+    public bool IsAvailable(string name, bool includeExplorers = true)
+    {
+        int count;
+        if (_items.TryGetValue(name, out count) && count > 0)
+            return true;
+        if (includeExplorers)
+        {
+            SurvivalControl control = GlobalTools.GetController<SurvivalControl>();
+            Character explorer = control ? control.TheEventManager.CurrentExpeditionChar : null;
+            return explorer != null && explorer.HasInInventory(name);
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// The item's template when the shelter has it.
+    /// </summary>
+    public Item GetAvailableItem(string name)
+    {
+        if (!IsAvailable(name, false))
+            return null;
+        SurvivalControl control = GlobalTools.GetController<SurvivalControl>();
+        return control ? control.TheItemManager.GetItemTemplate(name) : null;
+    }
+
+    /// <summary>
+    /// One name for each item the shelter has.
+    /// </summary>
+    public List<string> GetAvailableItems()
+    {
+        return _items.Where(x => x.Value > 0).SelectMany(x => Enumerable.Repeat(x.Key, x.Value)).ToList();
+    }
+
+    public int GetAvailableItemCount(bool includeExplorers)
+    {
+        int count = _items.Values.Sum();
+        if (includeExplorers)
+        {
+            SurvivalControl control = GlobalTools.GetController<SurvivalControl>();
+            Character explorer = control ? control.TheEventManager.CurrentExpeditionChar : null;
+            if (explorer != null)
+                count += explorer.Inventory.Count;
+        }
+        return count;
+    }
+
+    public void AddAvailableItem(string name, int count = 1)
+    {
+        int old;
+        _items.TryGetValue(name, out old);
+        _items[name] = old + count;
+    }
+
+    /// <summary>
+    /// Takes one item from the shelter; with damage, one that can be damaged stays as a damaged item.
+    /// </summary>
+    public bool UseAvailableItem(string name, bool damage = false)
+    {
+        if (!IsAvailable(name, false))
+            return false;
+        _items[name]--;
+        if (damage && CanBeDamaged(name) && !_damagedItems.Contains(name))
+            _damagedItems.Add(name);
+        return true;
+    }
+
+    public bool IsDamaged(string name)
+    {
+        return _damagedItems.Contains(name);
+    }
+
+    public bool CanBeDamaged(string name)
+    {
+        SurvivalControl control = GlobalTools.GetController<SurvivalControl>();
+        Item template = control ? control.TheItemManager.GetItemTemplate(name) : null;
+        return template != null && template.CanBeDamaged;
+    }
+
+    public void AddDamagedItem(string name, int count)
+    {
+        if (!_damagedItems.Contains(name))
+            _damagedItems.Add(name);
+    }
+
+    public bool RemoveDamagedItem(string name)
+    {
+        return _damagedItems.Remove(name);
+    }
+
+    /// <summary>
+    /// Takes one random item, not the supplies; null when there is none.
+    /// </summary>
+    public string RemoveRandomItem()
+    {
+        List<string> items = _items.Where(x => x.Value > 0 && x.Key != "food" && x.Key != "water").Select(x => x.Key).ToList();
+        if (items.Count == 0)
+            return null;
+        string name = items[UnityEngine.Random.Range(0, items.Count)];
+        _items[name]--;
+        return name;
+    }
+
+    public void RemoveAllItems()
+    {
+        _items.Clear();
+        _damagedItems.Clear();
+    }
 }

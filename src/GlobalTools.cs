@@ -3,6 +3,22 @@ using UnityEngine;
 public static class GlobalTools
 {
     /// <summary>
+    /// The controller of the scene, such as SurvivalControl or GameFlow.
+    /// </summary>
+    public static T GetController<T>() where T : MonoBehaviour
+    {
+        return Object.FindObjectOfType<T>();
+    }
+
+    /// <summary>
+    /// Plays a sound picked from a group; null when there is none.
+    /// </summary>
+    public static AudioSource PlaySound(AudioEntry entry, bool loop = false)
+    {
+        return entry != null ? PlaySound(entry.Name, loop) : null;
+    }
+
+    /// <summary>
     /// Plays the named sound effect: 2D with spatialBlend 0, 3D with 1, within the distances, at the
     /// parent's position when one is given.
     /// </summary>

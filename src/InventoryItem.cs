@@ -1,5 +1,4 @@
 using UnityEngine;
-using TDBStorage;
 
 /// <summary>
 /// Journal slot that cycles through the available item templates on each tap. Slot 0 decides

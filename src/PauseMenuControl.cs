@@ -212,7 +212,7 @@ public class PauseMenuControl : MonoBehaviour
     {
         Settings.Data.SetSfxVolume();
         Settings.Data.SetMusicVolume();
-        Settings.Data.ApplySettingsManually();
+        Settings.Data.ApplySettingsEnum();
 
         var pl = FindObjectOfType<PlayerMovement>();
         if (pl != null)

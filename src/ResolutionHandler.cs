@@ -15,6 +15,14 @@ public class ResolutionHandler : MonoBehaviour
         get { return new AspectRatioInfo { AspectRatio = (float)Screen.width / Screen.height }; }
     }
 
+    /// <summary>
+    /// The mouse position on the screen, in the GUI's reference resolution.
+    /// </summary>
+    public Vector2 AdjustedMousePosition
+    {
+        get { return Input.mousePosition; }
+    }
+
     public static bool Is43(float aspectRatio)
     {
         return Mathf.Abs(aspectRatio - 4f / 3f) < 0.05f;

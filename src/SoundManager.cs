@@ -12,6 +12,7 @@ public class SoundManager : MonoBehaviour
     private AudioSource _music;
     private readonly List<AudioSource> _sfx = new List<AudioSource>();
     private float _sfxVolume = 1f;
+    private bool _paused;
 
     public static SoundManager Instance
     {
@@ -70,6 +71,15 @@ public class SoundManager : MonoBehaviour
         StopSFX();
     }
 
+    /// <summary>
+    /// Pauses the music and the effects, or plays them on.
+    /// </summary>
+    public void PauseToggle()
+    {
+        _paused = !_paused;
+        AudioListener.pause = _paused;
+    }
+
     public void StopSFX()
     {
         foreach (AudioSource source in _sfx.ToArray())
@@ -84,6 +94,20 @@ public class SoundManager : MonoBehaviour
             Destroy(source.gameObject);
         }
         _sfx.Remove(source);
+    }
+
+    /// <summary>
+    /// A random sound of the group named in Resources/SoundGroups (one sound name a line); null
+    /// when there is no such group.
+    /// </summary>
+    public AudioEntry LoadFromGroup(string group)
+    {
+        TextAsset list = Resources.Load<TextAsset>("SoundGroups/" + group);
+        if (list == null)
+            return null;
+        string[] names = list.text.Split(new[] { '\n', '\r' }, System.StringSplitOptions.RemoveEmptyEntries);
+        string name = names[Random.Range(0, names.Length)].Trim();
+        return new AudioEntry(name, Resources.Load<AudioClip>("Sounds/" + name));
     }
 
     /// <summary>

@@ -36,4 +36,9 @@ public class TextCollection : ScriptableObject
         string text = found[Random.Range(0, found.Length)].Text;
         return localized ? Settings.Data.LocalizationManager.GetValue(text) : text;
     }
+
+    public TextEntry GetRandomText()
+    {
+        return _entries.Count > 0 ? _entries[Random.Range(0, _entries.Count)] : null;
+    }
 }

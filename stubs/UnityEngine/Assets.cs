@@ -77,6 +77,25 @@ namespace UnityEngine
         public static void Blit(Texture source, RenderTexture dest, Material mat) { }
     }
 
+    /// <summary>Nothing is rendered: a camera holds its view values and maps screen points to rays.</summary>
+    public class Camera : Behaviour
+    {
+        public float fieldOfView = 60f;
+        public float orthographicSize = 5f;
+        public bool orthographic;
+        public static Camera main { get { return Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera")) ?? Object.FindObjectOfType<Camera>(); } }
+        public float aspect { get { return (float)Screen.width / Screen.height; } }
+        public Ray ScreenPointToRay(Vector3 position) { return new Ray(transform.position + new Vector3(position.x, position.y, 0f), transform.forward); }
+    }
+
+    public struct Ray
+    {
+        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
+        public Vector3 origin { get; set; }
+        public Vector3 direction { get; set; }
+        public Vector3 GetPoint(float distance) { return origin + direction * distance; }
+    }
+
     public enum AudioRolloffMode { Logarithmic, Linear, Custom }
 
     /// <summary>Audio output is not rebuilt: a source only holds its clip, volume and playing state.</summary>

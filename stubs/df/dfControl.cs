@@ -86,7 +86,10 @@ public class dfControl : MonoBehaviour
     public void Invalidate() { }
     public void Focus() { }
     public void Unfocus() { }
-    public dfGUIManager GetManager() { return FindObjectOfType<dfGUIManager>(); }
+    public dfGUIManager GetManager() { return FindObjectOfType<dfGUIManager>() ?? new GameObject("GUI Manager").AddComponent<dfGUIManager>(); }
+    /// <summary>Where a ray from the camera meets the control, relative to its top left corner.</summary>
+    public Vector2 GetHitPosition(Ray ray) { Vector3 p = ray.origin - transform.position; return new Vector2(p.x, -p.y); }
+    public float PixelsToUnits() { return 1f; }
 
     /// <summary>Finds a child control at any depth by its object's name.</summary>
     public dfControl Find(string name) { return Find<dfControl>(name); }
@@ -132,6 +135,8 @@ public class dfGUIManager : MonoBehaviour
 {
     public float UIScale { get; set; } = 1f;
     public Vector2 GetScreenSize() { return new Vector2(Screen.width, Screen.height); }
+    /// <summary>Screen point (y up) to GUI point (y down from the top).</summary>
+    public Vector2 ScreenToGui(Vector2 position) { return new Vector2(position.x, Screen.height - position.y) / UIScale; }
     public static dfControl ActiveControl { get { return null; } }
 }
 
@@ -146,9 +151,24 @@ public class dfLabel : dfControl
     public bool AutoHeight { get; set; }
 }
 
+/// <summary>Rich text, laid out as lines of FontSize height: each line break (br) and each line of text is one line.</summary>
 public class dfRichTextLabel : dfLabel
 {
     public bool ForceWordwrap { get; set; }
+    public int FontSize { get; set; } = 16;
+    public Vector2 ScrollPosition { get; set; }
+    public Vector2 ContentSize
+    {
+        get
+        {
+            string t = Text.Replace("\r", string.Empty);
+            int lines = t.Length == 0 ? 0 : t.Split(new[] { "<br>", "\n" }, System.StringSplitOptions.None).Length;
+            return new Vector2(Width, lines * FontSize);
+        }
+    }
+    public void ScrollToTop() { ScrollPosition = Vector2.zero; }
+    public void ScrollToBottom() { ScrollPosition = new Vector2(0, Mathf.Max(0, ContentSize.y - Height)); }
+    public void ForceScrollPosition(Vector2 position) { ScrollPosition = position; }
 }
 
 public class dfButton : dfControl
@@ -196,6 +216,9 @@ public class dfSlider : dfControl
     public event PropertyChangedEventHandler<float> ValueChanged;
     public float MinValue { get { return minValue; } set { minValue = value; } }
     public float MaxValue { get { return maxValue; } set { maxValue = value; } }
+    /// <summary>Tells the ValueChanged listeners the current value.</summary>
+    public void OnValueChanged() { ValueChanged?.Invoke(this, rawValue); }
+
     public float Value
     {
         get { return rawValue; }
@@ -207,4 +230,24 @@ public class dfSlider : dfControl
             ValueChanged?.Invoke(this, v);
         }
     }
+}
+
+/// <summary>Holds the object that df data bindings read.</summary>
+public class dfDataObjectProxy : MonoBehaviour
+{
+    public object Data { get; set; }
+    public void Bind() { }
+}
+
+/// <summary>A df property binding: holds its source and target.</summary>
+public class dfProxyPropertyBinding : MonoBehaviour
+{
+    public dfComponentMemberInfo DataSource;
+    public dfComponentMemberInfo DataTarget;
+    public void Bind() { }
+}
+
+/// <summary>The df library's input: while disabled, df controls get no mouse events.</summary>
+public class dfInputManager : MonoBehaviour
+{
 }

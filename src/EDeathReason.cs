@@ -1,0 +1,14 @@
+public enum EDeathReason
+{
+    NONE,
+    HUNGER,
+    THIRST,
+    SICKNESS,
+    INJURIES,
+    INSANITY,
+    KILLED,
+    KILLED_BY_PEOPLE,
+    KILLED_BY_CREATURES,
+    LOST_ON_EXPEDITION,
+    CAPTURED_ON_EXPEDITION,
+}

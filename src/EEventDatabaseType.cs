@@ -1,0 +1,9 @@
+public enum EEventDatabaseType
+{
+    CUSTOM,
+    STORY,
+    REGULAR,
+    PEACE,
+    POST_EXPEDITIONS,
+    ABSENCE,
+}

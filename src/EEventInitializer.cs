@@ -1,0 +1,5 @@
+public enum EEventInitializer
+{
+    NONE,
+    TRADE_BARTER,
+}

@@ -1,0 +1,7 @@
+public enum EGameResolution
+{
+    NONE,
+    ARMY_RESCUE,
+    RECONSTRUCTION,
+    RAIDERS,
+}

@@ -1,0 +1,34 @@
+using System;
+using Loading;
+using UnityEngine;
+
+/// <summary>
+/// The level's controller: pause state and leaving the level.
+/// </summary>
+public class GameFlow : MonoBehaviour
+{
+    public event Action onDestroy;
+
+    [SerializeField]
+    private PauseMenuControl _pauseMenu;
+
+    public bool Paused
+    {
+        get { return _pauseMenu && _pauseMenu.Paused; }
+    }
+
+    /// <summary>
+    /// Back to the main menu, once the screen has faded out.
+    /// </summary>
+    public void ExitGame(bool faded)
+    {
+        Loader.NextLevelName = "main_menu";
+        Loader.GoToLoading(!faded);
+    }
+
+    private void OnDestroy()
+    {
+        if (onDestroy != null)
+            onDestroy();
+    }
+}
