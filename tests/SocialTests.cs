@@ -1,5 +1,6 @@
 using System.Linq;
 using GooglePlayGames;
+using GooglePlayGames.BasicApi.SavedGame;
 using UnityEngine.SocialPlatforms;
 using Xunit;
 
@@ -24,5 +25,21 @@ public class SocialTests : GameTest
         Host("click AchievementsButton", "wait 0.5", "click PlatformAchievementsButton");
         Assert.Equal(new[] { "CgkIgame_ach_kamikaze", "CgkIgame_ach_mutant" },
             PlayGamesPlatform.Instance.ShownAchievements.Select(a => a.id).OrderBy(id => id));
+    }
+
+    [Fact]
+    public void SavedGameIsReadBackFromTheCloud()
+    {
+        byte[] data = { 1, 2, 3, 250 };
+        ISavedGameMetadata opened = null, written = null, reopened = null;
+        byte[] read = null;
+        SocialFacade.OpenSavedGame((status, meta) => opened = meta, "shelter");
+        SocialFacade.SaveGame(opened, data, (status, meta) => written = meta);
+        SocialFacade.OpenSavedGame((status, meta) => reopened = meta, "shelter");
+        SocialFacade.LoadGameData(reopened, (status, bytes) => read = bytes);
+
+        Assert.NotNull(written);
+        Assert.Equal(data, read);
+        Assert.StartsWith("Saved game at ", reopened.Description);
     }
 }
