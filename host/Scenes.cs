@@ -28,10 +28,13 @@ public static partial class Scenes
         Add<ResolutionHandler>(Obj("ResolutionHandler"));
         Add<Assets.Scripts.Utils.CanvasResolutionHandler>(Obj("CanvasResolutionHandler"));
         Add(Obj("DeviceChange"), "Assets.Scripts.Utils.DeviceChange");
-        // The component does not keep itself; its object is kept as GameCenterManager keeps its own.
+        // These components do not keep themselves; their objects are kept as GameCenterManager keeps its own.
         GameObject login = Obj("InvokeSocialPlatformLogin");
         UnityEngine.Object.DontDestroyOnLoad(login);
         Add<InvokeSocialPlatformLogin>(login);
+        GameObject wordwrap = Obj("WordwrapLanguageSetup");
+        UnityEngine.Object.DontDestroyOnLoad(wordwrap);
+        Add<WordwrapLanguageSetup>(wordwrap);
         GameObject startup = Obj("Startup");
         Add<global::Startup>(startup, "_errorText", Add<Text>(Obj("ErrorText", startup)));
     }

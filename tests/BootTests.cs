@@ -44,8 +44,9 @@ public class BootTests : GameTest
         Environment.SetEnvironmentVariable(Scenes.ErrorReportUrlSetting, "http://127.0.0.1:" + port + "/report");
         try
         {
-            Settings.Data = null;
             GameHost.Start();
+            // After the startup scene's load, so that Startup.Start is the first to miss the settings.
+            Settings.Data = null;
             Text errorText = Find<Text>("ErrorText");
             Task<HttpListenerContext> received = listener.GetContextAsync();
             Engine.Step();

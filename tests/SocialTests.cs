@@ -1,6 +1,9 @@
+using System;
+using System.IO;
 using System.Linq;
 using GooglePlayGames;
 using GooglePlayGames.BasicApi.SavedGame;
+using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using Xunit;
 
@@ -41,5 +44,28 @@ public class SocialTests : GameTest
         Assert.NotNull(written);
         Assert.Equal(data, read);
         Assert.StartsWith("Saved game at ", reopened.Description);
+    }
+
+    [Fact]
+    public void AWordwrappingLanguageWrapsRichTextLabelsAfterASceneLoad()
+    {
+        string language = Path.Combine(AppContext.BaseDirectory, "Resources", "Localization", "ZH.json");
+        File.WriteAllText(language, "{ \"lang_zh\": \"Chinese\", \"language_wordwrap\": \"true\" }");
+        try
+        {
+            GameHost.Start();
+            Action menu = Engine.SceneBuilders["main_menu"];
+            Engine.SceneBuilders["main_menu"] = () => { menu(); new GameObject("RichText").AddComponent<dfRichTextLabel>(); };
+            Host("wait 3");
+            Assert.False(Find<dfRichTextLabel>("RichText").ForceWordwrap);
+
+            Host("click SettingsButton", "wait 0.5", "click NextLanguageButton", "click ApplyButton", "wait 2");
+            Assert.Equal("ZH", Settings.Data.CurrentLanguageCode);
+            Assert.True(Find<dfRichTextLabel>("RichText").ForceWordwrap);
+        }
+        finally
+        {
+            File.Delete(language);
+        }
     }
 }
