@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -70,14 +71,24 @@ public static class GameHost
             if (!Engine.IsShown(c.gameObject))
                 continue;
             if (c is UnityEngine.UI.Text text && text.isActiveAndEnabled && text.text.Length > 0)
-                sb.AppendLine(text.name + ": " + text.text);
+                sb.AppendLine(text.name + ": " + Render(text.text));
             else if (c is UnityEngine.UI.Button button && button.isActiveAndEnabled)
                 sb.AppendLine("[button " + button.name + (button.interactable ? "]" : ", disabled]"));
-            else if (c is dfLabel label && label.IsVisible && label.Text.Length > 0)
-                sb.AppendLine(label.name + ": " + label.Text);
+            else if (c is dfLabel label && label.IsVisible && Render(label.Text).Length > 0)
+                sb.AppendLine(label.name + ": " + Render(label.Text));
             else if (c is dfButton dfb && dfb.IsVisible)
                 sb.AppendLine("[button " + dfb.name + (dfb.IsEnabled ? "" : ", disabled") + "] " + dfb.Text);
         }
         return sb.ToString();
+    }
+
+    /// <summary>Rich text as plain lines: line breaks kept, images shown as [name], other markup dropped.</summary>
+    private static string Render(string text)
+    {
+        text = Regex.Replace(text, @"<br\s*/?>", "\n");
+        text = Regex.Replace(text, @"<img[^>]*src=""([^""]*)""[^>]*>", "[$1]");
+        text = Regex.Replace(text, @"<[^>]+>", string.Empty);
+        text = Regex.Replace(text, @"[ \t]*\n(\s*\n)+", "\n\n");
+        return text.Trim();
     }
 }

@@ -60,6 +60,8 @@ public class SurvivalControl : MonoBehaviour
     [SerializeField]
     private dfControl _prevButton;
     [SerializeField]
+    private dfControl _planExpedition;
+    [SerializeField]
     private float _dayTransitionTime = 1f;
     [SerializeField]
     private string _endDaySound = "DayEnd";
@@ -173,7 +175,6 @@ public class SurvivalControl : MonoBehaviour
                 _itemManager.AddRandomItem();
         }
         _rationManager.AddSupplies(data.FoodCollected, data.WaterCollected);
-        _characterManager.ShowCharacters();
 
         if (data.Setup.GameType != EGameType.TUTORIAL)
             _eventManager.StartRescueStoryline();
@@ -191,8 +192,11 @@ public class SurvivalControl : MonoBehaviour
     {
         GameSessionData data = Data;
         StringBuilder status = _survivalGUI.StatusText;
-        if (!firstDay)
+        if (firstDay)
+            yield return null;
+        else
             AppendCharactersStatus(status);
+        _characterManager.ShowCharacters();
 
         _survivalGUI.ResetStatus();
         _survivalGUI.SetStatusText(status.ToString());
@@ -208,6 +212,8 @@ public class SurvivalControl : MonoBehaviour
         else
             _eventManager.SelectEventWithExpeditionPlanning(false, data.DaysSurvived, true);
         _eventManager.PlanExpedition(false);
+        if (_planExpedition != null)
+            _planExpedition.IsVisible = _eventManager.CanPlanExpedition();
         _survivalGUI.EventText.Remove(0, _survivalGUI.EventText.Length);
         _eventManager.GetEventInfo(_survivalGUI.EventText);
         _survivalGUI.SetEventText(_survivalGUI.EventText.ToString());

@@ -122,8 +122,9 @@ public class MenuTests : GameTest
         BootToMenu();
         string credits = Host("click CreditsButton", "wait 0.5", "screen");
         Assert.DoesNotContain("NewGameButton", credits);
-        Assert.Contains("CreditsText: <color=red>CREDITS</color>\n", credits.Replace("\r", ""));
-        Assert.Contains("CreditsTextShadow: <color=black>CREDITS</color>", credits);
+        Assert.Contains("CreditsText: CREDITS", credits);
+        Assert.StartsWith("<color=red>CREDITS</color>\n", Find<Text>("CreditsText").text);
+        Assert.StartsWith("<color=black>CREDITS</color>\n", Find<Text>("CreditsTextShadow").text);
         Assert.Contains("[button NewGameButton]", Host("key Escape", "wait 0.5", "screen"));
     }
 

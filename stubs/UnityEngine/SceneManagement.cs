@@ -31,7 +31,12 @@ namespace UnityEngine.SceneManagement
 
         internal static void RaiseLoaded(string name)
         {
-            sceneLoaded?.Invoke(_active, LoadSceneMode.Single);
+            if (sceneLoaded == null) return;
+            foreach (UnityAction<Scene, LoadSceneMode> handler in sceneLoaded.GetInvocationList())
+            {
+                try { handler(_active, LoadSceneMode.Single); }
+                catch (System.Exception e) { Debug.LogException(e); }
+            }
         }
 
         internal static void ResetState() { _active = default(Scene); sceneLoaded = null; }
