@@ -35,7 +35,7 @@ public static partial class Scenes
         }
         dfSprite lights = Df<dfSprite>("Lights", scene);
         dfSprite fly = Df<dfSprite>("Fly", scene);
-        GameObject dust = Obj("Dust", scene.gameObject);
+        GameObject dust = Obj("Dust");
         Df<dfSprite>("marker", scene, false);
         GameObject fan = Df<dfSprite>("Fan", scene).gameObject;
         dfTweenFloat fanCycle = fan.AddComponent<dfTweenFloat>();

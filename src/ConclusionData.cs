@@ -1,9 +1,11 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
 
 /// <summary>
 /// The figures of a finished game that the conclusion screen shows.
 /// </summary>
-public class ConclusionData
+public class ConclusionData : ISaveable
 {
     private readonly List<string> _survivors = new List<string>();
 
@@ -52,5 +54,27 @@ public class ConclusionData
         Resolution = EGameResolution.NONE;
         DaysSurvived = TimesDefendedBunker = YesCount = NoCount = ExpeditionCount = SuccessfulExpeditions = ItemsBroughtBack = 0;
         FoodConsumed = WaterConsumed = 0f;
+    }
+
+    /// <summary>
+    /// The figures that add up during a survival game.
+    /// </summary>
+    public void SaveGame(BinaryFormatter bf, FileStream file)
+    {
+        bf.Serialize(file, new float[] { FoodConsumed, WaterConsumed });
+        bf.Serialize(file, new int[] { YesCount, NoCount, ExpeditionCount, SuccessfulExpeditions, ItemsBroughtBack });
+    }
+
+    public void LoadGame(BinaryFormatter bf, FileStream file)
+    {
+        float[] consumed = (float[])bf.Deserialize(file);
+        FoodConsumed = consumed[0];
+        WaterConsumed = consumed[1];
+        int[] counts = (int[])bf.Deserialize(file);
+        YesCount = counts[0];
+        NoCount = counts[1];
+        ExpeditionCount = counts[2];
+        SuccessfulExpeditions = counts[3];
+        ItemsBroughtBack = counts[4];
     }
 }

@@ -2,13 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 
 /// <summary>
 /// The game in play: its setup and difficulty, what each phase hands to the next, and the
 /// conclusion figures. One instance, kept across scenes.
 /// </summary>
-public class GameSessionData : MonoBehaviour
+public class GameSessionData : MonoBehaviour, ISaveable
 {
     public const int GLOBAL_GAME_TIME = 60;
 
@@ -245,5 +246,48 @@ public class GameSessionData : MonoBehaviour
     {
         _items.Clear();
         _damagedItems.Clear();
+    }
+
+    /// <summary>
+    /// Tells the listeners whether a saved game can be loaded now.
+    /// </summary>
+    public void RaiseCanBeLoaded()
+    {
+        if (on_can_be_loaded != null)
+            on_can_be_loaded(CanBeLoaded);
+    }
+
+    /// <summary>
+    /// The session's part of a saved survival game: the setup, the day, the shelter's items and the
+    /// conclusion figures.
+    /// </summary>
+    public void SaveGame(BinaryFormatter bf, FileStream file)
+    {
+        bf.Serialize(file, (int)Setup.GameType);
+        bf.Serialize(file, (int)Difficulty);
+        bf.Serialize(file, CustomEventsPath ?? string.Empty);
+        bf.Serialize(file, DaysSurvived);
+        bf.Serialize(file, GotToBunker);
+        bf.Serialize(file, new Dictionary<string, int>(_items));
+        bf.Serialize(file, _damagedItems.ToArray());
+        bf.Serialize(file, ReportedItems.ToArray());
+        Conclusion.SaveGame(bf, file);
+    }
+
+    public void LoadGame(BinaryFormatter bf, FileStream file)
+    {
+        Setup = GameSetup.LoadGameSetup((EGameType)(int)bf.Deserialize(file))[0];
+        Difficulty = (EGameDifficulty)(int)bf.Deserialize(file);
+        CustomEventsPath = (string)bf.Deserialize(file);
+        DaysSurvived = (int)bf.Deserialize(file);
+        GotToBunker = (bool)bf.Deserialize(file);
+        RemoveAllItems();
+        foreach (KeyValuePair<string, int> item in (Dictionary<string, int>)bf.Deserialize(file))
+            _items[item.Key] = item.Value;
+        _damagedItems.AddRange((string[])bf.Deserialize(file));
+        ReportedItems.Clear();
+        ReportedItems.AddRange((string[])bf.Deserialize(file));
+        Conclusion.ClearConclusionData();
+        Conclusion.LoadGame(bf, file);
     }
 }

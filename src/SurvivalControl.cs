@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using Loading;
 using UnityEngine;
@@ -70,7 +72,6 @@ public class SurvivalControl : MonoBehaviour
 
     private EJournalState _state = EJournalState.STATUS;
     private bool _dayEnding;
-    private bool _gameOver;
     private int _daysOfAbsence;
     private string _nextEndDaySound;
     private string _nextEndDayGroupSound;
@@ -122,13 +123,21 @@ public class SurvivalControl : MonoBehaviour
 
     #region Life cycle
 
-    private void Start()
+    private IEnumerator Start()
     {
         _survivalGUI.Initialize();
         _survivalGUI.InitializeInfoControls();
         _eventManager.Initialize();
-        StartNewGame();
-        StartCoroutine(BeginDay(true));
+        if (Data.ToLoad && Data.CanBeLoaded)
+        {
+            yield return LoadGame();
+            yield return ResumeDay();
+        }
+        else
+        {
+            StartNewGame();
+            yield return BeginDay(true);
+        }
     }
 
     private void OnDestroy()
@@ -228,6 +237,31 @@ public class SurvivalControl : MonoBehaviour
             OnDayStart();
         SetState(EJournalState.STATUS);
 
+        if (data.Setup.GameType != EGameType.TUTORIAL)
+            SaveGame();
+        yield return OpenDay();
+    }
+
+    /// <summary>
+    /// A saved day opens again as it was saved.
+    /// </summary>
+    private IEnumerator ResumeDay()
+    {
+        _characterManager.ShowCharacters();
+        _survivalGUI.DayText.Remove(0, _survivalGUI.DayText.Length);
+        _survivalGUI.DayText.AppendFormat(Settings.Data.LocalizationManager.GetValue("srv_day"), Data.DaysSurvivedStr);
+        _survivalGUI.SetTitleText(_survivalGUI.DayText.ToString());
+        _survivalGUI.ProcessStatusText3();
+        if (_planExpedition != null)
+            _planExpedition.IsVisible = _eventManager.CanPlanExpedition();
+        if (OnDayStart != null)
+            OnDayStart();
+        SetState(EJournalState.STATUS);
+        yield return OpenDay();
+    }
+
+    private IEnumerator OpenDay()
+    {
         _survivalGUI.ShowTimer(true);
         _survivalGUI.FadeScene(true);
         PlayDaySound(_nextStartDaySound ?? _startDaySound);
@@ -236,6 +270,48 @@ public class SurvivalControl : MonoBehaviour
         _survivalGUI.ShowTimer(false);
         _survivalGUI.ShowJournal(true);
         _dayEnding = false;
+    }
+
+    /// <summary>
+    /// Writes the day as it opens: the session, then each part, in this order.
+    /// </summary>
+    private void SaveGame()
+    {
+        BinaryFormatter bf = new BinaryFormatter();
+        using (FileStream file = File.Create(GameSessionData.SaveFilePath))
+        {
+            Data.SaveGame(bf, file);
+            _characterManager.SaveGame(bf, file);
+            _rationManager.SaveGame(bf, file);
+            _eventManager.SaveGame(bf, file);
+            _survivalGUI.SaveGame(bf, file);
+        }
+        Data.RaiseCanBeLoaded();
+    }
+
+    /// <summary>
+    /// Reads the saved day back in the same order. The journal's entries start, with the family
+    /// there, before the events and the journal are read.
+    /// </summary>
+    private IEnumerator LoadGame()
+    {
+        BinaryFormatter bf = new BinaryFormatter();
+        using (FileStream file = File.OpenRead(GameSessionData.SaveFilePath))
+        {
+            Data.LoadGame(bf, file);
+            _characterManager.LoadGame(bf, file);
+            _rationManager.LoadGame(bf, file);
+            yield return null;
+            _eventManager.LoadGame(bf, file);
+            _survivalGUI.LoadGame(bf, file);
+        }
+        Data.ToLoad = false;
+    }
+
+    private void DeleteSave()
+    {
+        File.Delete(GameSessionData.SaveFilePath);
+        Data.RaiseCanBeLoaded();
     }
 
     /// <summary>
@@ -349,7 +425,7 @@ public class SurvivalControl : MonoBehaviour
     /// </summary>
     private void EndGame()
     {
-        _gameOver = true;
+        DeleteSave();
         GameSessionData data = Data;
         StringBuilder outro = new StringBuilder();
         _eventManager.GetOutroInfo(outro, outro);

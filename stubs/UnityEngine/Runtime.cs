@@ -112,7 +112,7 @@ namespace UnityEngine
 
         internal static void Raise(string condition, string stackTrace, LogType type)
         {
-            LogWriter.WriteLine("[" + type + "] " + condition);
+            LogWriter.WriteLine("[" + type + "] " + condition + (type == LogType.Exception ? "\n" + stackTrace : string.Empty));
             logMessageReceived?.Invoke(condition, stackTrace, type);
             logMessageReceivedThreaded?.Invoke(condition, stackTrace, type);
         }
