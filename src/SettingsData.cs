@@ -39,12 +39,18 @@ public class SettingsData
     public LocalizationManager LocalizationManager { get; private set; }
     public PlayerProfile PlayerProfile { get; private set; }
 
+    /// <summary>
+    /// The key bindings of the control setups, keyed "setup_action"; none ship with the game.
+    /// </summary>
+    public Dictionary<string, KeyCode> Controls { get; private set; }
+
     public SettingsData()
     {
         _applied = Load();
         _current = _applied.Copy();
         LocalizationManager = new LocalizationManager();
         PlayerProfile = new PlayerProfile();
+        Controls = new Dictionary<string, KeyCode>();
     }
 
     public float VolumeSfx { get { return _current.VolumeSfx; } set { _current.VolumeSfx = value; } }

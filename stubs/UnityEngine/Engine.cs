@@ -420,6 +420,21 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Puts the pointer down on an object and keeps it there (down), or lifts it: the uGUI pointer down or
+        /// up handlers, while the EventSystem is on.</summary>
+        public static void Press(GameObject go, bool down)
+        {
+            var es = Object.FindObjectOfType<EventSystems.EventSystem>();
+            if ((es && !es.enabled) || !IsShown(go, true)) return;
+            var data = new EventSystems.PointerEventData(es) { position = Input.mousePosition, pointerPress = go };
+            foreach (Component c in go.components.ToArray())
+            {
+                if (!c || (c is Behaviour b && !b.isActiveAndEnabled)) continue;
+                if (down && c is EventSystems.IPointerDownHandler press) press.OnPointerDown(data);
+                if (!down && c is EventSystems.IPointerUpHandler release) release.OnPointerUp(data);
+            }
+        }
+
         /// <summary>False under a CanvasGroup that hides its children (alpha 0), or, for clicks, blocks them.</summary>
         public static bool IsShown(GameObject go, bool forClick = false)
         {

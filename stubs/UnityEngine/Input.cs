@@ -33,6 +33,8 @@ namespace UnityEngine
     {
         private static readonly HashSet<KeyCode> Queued = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> Held = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> Sticky = new HashSet<KeyCode>();
+        private static readonly HashSet<KeyCode> Released = new HashSet<KeyCode>();
         private static HashSet<KeyCode> _down = new HashSet<KeyCode>();
         private static HashSet<KeyCode> _up = new HashSet<KeyCode>();
         private static readonly Dictionary<string, float> Axes = new Dictionary<string, float>();
@@ -48,7 +50,11 @@ namespace UnityEngine
         /// <summary>Host: the key is down during the next frame and released after it.</summary>
         public static void PressKey(KeyCode key) { Queued.Add(key); }
         /// <summary>Host: holds or releases a key across frames.</summary>
-        public static void HoldKey(KeyCode key, bool held) { if (held) Queued.Add(key); else Held.Remove(key); }
+        public static void HoldKey(KeyCode key, bool held)
+        {
+            if (held) { Queued.Add(key); Sticky.Add(key); }
+            else if (Sticky.Remove(key)) Released.Add(key);
+        }
         /// <summary>Host: sets an axis ("Horizontal", "Vertical", ...) until it is set again.</summary>
         public static void SetAxis(string name, float value) { Axes[name] = value; }
         /// <summary>Host: a touch seen during the next frame.</summary>
@@ -59,20 +65,23 @@ namespace UnityEngine
             _down = new HashSet<KeyCode>(Queued.Where(k => !Held.Contains(k)));
             Held.UnionWith(Queued);
             Queued.Clear();
+            Held.ExceptWith(Released);
+            _up.UnionWith(Released);
+            Released.Clear();
             _touches = QueuedTouches.ToArray();
             QueuedTouches.Clear();
         }
 
         internal static void EndFrame()
         {
-            _up = new HashSet<KeyCode>(_down);
-            Held.ExceptWith(_down);
+            _up = new HashSet<KeyCode>(_down.Where(k => !Sticky.Contains(k)));
+            Held.ExceptWith(_up);
             _down.Clear();
         }
 
         internal static void ResetState()
         {
-            Queued.Clear(); Held.Clear(); _down.Clear(); _up.Clear(); Axes.Clear(); QueuedTouches.Clear();
+            Queued.Clear(); Held.Clear(); Sticky.Clear(); Released.Clear(); _down.Clear(); _up.Clear(); Axes.Clear(); QueuedTouches.Clear();
             _touches = new Touch[0];
             deviceOrientation = DeviceOrientation.LandscapeLeft;
         }

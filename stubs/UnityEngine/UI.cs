@@ -137,6 +137,9 @@ namespace UnityEngine.UI
         public Image image { get { return targetGraphic as Image ?? GetComponent<Image>(); } set { targetGraphic = value; } }
         public bool IsInteractable() { return interactable; }
         public virtual void Select() { }
+        protected virtual void Start() { }
+        public virtual void OnPointerDown(PointerEventData eventData) { }
+        public virtual void OnPointerUp(PointerEventData eventData) { }
     }
 
     public class Button : Selectable

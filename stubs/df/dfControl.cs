@@ -239,12 +239,20 @@ public class dfDataObjectProxy : MonoBehaviour
     public void Bind() { }
 }
 
-/// <summary>A df property binding: holds its source and target.</summary>
+/// <summary>A df property binding: each frame it sets its target to its source's value, read on the Data of
+/// a data proxy source.</summary>
 public class dfProxyPropertyBinding : MonoBehaviour
 {
     public dfComponentMemberInfo DataSource;
     public dfComponentMemberInfo DataTarget;
     public void Bind() { }
+
+    private void LateUpdate()
+    {
+        if (DataSource == null || DataTarget == null) return;
+        object source = DataSource.Component is dfDataObjectProxy proxy ? proxy.Data : DataSource.Component;
+        if (source != null) DataTarget.SetValue(DataSource.GetValue(source));
+    }
 }
 
 /// <summary>The df library's input: while disabled, df controls get no mouse events.</summary>

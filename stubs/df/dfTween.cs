@@ -14,14 +14,28 @@ public class dfComponentMemberInfo
     public Component Component;
     public string MemberName;
 
+    private const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+    /// <summary>Sets the member; a string member takes the value's text.</summary>
     internal void SetValue(object value)
     {
         if (Component == null || string.IsNullOrEmpty(MemberName)) return;
         Type type = Component.GetType();
-        const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-        PropertyInfo p = type.GetProperty(MemberName, flags);
+        PropertyInfo p = type.GetProperty(MemberName, Flags);
+        FieldInfo f = p == null ? type.GetField(MemberName, Flags) : null;
+        if ((p != null ? p.PropertyType : f?.FieldType) == typeof(string) && value != null && !(value is string)) value = value.ToString();
         if (p != null) { p.SetValue(Component, value); return; }
-        type.GetField(MemberName, flags)?.SetValue(Component, value);
+        f?.SetValue(Component, value);
+    }
+
+    /// <summary>The member's value on the given object (a data proxy's Data, or the component).</summary>
+    internal object GetValue(object source)
+    {
+        if (source == null || string.IsNullOrEmpty(MemberName)) return null;
+        Type type = source.GetType();
+        PropertyInfo p = type.GetProperty(MemberName, Flags);
+        if (p != null) return p.GetValue(source);
+        return type.GetField(MemberName, Flags)?.GetValue(source);
     }
 }
 
