@@ -1,9 +1,15 @@
 using System;
+using System.Collections;
+using Assets.Scripts.Gameplay.Scavenge;
+using Assets.Scripts.GUI.Scavenge;
 using Loading;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 /// <summary>
-/// The level's controller: pause state and leaving the level.
+/// The level's controller: the watch runs the prepare time and then the game time; the player
+/// moves and grabs only in the game time; at the end what reached the shelter is handed on.
 /// </summary>
 public class GameFlow : MonoBehaviour
 {
@@ -11,10 +17,102 @@ public class GameFlow : MonoBehaviour
 
     [SerializeField]
     private PauseMenuControl _pauseMenu;
+    [SerializeField]
+    private ScavengePlayer _player;
+    [SerializeField]
+    private Watch _watch;
+    [SerializeField]
+    private Inventory _inventory;
+    [SerializeField]
+    private TutorialHands _hands;
+    [SerializeField]
+    private float _hideHandsTime = 1f;
+
+    private bool _ended;
 
     public bool Paused
     {
         get { return _pauseMenu && _pauseMenu.Paused; }
+    }
+
+    private void Start()
+    {
+        _player.PlayerInventory.Initialize();
+        _player.PlayerMovement.Block(true);
+        _player.PlayerInteraction.enabled = false;
+        StartCoroutine(GUIHelper.DoCircleFade(true, 1f, 0f));
+        _watch.StartTicking();
+    }
+
+    /// <summary>
+    /// The prepare time is over: the player moves and grabs, and the inventory shows.
+    /// </summary>
+    public void StartGame()
+    {
+        _player.PlayerMovement.Block(false);
+        _player.PlayerInteraction.enabled = true;
+        _player.PlayerInventory.InventoryShown = true;
+        _inventory.Show.Play();
+    }
+
+    /// <summary>
+    /// The time is up: whoever is at the shelter door got in.
+    /// </summary>
+    public void EndLevel()
+    {
+        if (_ended)
+            return;
+        _ended = true;
+        _player.PlayerMovement.Block(true);
+        _player.PlayerInteraction.enabled = false;
+        _player.PlayerInventory.InventoryShown = false;
+        _inventory.Hide.Play();
+
+        GameSessionData data = GameSessionData.Instance;
+        data.GotToBunker = _player.PlayerInteraction.InShelter;
+        Loader.NextLevelName = data.Setup.GameType == EGameType.FULL && data.GotToBunker ? "level_survival" : "conclusion";
+        Loader.GoToLoading();
+    }
+
+    /// <summary>
+    /// The level again from its start.
+    /// </summary>
+    public void RestartGame()
+    {
+        if (_ended)
+            return;
+        _ended = true;
+        _player.PlayerMovement.Block(true);
+        _player.PlayerInteraction.enabled = false;
+        Loader.NextLevelName = SceneManager.GetActiveScene().name;
+        Loader.GoToLoading();
+    }
+
+    /// <summary>
+    /// The tutorial hands fade out.
+    /// </summary>
+    public void HideHands()
+    {
+        if (_hands && _hands.gameObject.activeInHierarchy)
+            StartCoroutine(FadeHands());
+    }
+
+    public void HideHandsImmediate()
+    {
+        if (_hands)
+            _hands.gameObject.SetActive(false);
+    }
+
+    private IEnumerator FadeHands()
+    {
+        Image[] controls = _hands.Controls;
+        for (float t = 0f; t < _hideHandsTime; t += Time.deltaTime)
+        {
+            foreach (Image image in controls)
+                image.color = new Color(1f, 1f, 1f, 1f - t / _hideHandsTime);
+            yield return null;
+        }
+        HideHandsImmediate();
     }
 
     /// <summary>

@@ -123,6 +123,22 @@ public class GameSessionData : MonoBehaviour
     }
 
     /// <summary>
+    /// Seconds of the game time until the watch pulses: a third of it, 20 of the usual 60.
+    /// </summary>
+    public int GetComfortZoneTimeout()
+    {
+        return _gameTime / 3;
+    }
+
+    /// <summary>
+    /// Seconds of the game time until the watch flares: two thirds of it, 40 of the usual 60.
+    /// </summary>
+    public int GetCautionZoneTimeout()
+    {
+        return _gameTime * 2 / 3;
+    }
+
+    /// <summary>
     /// What a survival game starts with.
     /// </summary>
     public void SetSurvivalData(bool enableShelter, bool enableSuitcase, int items, int familyMembers, int water, int food)

@@ -11,6 +11,19 @@ public static class GlobalTools
     }
 
     /// <summary>
+    /// The shelter of the scavenge level, where the player drops what they carry.
+    /// </summary>
+    public static ShelterInventory GetShelterInventory()
+    {
+        return Object.FindObjectOfType<ShelterInventory>();
+    }
+
+    public static PlayerInteraction GetPlayerInteraction()
+    {
+        return Object.FindObjectOfType<PlayerInteraction>();
+    }
+
+    /// <summary>
     /// Plays a sound picked from a group; null when there is none.
     /// </summary>
     public static AudioSource PlaySound(AudioEntry entry, bool loop = false)
