@@ -39,7 +39,7 @@ public static class GameHost
                 Engine.Step();
                 break;
             case "click":
-                GameObject target = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(go => go.name == arg);
+                GameObject target = Active(arg);
                 if (target == null)
                 {
                     output.WriteLine("no active object named " + arg);
@@ -48,16 +48,35 @@ public static class GameHost
                 Engine.Click(target);
                 Engine.Step();
                 break;
+            case "hold":
+            case "release":
+                bool hold = parts[0] == "hold";
+                if (Enum.TryParse(arg, true, out KeyCode held))
+                    Input.HoldKey(held, hold);
+                else if (Active(arg) != null)
+                    Engine.Press(Active(arg), hold);
+                else
+                {
+                    output.WriteLine("no key or active object named " + arg);
+                    break;
+                }
+                Engine.Step();
+                break;
             case "screen":
                 output.Write(Screen());
                 break;
             case "quit":
                 return false;
             default:
-                output.WriteLine("commands: wait S, key NAME, click NAME, screen, quit");
+                output.WriteLine("commands: wait S, key NAME, click NAME, hold NAME, release NAME, screen, quit");
                 break;
         }
         return !Application.QuitRequested;
+    }
+
+    private static GameObject Active(string name)
+    {
+        return UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(go => go.name == name);
     }
 
     /// <summary>The active scene's name and the text of every visible label, Text and button.</summary>

@@ -18,6 +18,7 @@ public static partial class Scenes
         Engine.SceneBuilders["startup"] = Startup;
         Engine.SceneBuilders["loading"] = Loading;
         Engine.SceneBuilders["main_menu"] = MainMenu;
+        Engine.SceneBuilders["level_scavenge_house"] = ScavengeHouse;
     }
 
     /// <summary>The objects that live through the whole game, and the start.</summary>
