@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using Assets.Scripts.Gameplay.Scavenge;
 using Assets.Scripts.GUI.Scavenge;
 using Loading;
@@ -27,6 +28,11 @@ public class GameFlow : MonoBehaviour
     private TutorialHands _hands;
     [SerializeField]
     private float _hideHandsTime = 1f;
+    /// <summary>
+    /// The family members to bring in, by their names in the shelter.
+    /// </summary>
+    [SerializeField]
+    private string[] _familyMembers = { "mom", "son", "daughter" };
 
     private bool _ended;
 
@@ -70,8 +76,50 @@ public class GameFlow : MonoBehaviour
 
         GameSessionData data = GameSessionData.Instance;
         data.GotToBunker = _player.PlayerInteraction.InShelter;
+        HandOver(data, GlobalTools.GetShelterInventory().GetItems());
         Loader.NextLevelName = data.Setup.GameType == EGameType.FULL && data.GotToBunker ? "level_survival" : "conclusion";
         Loader.GoToLoading();
+    }
+
+    /// <summary>
+    /// What reached the shelter goes on to the survival phase: the family members who got in (the
+    /// others are lost), the food and water, the items. The conclusion and the records count it.
+    /// </summary>
+    private void HandOver(GameSessionData data, Item[] brought)
+    {
+        List<string> family = new List<string>();
+        int items = 0, food = 0, water = 0;
+        foreach (Item item in brought)
+        {
+            if (Array.IndexOf(_familyMembers, item.SurvivalName) >= 0)
+                family.Add(item.SurvivalName);
+            else if (item.SurvivalName == "food")
+                food++;
+            else if (item.SurvivalName == "water")
+                water++;
+            else
+            {
+                data.AddAvailableItem(item.SurvivalName);
+                items++;
+            }
+        }
+        data.FamilyInShelter = family;
+        data.SetSurvivalData(false, false, items, family.Count, water, food);
+
+        ConclusionData conclusion = data.Conclusion;
+        conclusion.ControlCharsAlive = data.GotToBunker;
+        conclusion.SetSurvived("dad", data.GotToBunker);
+        foreach (string member in _familyMembers)
+            conclusion.SetSurvived(member, family.Contains(member));
+
+        int collected = items + food + water;
+        PlayerProfile profile = Settings.Data.PlayerProfile;
+        profile.AddRecord(data.GotToBunker ? "SurvivedScavenge" : "PerishedScavenge", 1);
+        if (!data.GotToBunker)
+            profile.AddRecord("NukePerished", 1);
+        profile.AddRecord("TotalItemsCollected", collected);
+        if (collected > profile.GetRecord<int>("MostItemsCollected"))
+            profile.AddRecord("MostItemsCollected", collected - profile.GetRecord<int>("MostItemsCollected"));
     }
 
     /// <summary>

@@ -64,6 +64,12 @@ public class GameSessionData : MonoBehaviour
     /// </summary>
     public bool GotToBunker { get; set; }
 
+    /// <summary>
+    /// The family members brought into the shelter in the scavenge level; null when the game did
+    /// not start with one.
+    /// </summary>
+    public List<string> FamilyInShelter { get; set; }
+
     public static string SaveFilePath { get { return Path.Combine(Application.persistentDataPath, "survival.sav"); } }
 
     /// <summary>
@@ -89,6 +95,7 @@ public class GameSessionData : MonoBehaviour
         ItemsCollected = FamilyMembersCollected = WaterCollected = FoodCollected = 0;
         DaysSurvived = 0;
         GotToBunker = true;
+        FamilyInShelter = null;
         ReportedItems.Clear();
         RemoveAllItems();
     }

@@ -148,6 +148,12 @@ public class SurvivalControl : MonoBehaviour
         List<string> family = new List<string>(_family);
         List<string> collected = new List<string> { family[0] };
         List<string> others = family.GetRange(1, family.Count - 1);
+        // After a scavenge level, exactly who reached the shelter.
+        if (data.FamilyInShelter != null)
+        {
+            collected.AddRange(data.FamilyInShelter);
+            others.Clear();
+        }
         for (int i = 0; i < data.FamilyMembersCollected && others.Count > 0; i++)
         {
             int pick = UnityEngine.Random.Range(0, others.Count);

@@ -81,6 +81,8 @@ public class ScavengeTests : GameTest
         Assert.Equal(Level, SceneManager.GetActiveScene().name);
         WaitFor(() => SceneManager.GetActiveScene().name == "conclusion");
         Assert.False(GameSessionData.Instance.GotToBunker);
+        Assert.False(GameSessionData.Instance.Conclusion.ControlCharsAlive);
+        Assert.Equal(1, Settings.Data.PlayerProfile.GetRecord<int>("PerishedScavenge"));
     }
 
     [Fact]
@@ -128,6 +130,55 @@ public class ScavengeTests : GameTest
         Assert.Equal(new[] { "slot_free", "slot_free", "slot_free", "slot_free" }, Slots());
         ShelterInventory shelter = Object.FindObjectOfType<ShelterInventory>();
         Assert.Equal(new[] { "food", "son" }, shelter.GetItems().Select(x => x.SurvivalName));
+    }
+
+    [Fact]
+    public void AFullGameGoesToTheShelterWithWhatWasBroughtIn()
+    {
+        LoadLevel(EGameType.FULL, 30);
+        Grab("Soup");
+        Grab("Water");
+        Grab("Son");
+        WalkTo(1f);
+        Host("wait 1");
+        Grab("Radio");
+        WalkTo(1f);
+        WaitFor(() => SceneManager.GetActiveScene().name == "level_survival");
+
+        GameSessionData data = GameSessionData.Instance;
+        Assert.True(data.GotToBunker);
+        Assert.Equal(new[] { "son" }, data.FamilyInShelter);
+        Assert.Equal(1, data.FamilyMembersCollected);
+        Assert.Equal(1, data.FoodCollected);
+        Assert.Equal(1, data.WaterCollected);
+        Assert.Equal(new[] { "radio" }, data.GetAvailableItems());
+        Assert.False(data.EnableShelter);
+        Assert.Equal(1, Settings.Data.PlayerProfile.GetRecord<int>("SurvivedScavenge"));
+        Assert.Equal(3, Settings.Data.PlayerProfile.GetRecord<int>("TotalItemsCollected"));
+    }
+
+    [Fact]
+    public void AScavengeGameConcludesWithWhoGotIn()
+    {
+        Settings.Data.PlayerProfile.AddRecord("MostItemsCollected", 5);
+        LoadLevel(EGameType.SCAVENGE, 20);
+        Grab("Soup");
+        Grab("Mom");
+        WalkTo(1f);
+        WaitFor(() => SceneManager.GetActiveScene().name == "conclusion");
+
+        ConclusionData conclusion = GameSessionData.Instance.Conclusion;
+        Assert.True(GameSessionData.Instance.GotToBunker);
+        Assert.True(conclusion.ControlCharsAlive);
+        Assert.True(conclusion.HasSurvived("dad"));
+        Assert.True(conclusion.HasSurvived("mom"));
+        Assert.False(conclusion.HasSurvived("son"));
+        Assert.False(conclusion.HasSurvived("daughter"));
+        PlayerProfile profile = Settings.Data.PlayerProfile;
+        Assert.Equal(1, profile.GetRecord<int>("SurvivedScavenge"));
+        Assert.Equal(0, profile.GetRecord<int>("PerishedScavenge"));
+        Assert.Equal(1, profile.GetRecord<int>("TotalItemsCollected"));
+        Assert.Equal(5, profile.GetRecord<int>("MostItemsCollected"));
     }
 
     [Fact]
