@@ -65,6 +65,12 @@ public class GameSessionData : MonoBehaviour, ISaveable
     /// </summary>
     public bool GotToBunker { get; set; }
 
+    /// <summary>
+    /// The family members brought into the shelter in the scavenge level; null when the game did
+    /// not start with one.
+    /// </summary>
+    public List<string> FamilyInShelter { get; set; }
+
     public static string SaveFilePath { get { return Path.Combine(Application.persistentDataPath, "survival.sav"); } }
 
     /// <summary>
@@ -90,6 +96,7 @@ public class GameSessionData : MonoBehaviour, ISaveable
         ItemsCollected = FamilyMembersCollected = WaterCollected = FoodCollected = 0;
         DaysSurvived = 0;
         GotToBunker = true;
+        FamilyInShelter = null;
         ReportedItems.Clear();
         RemoveAllItems();
     }
@@ -121,6 +128,22 @@ public class GameSessionData : MonoBehaviour, ISaveable
     public int GetGameTime()
     {
         return _gameTime;
+    }
+
+    /// <summary>
+    /// Seconds of the game time until the watch pulses: a third of it, 20 of the usual 60.
+    /// </summary>
+    public int GetComfortZoneTimeout()
+    {
+        return _gameTime / 3;
+    }
+
+    /// <summary>
+    /// Seconds of the game time until the watch flares: two thirds of it, 40 of the usual 60.
+    /// </summary>
+    public int GetCautionZoneTimeout()
+    {
+        return _gameTime * 2 / 3;
     }
 
     /// <summary>
