@@ -19,7 +19,6 @@ public static partial class Scenes
         Gui();
         GameObject controlObject = Obj("SurvivalControl");
         SurvivalControl control = Add<SurvivalControl>(controlObject);
-        Add<GameFlow>(Obj("GameFlow"));
 
         // The shelter, with the family and what the journal shows and hides in it.
         dfPanel scene = Df<dfPanel>("Scene", null);
@@ -157,7 +156,11 @@ public static partial class Scenes
         Set(rationManager, "_specialWaterSlot", Df<dfSprite>("WaterSlotPart", scene, false).gameObject);
 
         object items = Get(control, "_itemManager");
-        Set(items, "_itemTemplates", ItemTemplates());
+        Item[] templates = ItemTemplates();
+        Set(items, "_itemTemplates", templates);
+        // The shelter shows each kind of item; events find them by the item's name.
+        foreach (Item template in templates)
+            Df<dfSprite>(template.SurvivalName, scene);
         Set(items, "_foodDecor", new[] { foodDecor });
         Set(items, "_waterDecor", new[] { waterDecor });
 

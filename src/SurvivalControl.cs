@@ -227,8 +227,7 @@ public class SurvivalControl : MonoBehaviour
         else
             _eventManager.SelectEventWithExpeditionPlanning(false, data.DaysSurvived, true);
         _eventManager.PlanExpedition(false);
-        if (_planExpedition != null)
-            _planExpedition.IsVisible = _eventManager.CanPlanExpedition();
+        ShowPlanExpedition();
         _survivalGUI.EventText.Remove(0, _survivalGUI.EventText.Length);
         _eventManager.GetEventInfo(_survivalGUI.EventText);
         _survivalGUI.SetEventText(_survivalGUI.EventText.ToString());
@@ -258,8 +257,7 @@ public class SurvivalControl : MonoBehaviour
         _survivalGUI.DayText.AppendFormat(Settings.Data.LocalizationManager.GetValue("srv_day"), Data.DaysSurvivedStr);
         _survivalGUI.SetTitleText(_survivalGUI.DayText.ToString());
         _survivalGUI.ProcessStatusText3();
-        if (_planExpedition != null)
-            _planExpedition.IsVisible = _eventManager.CanPlanExpedition();
+        ShowPlanExpedition();
         if (OnDayStart != null)
             OnDayStart();
         SetState(EJournalState.STATUS);
@@ -365,12 +363,22 @@ public class SurvivalControl : MonoBehaviour
     }
 
     /// <summary>
+    /// An expedition can be planned for the next day, but not on the day one is chosen.
+    /// </summary>
+    private void ShowPlanExpedition()
+    {
+        if (_planExpedition != null)
+            _planExpedition.IsVisible = _eventManager.SurvivalEventType != ESurvivalEventType.EXPEDITION_EVENT && _eventManager.CanPlanExpedition();
+    }
+
+    /// <summary>
     /// The character chosen on the expedition page goes out with what was picked for them.
     /// </summary>
     private void SendExpedition()
     {
         Character chosen = _eventManager.LastExpeditionChar;
-        if (_eventManager.SurvivalEventType == ESurvivalEventType.EXPEDITION_EVENT && chosen != null && !chosen.AwayOnExpedition && !chosen.Dead)
+        if (_eventManager.SurvivalEventType == ESurvivalEventType.EXPEDITION_EVENT && chosen != null && !chosen.AwayOnExpedition && !chosen.Dead
+            && !_eventManager.ExpeditionRunning)
         {
             SurvivalEvent current = _eventManager.CurrentEvent;
             chosen.GoOnExpedition(_eventManager.MinExpeditionTime, _eventManager.MaxExpeditionTime,
@@ -471,11 +479,17 @@ public class SurvivalControl : MonoBehaviour
     }
 
     /// <summary>
-    /// Leaves the shelter (to the main menu): the day stops here.
+    /// Leaves the shelter: the day stops here; with ExitToMenu set, the game goes back to the main
+    /// menu. The day can be continued from its save.
     /// </summary>
     public void Exit()
     {
         StopAllCoroutines();
+        if (ExitToMenu)
+        {
+            Loader.NextLevelName = "main_menu";
+            Loader.GoToLoading();
+        }
     }
 
     #endregion
@@ -487,7 +501,7 @@ public class SurvivalControl : MonoBehaviour
         _state = state;
         _survivalGUI.CurrentStatusPage = 0;
         bool status = state == EJournalState.STATUS || state == EJournalState.OUTRO;
-        _survivalGUI.ShowItem("StatusPanel", status);
+        _survivalGUI.ShowControl("StatusPanel", status, 1f, 0f, true);
         if (status)
             _survivalGUI.ScrollStatusPage(0, false, true);
         _survivalGUI.ShowRationPanel(state == EJournalState.RATIONS, _rationManager.FoodWithConsumption, _rationManager.WaterWithConsumption);
