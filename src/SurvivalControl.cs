@@ -127,7 +127,6 @@ public class SurvivalControl : MonoBehaviour
     {
         _survivalGUI.Initialize();
         _survivalGUI.InitializeInfoControls();
-        _eventManager.Initialize();
         if (Data.ToLoad && Data.CanBeLoaded)
         {
             yield return LoadGame();
@@ -135,6 +134,7 @@ public class SurvivalControl : MonoBehaviour
         }
         else
         {
+            _eventManager.Initialize();
             StartNewGame();
             yield return BeginDay(true);
         }
@@ -303,6 +303,7 @@ public class SurvivalControl : MonoBehaviour
         using (FileStream file = File.OpenRead(GameSessionData.SaveFilePath))
         {
             Data.LoadGame(bf, file);
+            _eventManager.Initialize();
             _characterManager.LoadGame(bf, file);
             _rationManager.LoadGame(bf, file);
             yield return null;
@@ -601,6 +602,8 @@ public class SurvivalControl : MonoBehaviour
 
     private void Decide(EYesAndNoDecision decision)
     {
+        if (_dayEnding)
+            return;
         _eventManager.LastDecisionYes = decision;
         _survivalGUI.ShowControl("ButtonYes", decision == EYesAndNoDecision.YES, 1f, 0.3f);
         _survivalGUI.ShowControl("ButtonNo", decision == EYesAndNoDecision.NO, 1f, 0.3f);
