@@ -1,5 +1,4 @@
 using System.Collections;
-using Settings.Data;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -187,19 +186,19 @@ public class ConclusionControl : MonoBehaviour
 		// Only survival games list stats; other modes leave both columns empty.
 		if (GameSessionData.Instance.Setup.IsSurvivalGame())
 		{
-			AddRecord(LocalizationManager.GetValue("conclusion_score_days_survived"), new object[1] { GameSessionData.Instance.Conclusion.DaysSurvived.ToString() }, 0);
-			AddRecord(LocalizationManager.GetValue("conclusion_score_water_consumed"), new object[1] { GameSessionData.Instance.Conclusion.WaterConsumed.ToString() }, 0);
-			AddRecord(LocalizationManager.GetValue("conclusion_score_soup_consumed"), new object[1] { GameSessionData.Instance.Conclusion.FoodConsumed.ToString() }, 0);
-			AddRecord(LocalizationManager.GetValue("conclusion_score_times_defended_bunker"), new object[1] { GameSessionData.Instance.Conclusion.TimesDefendedBunker.ToString() }, 0);
-			AddRecord(LocalizationManager.GetValue("conclusion_score_yes_decisions"), new object[1] { GameSessionData.Instance.Conclusion.YesCount }, 1);
-			AddRecord(LocalizationManager.GetValue("conclusion_score_no_decisions"), new object[1] { GameSessionData.Instance.Conclusion.NoCount }, 1);
+			AddRecord(Settings.Data.LocalizationManager.GetValue("conclusion_score_days_survived"), new object[1] { GameSessionData.Instance.Conclusion.DaysSurvived.ToString() }, 0);
+			AddRecord(Settings.Data.LocalizationManager.GetValue("conclusion_score_water_consumed"), new object[1] { GameSessionData.Instance.Conclusion.WaterConsumed.ToString() }, 0);
+			AddRecord(Settings.Data.LocalizationManager.GetValue("conclusion_score_soup_consumed"), new object[1] { GameSessionData.Instance.Conclusion.FoodConsumed.ToString() }, 0);
+			AddRecord(Settings.Data.LocalizationManager.GetValue("conclusion_score_times_defended_bunker"), new object[1] { GameSessionData.Instance.Conclusion.TimesDefendedBunker.ToString() }, 0);
+			AddRecord(Settings.Data.LocalizationManager.GetValue("conclusion_score_yes_decisions"), new object[1] { GameSessionData.Instance.Conclusion.YesCount }, 1);
+			AddRecord(Settings.Data.LocalizationManager.GetValue("conclusion_score_no_decisions"), new object[1] { GameSessionData.Instance.Conclusion.NoCount }, 1);
 			// Passed as two format arguments: successful expeditions first, then the total.
-			AddRecord(LocalizationManager.GetValue("conclusion_score_expedition_slash_successful_expedition"), new object[2]
+			AddRecord(Settings.Data.LocalizationManager.GetValue("conclusion_score_expedition_slash_successful_expedition"), new object[2]
 			{
 				GameSessionData.Instance.Conclusion.SuccessfulExpeditions,
 				GameSessionData.Instance.Conclusion.ExpeditionCount
 			}, 1);
-			AddRecord(LocalizationManager.GetValue("conclusion_score_items_brought_back"), new object[1] { GameSessionData.Instance.Conclusion.ItemsBroughtBack.ToString() }, 1);
+			AddRecord(Settings.Data.LocalizationManager.GetValue("conclusion_score_items_brought_back"), new object[1] { GameSessionData.Instance.Conclusion.ItemsBroughtBack.ToString() }, 1);
 		}
 	}
 

@@ -1,6 +1,7 @@
 using System;
 using Loading;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 /// <summary>
 /// The level's controller: pause state and leaving the level.
@@ -24,6 +25,15 @@ public class GameFlow : MonoBehaviour
     {
         Loader.NextLevelName = "main_menu";
         Loader.GoToLoading(!faded);
+    }
+
+    /// <summary>
+    /// The level again from its start, through the loading scene.
+    /// </summary>
+    public void RestartGame()
+    {
+        Loader.NextLevelName = SceneManager.GetActiveScene().name;
+        Loader.GoToLoading();
     }
 
     private void OnDestroy()

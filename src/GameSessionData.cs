@@ -38,6 +38,7 @@ public class GameSessionData : MonoBehaviour, ISaveable
     public EGameDifficulty Difficulty { get; set; }
     public string CustomEventsPath { get; set; }
     public bool ToLoad { get; set; }
+    public ECurrentGameStage CurrentGameStage { get; set; }
     public ConclusionData Conclusion { get; private set; }
 
     private int _prepareTime;

@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 public static class GlobalTools
@@ -29,5 +30,25 @@ public static class GlobalTools
         if (parent != null)
             source.transform.SetParent(parent, false);
         return source;
+    }
+
+    /// <summary>
+    /// Fades the sound out over fadeTime seconds (of game time, or real time with ignoreTimeScale),
+    /// then stops it.
+    /// </summary>
+    public static void StopSound(AudioSource source, bool ignoreTimeScale, float fadeTime)
+    {
+        SoundManager.Instance.StartCoroutine(FadeOut(source, ignoreTimeScale, fadeTime));
+    }
+
+    private static IEnumerator FadeOut(AudioSource source, bool ignoreTimeScale, float fadeTime)
+    {
+        float volume = source.volume;
+        for (float t = 0f; t < fadeTime && source; t += ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime)
+        {
+            source.volume = volume * (1f - t / fadeTime);
+            yield return null;
+        }
+        SoundManager.Instance.StopSFXObject(source);
     }
 }

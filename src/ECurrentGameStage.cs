@@ -1,0 +1,5 @@
+public enum ECurrentGameStage
+{
+    NONE,
+    CONCLUSION,
+}
