@@ -40,13 +40,29 @@ public static class GameHost
                 Engine.Step();
                 break;
             case "click":
-                GameObject target = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(go => go.name == arg);
+                GameObject target = Active(arg, output);
                 if (target == null)
-                {
-                    output.WriteLine("no active object named " + arg);
                     break;
-                }
                 Engine.Click(target);
+                Engine.Step();
+                break;
+            case "hold":
+                string[] hold = arg.Split(' ');
+                GameObject held = Active(hold[0], output);
+                if (held == null)
+                    break;
+                Engine.Press(held, true);
+                Engine.Run(hold.Length > 1 ? float.Parse(hold[1], CultureInfo.InvariantCulture) : 1f);
+                if (held)
+                    Engine.Press(held, false);
+                Engine.Step();
+                break;
+            case "slide":
+                string[] slide = arg.Split(' ');
+                GameObject slider = Active(slide[0], output);
+                if (slider == null || slide.Length < 2)
+                    break;
+                Engine.Slide(slider, float.Parse(slide[1], CultureInfo.InvariantCulture));
                 Engine.Step();
                 break;
             case "screen":
@@ -55,13 +71,23 @@ public static class GameHost
             case "quit":
                 return false;
             default:
-                output.WriteLine("commands: wait S, key NAME, click NAME, screen, quit");
+                output.WriteLine("commands: wait S, key NAME, click NAME, hold NAME S, slide NAME V, screen, quit");
                 break;
         }
         return !Application.QuitRequested;
     }
 
-    /// <summary>The active scene's name and the text of every visible label, Text and button.</summary>
+    /// <summary>The active object of that name; null, told on the output, when there is none.</summary>
+    private static GameObject Active(string name, TextWriter output)
+    {
+        GameObject found = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(go => go.name == name);
+        if (found == null)
+            output.WriteLine("no active object named " + name);
+        return found;
+    }
+
+    /// <summary>The active scene's name and the text of every visible label, Text and button, and the value of
+    /// every visible slider.</summary>
     public static string Screen()
     {
         var sb = new System.Text.StringBuilder();
@@ -72,12 +98,16 @@ public static class GameHost
                 continue;
             if (c is UnityEngine.UI.Text text && text.isActiveAndEnabled && text.text.Length > 0)
                 sb.AppendLine(text.name + ": " + Render(text.text));
+            else if (c is UnityEngine.UI.Slider slider && slider.isActiveAndEnabled)
+                sb.AppendLine("[slider " + slider.name + "] " + slider.value.ToString(CultureInfo.InvariantCulture));
             else if (c is UnityEngine.UI.Button button && button.isActiveAndEnabled)
                 sb.AppendLine("[button " + button.name + (button.interactable ? "]" : ", disabled]"));
             else if (c is dfLabel label && label.IsVisible && Render(label.Text).Length > 0)
                 sb.AppendLine(label.name + ": " + Render(label.Text));
             else if (c is dfButton dfb && dfb.IsVisible)
                 sb.AppendLine("[button " + dfb.name + (dfb.IsEnabled ? "" : ", disabled") + "] " + dfb.Text);
+            else if (c is dfSlider dfs && dfs.IsVisible)
+                sb.AppendLine("[slider " + dfs.name + "] " + dfs.Value.ToString(CultureInfo.InvariantCulture));
         }
         return sb.ToString();
     }

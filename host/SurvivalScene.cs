@@ -20,6 +20,7 @@ public static partial class Scenes
         GameObject controlObject = Obj("SurvivalControl");
         SurvivalControl control = Add<SurvivalControl>(controlObject);
         Add<GameFlow>(Obj("GameFlow"));
+        PauseMenu(true);
 
         // The shelter, with the family and what the journal shows and hides in it.
         dfPanel scene = Df<dfPanel>("Scene", null);

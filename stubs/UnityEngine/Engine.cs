@@ -21,6 +21,7 @@ namespace UnityEngine
         private static readonly List<KeyValuePair<Object, float>> DestroyQueue = new List<KeyValuePair<Object, float>>();
         private static readonly Dictionary<string, MethodInfo> Methods = new Dictionary<string, MethodInfo>();
         private static List<Component> _deferredAwake;
+        private static float _fixedTime;
 
         /// <summary>Registered by the host: builds the objects of a scene by its name.</summary>
         public static readonly Dictionary<string, Action> SceneBuilders = new Dictionary<string, Action>();
@@ -34,7 +35,8 @@ namespace UnityEngine
             Time.Advance(FrameTime);
             Input.BeginFrame();
             RunStarts();
-            RunMessage("FixedUpdate");
+            // Fixed steps follow game time: none while time stands still (timeScale 0).
+            for (; _fixedTime + FrameTime <= Time.time + 1e-4f; _fixedTime += FrameTime) RunMessage("FixedUpdate");
             RunMessage("Update");
             TickCoroutines();
             TickInvokes();
@@ -56,7 +58,7 @@ namespace UnityEngine
         {
             foreach (GameObject go in Objects.ToArray()) if (go && go.transform.parent == null) DestroyNow(go);
             Objects.Clear(); Awoken.Clear(); Started.Clear(); PendingStart.Clear(); Coroutines.Clear();
-            Invokes.Clear(); DestroyQueue.Clear(); PendingScene = null; _deferredAwake = null;
+            Invokes.Clear(); DestroyQueue.Clear(); PendingScene = null; _deferredAwake = null; _fixedTime = 0f;
             Time.ResetClock();
             Input.ResetState();
             Application.ResetState();
@@ -418,6 +420,32 @@ namespace UnityEngine
                 if (c is MonoBehaviour mb && !(c is dfControl)) { Call(mb, "OnMouseDown"); Call(mb, "OnMouseUpAsButton"); Call(mb, "OnMouseUp"); }
                 if (c is dfControl control) control.RaiseClick();
             }
+        }
+
+        /// <summary>Puts the pointer down on an object and keeps it there (down), or lifts it: the uGUI pointer handlers
+        /// (while the EventSystem is on) and the df control's MouseDown or MouseUp.</summary>
+        public static void Press(GameObject go, bool down)
+        {
+            var es = Object.FindObjectOfType<EventSystems.EventSystem>();
+            bool ui = (!es || es.enabled) && IsShown(go, true);
+            var data = new EventSystems.PointerEventData(es) { position = Input.mousePosition, pointerPress = go };
+            foreach (Component c in go.components.ToArray())
+            {
+                if (!c || (c is Behaviour b && !b.isActiveAndEnabled)) continue;
+                if (ui && down && c is EventSystems.IPointerDownHandler press) press.OnPointerDown(data);
+                if (ui && !down && c is EventSystems.IPointerUpHandler release) release.OnPointerUp(data);
+                if (c is dfControl control) control.RaisePress(down);
+            }
+        }
+
+        /// <summary>Drags a slider to a value: a uGUI Slider (while the EventSystem is on) or a df slider that takes input.</summary>
+        public static void Slide(GameObject go, float value)
+        {
+            var es = Object.FindObjectOfType<EventSystems.EventSystem>();
+            var slider = go.GetComponent<UI.Slider>();
+            if (slider && slider.isActiveAndEnabled && slider.IsInteractable() && (!es || es.enabled) && IsShown(go, true)) slider.value = value;
+            var dfs = go.GetComponent<dfSlider>();
+            if (dfs && dfs.TakesInput) dfs.Value = value;
         }
 
         /// <summary>False under a CanvasGroup that hides its children (alpha 0), or, for clicks, blocks them.</summary>

@@ -83,9 +83,10 @@ namespace UnityEngine
         public static bool GetKey(string name) { return GetKey(Parse(name)); }
         public static bool GetKeyDown(string name) { return GetKeyDown(Parse(name)); }
         public static bool GetKeyUp(string name) { return GetKeyUp(Parse(name)); }
-        public static bool GetButton(string name) { return GetAxisRaw(name) != 0f; }
-        public static bool GetButtonDown(string name) { return false; }
-        public static bool GetButtonUp(string name) { return false; }
+        /// <summary>A virtual button named like a key ("Escape", "Space") follows that key, as the input manager maps it.</summary>
+        public static bool GetButton(string name) { return GetAxisRaw(name) != 0f || GetKey(name); }
+        public static bool GetButtonDown(string name) { return GetKeyDown(name); }
+        public static bool GetButtonUp(string name) { return GetKeyUp(name); }
         public static bool anyKey { get { return Held.Count > 0; } }
         public static bool anyKeyDown { get { return _down.Count > 0; } }
 

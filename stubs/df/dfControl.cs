@@ -116,16 +116,36 @@ public class dfControl : MonoBehaviour
     public void AddControl(dfControl child) { child.transform.SetParent(transform, false); }
     public void RemoveControl(dfControl child) { if (child.transform.parent == transform) child.transform.SetParent(null, false); }
 
-    /// <summary>A click: MouseDown, MouseUp and Click, while the control is visible and enabled.</summary>
+    /// <summary>Visible, enabled, and the input manager of its GUI is on: the one on its root, or, outside a
+    /// root, the scene's first.</summary>
+    internal bool TakesInput
+    {
+        get
+        {
+            dfInputManager input = GetComponentInParent<dfInputManager>() ?? FindObjectOfType<dfInputManager>();
+            return IsVisible && IsEnabled && (input == null || input.enabled);
+        }
+    }
+
+    /// <summary>A click: MouseDown, MouseUp and Click, while the control takes input.</summary>
     internal void RaiseClick()
     {
-        if (!IsVisible || !IsEnabled) return;
+        if (!TakesInput) return;
         var args = new dfMouseEventArgs(this) { Position = Input.mousePosition };
         MouseDown?.Invoke(this, args);
         Engine.Call(this, "OnMouseDown", args);
         MouseUp?.Invoke(this, args);
         Click?.Invoke(this, args);
         Engine.Call(this, "OnClick", args);
+    }
+
+    /// <summary>The pointer goes down on the control and stays (MouseDown), or comes up (MouseUp).</summary>
+    internal void RaisePress(bool down)
+    {
+        if (!TakesInput) return;
+        var args = new dfMouseEventArgs(this) { Position = Input.mousePosition };
+        (down ? MouseDown : MouseUp)?.Invoke(this, args);
+        Engine.Call(this, down ? "OnMouseDown" : "OnMouseUp", args);
     }
 
     internal void RaiseDoubleClick() { DoubleClick?.Invoke(this, new dfMouseEventArgs(this)); }
@@ -247,7 +267,8 @@ public class dfProxyPropertyBinding : MonoBehaviour
     public void Bind() { }
 }
 
-/// <summary>The df library's input: while disabled, df controls get no mouse events.</summary>
+/// <summary>The df library's input, on a GUI's root with its manager: while disabled, that GUI's controls get
+/// no mouse events.</summary>
 public class dfInputManager : MonoBehaviour
 {
 }
