@@ -40,28 +40,37 @@ public static class GameHost
                 Engine.Step();
                 break;
             case "click":
-                GameObject target = Active(arg, output);
+                GameObject target = Active(arg);
                 if (target == null)
+                {
+                    output.WriteLine("no active object named " + arg);
                     break;
+                }
                 Engine.Click(target);
                 Engine.Step();
                 break;
             case "hold":
-                string[] hold = arg.Split(' ');
-                GameObject held = Active(hold[0], output);
-                if (held == null)
+            case "release":
+                bool hold = parts[0] == "hold";
+                if (Enum.TryParse(arg, true, out KeyCode held))
+                    Input.HoldKey(held, hold);
+                else if (Active(arg) != null)
+                    Engine.Press(Active(arg), hold);
+                else
+                {
+                    output.WriteLine("no key or active object named " + arg);
                     break;
-                Engine.Press(held, true);
-                Engine.Run(hold.Length > 1 ? float.Parse(hold[1], CultureInfo.InvariantCulture) : 1f);
-                if (held)
-                    Engine.Press(held, false);
+                }
                 Engine.Step();
                 break;
             case "slide":
                 string[] slide = arg.Split(' ');
-                GameObject slider = Active(slide[0], output);
-                if (slider == null || slide.Length < 2)
+                GameObject slider = slide.Length > 1 ? Active(slide[0]) : null;
+                if (slider == null)
+                {
+                    output.WriteLine("no active object named " + slide[0] + ", or no value");
                     break;
+                }
                 Engine.Slide(slider, float.Parse(slide[1], CultureInfo.InvariantCulture));
                 Engine.Step();
                 break;
@@ -71,19 +80,15 @@ public static class GameHost
             case "quit":
                 return false;
             default:
-                output.WriteLine("commands: wait S, key NAME, click NAME, hold NAME S, slide NAME V, screen, quit");
+                output.WriteLine("commands: wait S, key NAME, click NAME, hold NAME, release NAME, slide NAME V, screen, quit");
                 break;
         }
         return !Application.QuitRequested;
     }
 
-    /// <summary>The active object of that name; null, told on the output, when there is none.</summary>
-    private static GameObject Active(string name, TextWriter output)
+    private static GameObject Active(string name)
     {
-        GameObject found = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(go => go.name == name);
-        if (found == null)
-            output.WriteLine("no active object named " + name);
-        return found;
+        return UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(go => go.name == name);
     }
 
     /// <summary>The active scene's name and the text of every visible label, Text and button, and the value of

@@ -11,8 +11,8 @@ public static partial class Scenes
     /// input while the level's are off. The GUI shows and hides with its "Show" and "Hide" tweens and
     /// holds the settings sliders, bound to the control's properties, and the resume, apply and exit
     /// buttons. survival: the shelter's pause button; otherwise (a scavenge level) a df pause button
-    /// and the restart button that is held to restart the level. The level's GUI input, which pausing
-    /// turns off, is the scene's dfInputManager, made when the level has none.
+    /// and the df restart button (RestartRadialButton) that is held to restart the level. The level's
+    /// GUI input, which pausing turns off, is the scene's dfInputManager, made when the level has none.
     /// </summary>
     public static PauseMenuControl PauseMenu(bool survival)
     {
@@ -58,8 +58,10 @@ public static partial class Scenes
         }
         else
         {
-            Add<dfButton>(Obj("PauseButton", input.gameObject)).Click += pause.TogglePauseOnClick;
-            dfRadialSprite sprite = Add<dfRadialSprite>(Obj("RestartButton", input.gameObject));
+            dfButton button = Add<dfButton>(Obj("PauseButton", input.gameObject));
+            button.Text = "||";
+            button.Click += pause.TogglePauseOnClick;
+            dfRadialSprite sprite = Add<dfRadialSprite>(Obj("RestartRadialButton", input.gameObject));
             RestartRadialButton restart = Add<RestartRadialButton>(sprite.gameObject);
             restart.RadialSprite = sprite;
             sprite.MouseDown += restart.OnMouseDown;

@@ -14,6 +14,13 @@ public class PauseTests : GameTest
         Assert.Equal("level_survival", SceneManager.GetActiveScene().name);
     }
 
+    private static void StartScavenge()
+    {
+        GameHost.Start();
+        Host("wait 3", "click NewGameButton", "wait 0.5", "click ScavengeModeButton", "wait 0.5", "click NormalButton", "click StartButton", "wait 7");
+        Assert.Equal("level_scavenge_house", SceneManager.GetActiveScene().name);
+    }
+
     [Fact]
     public void EscapeOrThePauseButtonPausesTheLevelButNotWhileTheDayEnds()
     {
@@ -45,19 +52,17 @@ public class PauseTests : GameTest
     [Fact]
     public void PauseSlidersShowTheSettingsAndApplyChangesThem()
     {
-        StartSurvival();
-        // The scavenge level's player, without its camera and effects.
-        ThirdPersonInput camInput = SceneKit.Add<ThirdPersonInput>(SceneKit.Obj("CameraInput"));
-        SceneKit.Add<PlayerMovement>(SceneKit.Obj("Player"), "_camTPPInput", camInput).enabled = false;
-
+        StartScavenge();
         string screen = Host("key Escape", "wait 0.5", "screen");
         Assert.Contains("[slider SliderSfx] 1", screen);
         Assert.Contains("[slider SliderMusic] 1", screen);
         Assert.Contains("[slider SliderSensitivity] 0.5", screen);
+        Assert.True(Find<ThirdPersonInput>("GameCamera").Paused);
+
         Host("slide SliderSfx 0.25", "slide SliderMusic 0.5", "slide SliderSensitivity 0.8", "click ApplyButton");
         Assert.Equal(0.25f, SoundManager.Instance.SfxVolume);
         Assert.Equal(0.5f, SoundManager.Instance.MusicVolume);
-        Assert.Equal(0.8f, camInput.MouseInputMultiplier, 4);
+        Assert.Equal(0.8f, Find<ThirdPersonInput>("GameCamera").MouseInputMultiplier, 4);
         Assert.Equal(0.8f, new SettingsData().ControlModeRotationSensitivity);
     }
 
@@ -75,19 +80,15 @@ public class PauseTests : GameTest
     [Fact]
     public void HoldingRestartFillsItAndRestartsTheLevel()
     {
-        GameHost.Start();
-        Host("wait 3");
-        // A level as the scavenge levels build it: its GameFlow, then the pause menu.
-        Engine.SceneBuilders["level_test"] = () => { SceneKit.Gui(); SceneKit.Add<GameFlow>(SceneKit.Obj("GameFlow")); Scenes.PauseMenu(false); };
-        SceneManager.LoadScene("level_test");
-        Host("wait 0.5", "hold RestartButton 1.5", "wait 0.5");
-        Assert.InRange(Find<dfRadialSprite>("RestartButton").FillAmount, 0.25f, 0.4f);
+        StartScavenge();
+        Host("hold RestartRadialButton", "wait 1.5", "release RestartRadialButton", "wait 0.5");
+        Assert.InRange(Find<dfRadialSprite>("RestartRadialButton").FillAmount, 0.25f, 0.4f);
 
         GameFlow first = Find<GameFlow>("GameFlow");
-        Host("hold RestartButton 3", "wait 6");
+        Host("hold RestartRadialButton", "wait 3", "release RestartRadialButton", "wait 6");
         Assert.False(first);
-        Assert.Equal("level_test", SceneManager.GetActiveScene().name);
-        Assert.Equal(0f, Find<dfRadialSprite>("RestartButton").FillAmount);
+        Assert.Equal("level_scavenge_house", SceneManager.GetActiveScene().name);
+        Assert.Equal(0f, Find<dfRadialSprite>("RestartRadialButton").FillAmount);
     }
 
     [Theory]
