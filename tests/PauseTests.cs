@@ -94,6 +94,7 @@ public class PauseTests : GameTest
     [Theory]
     [InlineData(EGameType.SURVIVAL, true, "JingleArmy", "The family lived through the days in the shelter.")]
     [InlineData(EGameType.SCAVENGE, false, "JingleDeath", "The bomb fell before you reached the shelter.")]
+    [InlineData(EGameType.FULL, true, "JingleArmy", "The family lived through the war, from the first minute to the last day.")]
     public void ConclusionPlaysTheJingleAndShowsTheEndingThenAnyKeyGoesToTheMenu(EGameType type, bool alive, string jingle, string text)
     {
         GameHost.Start();
