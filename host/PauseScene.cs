@@ -1,4 +1,5 @@
 using Assets.Scripts.GUI.Survival;
+using RG_GameCamera.Input.Mobile;
 using UnityEngine;
 using UnityEngine.UI;
 using static SceneKit;
@@ -10,9 +11,10 @@ public static partial class Scenes
     /// built: the PauseMenuControl and the pause GUI, with its own df root so that its controls take
     /// input while the level's are off. The GUI shows and hides with its "Show" and "Hide" tweens and
     /// holds the settings sliders, bound to the control's properties, and the resume, apply and exit
-    /// buttons. survival: the shelter's pause button; otherwise (a scavenge level) a df pause button
-    /// and the df restart button (RestartRadialButton) that is held to restart the level. The level's
-    /// GUI input, which pausing turns off, is the scene's dfInputManager, made when the level has none.
+    /// buttons; the level's on-screen controls, if any, hide while paused. survival: the shelter's
+    /// pause button; otherwise (a scavenge level) a df pause button and the df restart button
+    /// (RestartRadialButton) that is held to restart the level. The level's GUI input, which pausing
+    /// turns off, is the scene's dfInputManager, made when the level has none.
     /// </summary>
     public static PauseMenuControl PauseMenu(bool survival)
     {
@@ -35,6 +37,9 @@ public static partial class Scenes
         pause.CanPause = true;
         if (flow != null)
             Set(flow, "_pauseMenu", pause);
+        MobileControls mobile = Object.FindObjectOfType<MobileControls>();
+        if (mobile != null)
+            pause.SetMobileControls(mobile);
 
         // The tweens that PauseMenuControl binds to its Pause and Unpause events, by their names.
         dfTweenFloat show = Fade(panel, "Show", 0f, 1f);

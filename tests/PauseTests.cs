@@ -1,5 +1,6 @@
 using Assets.Scripts.GUI;
 using RG_GameCamera.Input;
+using RG_GameCamera.Input.Mobile;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -58,6 +59,7 @@ public class PauseTests : GameTest
         Assert.Contains("[slider SliderMusic] 1", screen);
         Assert.Contains("[slider SliderSensitivity] 0.5", screen);
         Assert.True(Find<ThirdPersonInput>("GameCamera").Paused);
+        Assert.False(Find<MobileControls>("MobileControls").GUIShown);
 
         Host("slide SliderSfx 0.25", "slide SliderMusic 0.5", "slide SliderSensitivity 0.8", "click ApplyButton");
         Assert.Equal(0.25f, SoundManager.Instance.SfxVolume);
