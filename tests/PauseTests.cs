@@ -72,7 +72,7 @@ public class PauseTests : GameTest
     public void ExitToMenuFadesOutToTheMainMenu()
     {
         StartSurvival();
-        Host("key Escape", "wait 0.5", "click ExitButton", "wait 0.5");
+        Host("key Escape", "wait 0.5", "click ExitButton", "wait 0.2");
         Assert.Equal(1f, Time.timeScale);
         Assert.True(CircleFader.IsActive);
         Assert.Equal("level_survival", SceneManager.GetActiveScene().name);
@@ -94,9 +94,9 @@ public class PauseTests : GameTest
     }
 
     [Theory]
-    [InlineData(EGameType.SURVIVAL, true, "JingleArmy", "The family lived through the days in the shelter.")]
-    [InlineData(EGameType.SCAVENGE, false, "JingleDeath", "The bomb fell before you reached the shelter.")]
-    [InlineData(EGameType.FULL, true, "JingleArmy", "The family lived through the war, from the first minute to the last day.")]
+    [InlineData(EGameType.SURVIVAL, true, "JingleArmy", "Against all odds, the family survived the days in the shelter.")]
+    [InlineData(EGameType.SCAVENGE, false, "JingleDeath", "Time ran out before you reached the shelter.")]
+    [InlineData(EGameType.FULL, true, "JingleArmy", "You grabbed what you could, reached the shelter and lived to see the world again.")]
     public void ConclusionPlaysTheJingleAndShowsTheEndingThenAnyKeyGoesToTheMenu(EGameType type, bool alive, string jingle, string text)
     {
         GameHost.Start();
