@@ -63,13 +63,24 @@ public static class GameHost
                 }
                 Engine.Step();
                 break;
+            case "slide":
+                string[] slide = arg.Split(' ');
+                GameObject slider = slide.Length > 1 ? Active(slide[0]) : null;
+                if (slider == null)
+                {
+                    output.WriteLine("no active object named " + slide[0] + ", or no value");
+                    break;
+                }
+                Engine.Slide(slider, float.Parse(slide[1], CultureInfo.InvariantCulture));
+                Engine.Step();
+                break;
             case "screen":
                 output.Write(Screen());
                 break;
             case "quit":
                 return false;
             default:
-                output.WriteLine("commands: wait S, key NAME, click NAME, hold NAME, release NAME, screen, quit");
+                output.WriteLine("commands: wait S, key NAME, click NAME, hold NAME, release NAME, slide NAME V, screen, quit");
                 break;
         }
         return !Application.QuitRequested;
@@ -80,7 +91,8 @@ public static class GameHost
         return UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(go => go.name == name);
     }
 
-    /// <summary>The active scene's name and the text of every visible label, Text and button.</summary>
+    /// <summary>The active scene's name and the text of every visible label, Text and button, and the value of
+    /// every visible slider.</summary>
     public static string Screen()
     {
         var sb = new System.Text.StringBuilder();
@@ -91,12 +103,16 @@ public static class GameHost
                 continue;
             if (c is UnityEngine.UI.Text text && text.isActiveAndEnabled && text.text.Length > 0)
                 sb.AppendLine(text.name + ": " + Render(text.text));
+            else if (c is UnityEngine.UI.Slider slider && slider.isActiveAndEnabled)
+                sb.AppendLine("[slider " + slider.name + "] " + slider.value.ToString(CultureInfo.InvariantCulture));
             else if (c is UnityEngine.UI.Button button && button.isActiveAndEnabled)
                 sb.AppendLine("[button " + button.name + (button.interactable ? "]" : ", disabled]"));
             else if (c is dfLabel label && label.IsVisible && Render(label.Text).Length > 0)
                 sb.AppendLine(label.name + ": " + Render(label.Text));
             else if (c is dfButton dfb && dfb.IsVisible)
                 sb.AppendLine("[button " + dfb.name + (dfb.IsEnabled ? "" : ", disabled") + "] " + dfb.Text);
+            else if (c is dfSlider dfs && dfs.IsVisible)
+                sb.AppendLine("[slider " + dfs.name + "] " + dfs.Value.ToString(CultureInfo.InvariantCulture));
         }
         return sb.ToString();
     }

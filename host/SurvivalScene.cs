@@ -19,6 +19,7 @@ public static partial class Scenes
         Gui();
         GameObject controlObject = Obj("SurvivalControl");
         SurvivalControl control = Add<SurvivalControl>(controlObject);
+        PauseMenu(true);
 
         // The shelter, with the family and what the journal shows and hides in it.
         dfPanel scene = Df<dfPanel>("Scene", null);
