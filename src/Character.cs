@@ -319,7 +319,7 @@ public class Character : ISaveable
 		_tirednessChanged = (bool)bf.Deserialize(file);
 		_deathChanged = (bool)bf.Deserialize(file);
 
-		Initialize(true);
+		Initialize(false, true, false);
 	}
 
 	public void SetAlive(int chanceToBeSick, int chanceToBeHurt, int chanceToBeCrazy, int chanceToBeHungry)

@@ -448,6 +448,7 @@ public class CharacterManager : ISaveable
                     break;
                 }
             }
+            chData = null;
             ++attempts;
             ++charIndex;
             if (charIndex >= _characters.Count)

@@ -269,7 +269,7 @@ public class EventCondition
 
     bool IsCountdownOver()
     {
-        return !SurvivalControl.TheEventManager.IsCountdownUp();
+        return SurvivalControl.TheEventManager.IsCountdownUp();
     }
 
     bool IsItemOnExpedition()
@@ -475,12 +475,12 @@ public class EventCondition
 
     bool DaysPassedAbove()
     {
-        return SurvivalControl.Data.DaysSurvived < _value;
+        return SurvivalControl.Data.DaysSurvived > _value;
     }
 
     bool DaysPassedBelow()
     {
-        return SurvivalControl.Data.DaysSurvived > _value;
+        return SurvivalControl.Data.DaysSurvived < _value;
     }
 
     bool TestFlag()

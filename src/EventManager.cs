@@ -578,11 +578,11 @@ public class EventManager : ISaveable
 			if ( !GameSessionData.Instance.ToLoad )
 			{
 				_falloutEndDay = UnityEngine.Random.Range( _minFalloutTime, _maxFalloutTime );
+			}
 				_chanceToGetSickOnFallout = GameSessionData.Instance.GetCurrentDifficulty().ExpeditionSicknessFalloutChance.Value;
 				_chanceToGetSickAfterFallout = GameSessionData.Instance.GetCurrentDifficulty().ExpeditionSicknessPostFalloutChance.Value;
 				_endCountdownChanceIncrease = GameSessionData.Instance.GetCurrentDifficulty().ExpeditionRaidersFollowChance.Value;
 				_chanceToBreakExpeditionInventory = GameSessionData.Instance.GetCurrentDifficulty().ExpeditionInventoryDmgChance.Value;
-			}
 		}
 
         public void Reset()
@@ -659,7 +659,10 @@ public class EventManager : ISaveable
 		{
 			if ( this._endCountdownActive )
 			{
+				bool wasUp = IsCountdownUp();
 				this._endCountdownVal -= this._endCountdownTimeDrop;
+				if ( !wasUp && IsCountdownUp() )
+					this.ScheduleEvent( "InvasionAssault" );
 				return true;
 			}
 			if ( UnityEngine.Random.Range( 0, 100 ) < this._endCountdownChance )

@@ -132,7 +132,7 @@ public class RationManager : ISaveable {
             GameObject forSlot = AssignSlot( _foodSlots, _shownFood, i<_shownFood.Count?_shownFood[i]:null ); 
             ShowRation( _foodSlots, _shownFood, true, forSlot );
 		}
-        for ( int i = (int)tempFood; i < _shownFood.Count; i++)
+        for ( int i = _shownFood.Count - 1; i >= (int)tempFood; i--)
         {
             ShowRation (_foodSlots, _shownFood, false, _shownFood[i]);
         }
@@ -158,7 +158,7 @@ public class RationManager : ISaveable {
             GameObject forSlot = AssignSlot( _waterSlots, _shownWater, i<_shownWater.Count?_shownWater[i]:null ); 
             ShowRation( _waterSlots, _shownWater, true, forSlot );
 		}
-        for ( int i = (int)tempWater; i < _shownWater.Count; i++)
+        for ( int i = _shownWater.Count - 1; i >= (int)tempWater; i--)
         {
             ShowRation (_waterSlots, _shownWater, false, _shownWater[i]);
         }

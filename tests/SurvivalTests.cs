@@ -6,12 +6,13 @@ using Xunit;
 public class SurvivalTests : GameTest
 {
     /// <summary>A survival game as the menu sets it up: dad and `family` others, the supplies, the events.</summary>
-    internal static SurvivalControl StartSurvival(int family = 3, int food = 6, int water = 6, string events = "Events/Custom")
+    internal static SurvivalControl StartSurvival(int family = 3, int food = 6, int water = 6, string events = "Events/Custom", EGameDifficulty difficulty = EGameDifficulty.NORMAL)
     {
         GameHost.Start();
         Host("wait 3");
         GameSessionData data = GameSessionData.Instance;
         data.Setup = GameSetup.LoadGameSetup(EGameType.SURVIVAL)[0];
+        data.Difficulty = difficulty;
         data.SetSurvivalData(true, false, 0, family, water, food);
         data.CustomEventsPath = events;
         Random.InitState(11);
