@@ -1,0 +1,16 @@
+public enum ESurvivalInteractionType
+{
+    NONE,
+    PLAY_SOUND,
+    PLAY_SOUND_GROUP,
+    SHOW_OBJECT,
+    REPORT_FOOD,
+    REPORT_WATER,
+    REPORT_CHARACTER,
+    FLICKER_LIGHTS,
+    TOGGLE_FAN,
+    MAP_MARK,
+    PLAY_RADIO,
+    KILL_FLY,
+    GET_RANDOM_TEXT,
+}
