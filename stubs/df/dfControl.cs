@@ -129,6 +129,16 @@ public class dfControl : MonoBehaviour
     }
 
     internal void RaiseDoubleClick() { DoubleClick?.Invoke(this, new dfMouseEventArgs(this)); }
+
+    /// <summary>A press, move or release of the mouse, or fingers (dfGestureInput): the control's event, then the
+    /// df message to the components of its object, where the gestures follow them.</summary>
+    internal void RaiseMouse(string message, dfMouseEventArgs args)
+    {
+        if (!IsVisible || !IsEnabled) return;
+        if (message == "OnMouseDown") MouseDown?.Invoke(this, args);
+        if (message == "OnMouseUp") MouseUp?.Invoke(this, args);
+        dfGestureBase.Signal(gameObject, message, this, args);
+    }
 }
 
 public class dfGUIManager : MonoBehaviour
