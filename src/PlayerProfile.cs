@@ -90,23 +90,34 @@ public class PlayerProfile
             SavesStatistics();
     }
 
+    /// <summary>
+    /// Sets a flag of a bitfield record. Its flags are decimal digits: flag 2 is 100.
+    /// </summary>
     public void AddRecordBitfield(string key, int index)
     {
-        Records[key] = GetRecord<int>(key) | (1 << index);
+        if (TestRecordBitfield(key, index))
+            return;
+        Records[key] = GetRecord<long>(key) + (long)Math.Pow(10, index);
         SavesStatistics();
     }
 
     public bool TestRecordBitfield(string key, int index)
     {
-        return (GetRecord<int>(key) & (1 << index)) != 0;
+        return GetRecord<long>(key) / (long)Math.Pow(10, index) % 10 != 0;
     }
 
     /// <summary>
-    /// True when every bit of value is set in the record.
+    /// True when every flag of value is set in the record: 111 tests the flags 0, 1 and 2.
     /// </summary>
     public bool TestRecordBitfieldValue(string key, int value)
     {
-        return (GetRecord<int>(key) & value) == value;
+        long record = GetRecord<long>(key);
+        for (long flags = value; flags > 0; flags /= 10, record /= 10)
+        {
+            if (flags % 10 != 0 && record % 10 == 0)
+                return false;
+        }
+        return true;
     }
 
     public void SavesStatistics()
