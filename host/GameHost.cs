@@ -52,10 +52,15 @@ public static class GameHost
             case "screen":
                 output.Write(Screen());
                 break;
+            case "flick":
+            case "pan":
+            case "pinch":
+                GestureCommands.Run(parts[0], arg, output);
+                break;
             case "quit":
                 return false;
             default:
-                output.WriteLine("commands: wait S, key NAME, click NAME, screen, quit");
+                output.WriteLine("commands: wait S, key NAME, click NAME, flick NAME left|right, pan NAME DY, pinch NAME FACTOR, screen, quit");
                 break;
         }
         return !Application.QuitRequested;

@@ -175,6 +175,7 @@ public static partial class Scenes
         Set(control, "_nextButton", next);
         Set(control, "_prevButton", previous);
         Set(control, "_planExpedition", planExpedition);
+        Shelter(control, scene, journal, interactionLayer);
     }
 
     /// <summary>A df control, child of another, shown or hidden.</summary>
