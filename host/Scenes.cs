@@ -19,6 +19,7 @@ public static partial class Scenes
         Engine.SceneBuilders["loading"] = Loading;
         Engine.SceneBuilders["main_menu"] = MainMenu;
         Engine.SceneBuilders["level_survival"] = LevelSurvival;
+        Engine.SceneBuilders["level_tutorial"] = LevelTutorial;
     }
 
     /// <summary>The objects that live through the whole game, and the start.</summary>
