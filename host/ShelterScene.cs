@@ -43,7 +43,7 @@ public static partial class Scenes
         lights.Tooltip = "srv_tooltip_lights";
         ShelterSpot("LightsSpot", interactionLayer, lights, null,
             ShelterInteraction(ESurvivalInteractionType.FLICKER_LIGHTS, "_delay", 1f, "_dayRunLimit", 3));
-        ShelterSpot("MapSpot", interactionLayer, Df<dfSprite>("Map", scene), "srv_tooltip_map", ShelterInteraction(ESurvivalInteractionType.MAP_MARK));
+        ShelterSpot("MapSpot", interactionLayer, scene.Find("map"), "srv_tooltip_map", ShelterInteraction(ESurvivalInteractionType.MAP_MARK));
         ShelterSpot("PipesSpot", interactionLayer, null, "srv_tooltip_pipes",
             ShelterInteraction(ESurvivalInteractionType.PLAY_SOUND, "_parameters", new[] { "PipesRattle" }));
         ShelterSpot("ShelfSpot", interactionLayer, null, "srv_tooltip_shelf",

@@ -109,13 +109,17 @@ public class ShelterTests : GameTest
         Host("flick Journal left", "wait 1");
         Assert.False(hands.gameObject.activeSelf);
 
-        var family = control.TheCharacterManager.GetCharacters().Where(c => !c.Dead).ToList();
-        while (control.Data.DaysSurvived < 8)
+        // The tutorial's days run to its end, whatever is decided; whoever is in the shelter lives through them.
+        var family = control.TheCharacterManager.GetCharacters().Where(c => !c.Dead).Select(c => c.Name).ToList();
+        for (int i = 0; i < 60 && SceneManager.GetActiveScene().name == "level_tutorial"; i++)
         {
-            if (Find<dfControl>("YesNoPanel").IsVisible)
+            GameObject yes = GameObject.Find("ButtonYes");
+            if (yes != null && yes.GetComponent<dfControl>().IsVisible)
                 Host("click ButtonYes");
             Host("click NextButton", "wait 1.5");
         }
-        Assert.All(family, c => Assert.False(c.Dead));
+        Assert.Equal("conclusion", SceneManager.GetActiveScene().name);
+        Assert.NotEmpty(family);
+        Assert.All(family, name => Assert.True(GameSessionData.Instance.Conclusion.HasSurvived(name)));
     }
 }
