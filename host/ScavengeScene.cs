@@ -101,6 +101,7 @@ public static partial class Scenes
 
         var gameFlow = Add<GameFlow>(Obj("GameFlow"), "_player", scavengePlayer, "_watch", watch, "_inventory", slotsGui, "_hands", hands.GetComponent<TutorialHands>());
         Set(watch, "_gameFlow", gameFlow);
+        PauseMenu(false);
 
         // Held down for 2 seconds, the restart button restarts the level.
         GameObject restart = Obj("RestartButton");

@@ -20,6 +20,7 @@ public static partial class Scenes
         Engine.SceneBuilders["main_menu"] = MainMenu;
         Engine.SceneBuilders["level_survival"] = LevelSurvival;
         Engine.SceneBuilders["level_scavenge_house"] = ScavengeHouse;
+        Engine.SceneBuilders["conclusion"] = Conclusion;
         Engine.SceneBuilders["level_tutorial"] = LevelTutorial;
     }
 
