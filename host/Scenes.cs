@@ -21,6 +21,7 @@ public static partial class Scenes
         Engine.SceneBuilders["level_survival"] = LevelSurvival;
         Engine.SceneBuilders["level_scavenge_house"] = ScavengeHouse;
         Engine.SceneBuilders["conclusion"] = Conclusion;
+        Engine.SceneBuilders["level_tutorial"] = LevelTutorial;
     }
 
     /// <summary>The objects that live through the whole game, and the start.</summary>
