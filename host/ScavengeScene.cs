@@ -95,6 +95,7 @@ public static partial class Scenes
             "_watchFlareAnim", Add<dfTweenFloat>(Obj("Flare", watchGo, false)), "_watchTimeoutAnim", Add<dfTweenFloat>(Obj("Timeout", watchGo)),
             "_watchShowAnim", show, "_watchShowBinding", Add<dfTweenEventBinding>(watchGo, "Tween", show), "rectTransform", watchGo.transform);
         Bind(watchGo, watch, "TimeLeft", Add<dfLabel>(Obj("TimeLeft", watchGo)), "Text");
+        Add(Obj("DeviceChange"), "Assets.Scripts.Utils.DeviceChange");
 
         GameObject hands = Obj("TutorialHands");
         Add<TutorialHands>(hands, "_swipe", Alternator("Swipe", hands), "_tap", Alternator("Tap", hands));

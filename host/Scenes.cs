@@ -31,7 +31,6 @@ public static partial class Scenes
         Add<GameCenterManager>(Obj("GameCenterManager"));
         Add<ResolutionHandler>(Obj("ResolutionHandler"));
         Add<Assets.Scripts.Utils.CanvasResolutionHandler>(Obj("CanvasResolutionHandler"));
-        Add(Obj("DeviceChange"), "Assets.Scripts.Utils.DeviceChange");
         // These components do not keep themselves; their objects are kept as GameCenterManager keeps its own.
         GameObject login = Obj("InvokeSocialPlatformLogin");
         UnityEngine.Object.DontDestroyOnLoad(login);

@@ -19,6 +19,7 @@ public static partial class Scenes
         GameObject gui = Obj("TutorialGUI");
         Add<TutorialGUI>(gui, "_goalLavel", Add<Text>(Obj("GoalLabel", gui)), "_gmanSubtitles", Add<Text>(Obj("GmanSubtitles", gui)),
             "rectTransform", (RectTransform)gui.transform);
+        Add(Obj("DeviceChange"), "Assets.Scripts.Utils.DeviceChange");
     }
 
     /// <summary>A hand's frames, one image each, shown in turn.</summary>

@@ -36,18 +36,26 @@ public class PlatformTests : GameTest
     }
 
     [Fact]
-    public void DeviceChangeReportsOrientationOnlyOnTheFirstFrame()
+    public void TheDevicesOrientationReachesTheWatchAndTheTutorialPanel()
     {
         GameHost.Start();
-        var reported = new List<DeviceOrientation>();
-        Type deviceChange = typeof(Startup).Assembly.GetType("Assets.Scripts.Utils.DeviceChange");
-        deviceChange.GetEvent("OnOrientationChange").AddEventHandler(null, new Action<DeviceOrientation>(reported.Add));
-
-        Input.deviceOrientation = DeviceOrientation.Portrait;
-        Engine.Step();
+        Host("wait 3");
+        GameSessionData data = GameSessionData.Instance;
+        data.Setup = GameSetup.LoadGameSetup(EGameType.SCAVENGE)[0];
+        data.SetScavengeData(10, 60);
         Input.deviceOrientation = DeviceOrientation.LandscapeRight;
-        Engine.Step();
+        SceneManager.LoadScene("level_scavenge_house");
+        Host("wait 0.1");
+        var watch = UnityEngine.Object.FindObjectOfType<Watch>();
+        Vector2 end = ((dfTweenVector2)SceneKit.Get(watch, "_watchShowAnim")).EndValue;
+        Assert.Equal((Vector2)SceneKit.Get(watch, "defaultPosition") - new Vector2(50, 0), end);
 
-        Assert.Equal(new[] { DeviceOrientation.Portrait }, reported);
+        data.Setup = GameSetup.LoadGameSetup(EGameType.TUTORIAL)[0];
+        data.CustomEventsPath = "Events/Tutorial";
+        Input.deviceOrientation = DeviceOrientation.LandscapeLeft;
+        SceneManager.LoadScene("level_tutorial");
+        Host("wait 0.1");
+        var tutorial = (RectTransform)GameObject.Find("TutorialGUI").transform;
+        Assert.Equal(new Vector2(50, 0), tutorial.anchoredPosition);
     }
 }
