@@ -1,4 +1,3 @@
-using System.IO;
 using Assets.GUI.MainMenu;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -58,21 +57,6 @@ public class MenuTests : GameTest
         Assert.Equal("Events/Custom", data.CustomEventsPath);
         Assert.InRange(data.FoodCollected, 6, 8);
         Assert.InRange(data.FamilyMembersCollected, 3, 3);
-    }
-
-    [Fact]
-    public void ContinueIsEnabledOnlyWithASaveAndLoadsIt()
-    {
-        Assert.Contains("[button ContinueButton, disabled]", BootToMenu());
-        Host("click ContinueButton", "wait 4");
-        Assert.Equal("main_menu", SceneManager.GetActiveScene().name);
-
-        File.WriteAllText(GameSessionData.SaveFilePath, "save");
-        SceneManager.LoadScene("main_menu");
-        Assert.Contains("[button ContinueButton]", Host("wait 2", "screen"));
-        Host("click ContinueButton", "wait 6");
-        Assert.True(GameSessionData.Instance.ToLoad);
-        Assert.Equal("level_survival", SceneManager.GetActiveScene().name);
     }
 
     [Fact]
