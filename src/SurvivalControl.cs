@@ -234,9 +234,7 @@ public class SurvivalControl : MonoBehaviour
         SurvivalEvent current = _eventManager.CurrentEvent;
         _survivalGUI.ShowEventDoodle(current != null ? current.GetRandomDoodle() : null);
 
-        _survivalGUI.DayText.Remove(0, _survivalGUI.DayText.Length);
-        _survivalGUI.DayText.AppendFormat(Settings.Data.LocalizationManager.GetValue("srv_day"), data.DaysSurvivedStr);
-        _survivalGUI.SetTitleText(_survivalGUI.DayText.ToString());
+        ShowDayTitle();
 
         if (OnDayStart != null)
             OnDayStart();
@@ -253,15 +251,20 @@ public class SurvivalControl : MonoBehaviour
     private IEnumerator ResumeDay()
     {
         _characterManager.ShowCharacters();
-        _survivalGUI.DayText.Remove(0, _survivalGUI.DayText.Length);
-        _survivalGUI.DayText.AppendFormat(Settings.Data.LocalizationManager.GetValue("srv_day"), Data.DaysSurvivedStr);
-        _survivalGUI.SetTitleText(_survivalGUI.DayText.ToString());
+        ShowDayTitle();
         _survivalGUI.ProcessStatusText3();
         ShowPlanExpedition();
         if (OnDayStart != null)
             OnDayStart();
         SetState(EJournalState.STATUS);
         yield return OpenDay();
+    }
+
+    private void ShowDayTitle()
+    {
+        _survivalGUI.DayText.Remove(0, _survivalGUI.DayText.Length);
+        _survivalGUI.DayText.AppendFormat(Settings.Data.LocalizationManager.GetValue("srv_day"), Data.DaysSurvivedStr);
+        _survivalGUI.SetTitleText(_survivalGUI.DayText.ToString());
     }
 
     private IEnumerator OpenDay()
