@@ -162,6 +162,24 @@ public class GameSessionData : MonoBehaviour, ISaveable
 
 
     /// <summary>
+    /// Who is out on an expedition in the shelter's survival game, if anyone.
+    /// </summary>
+    private Character Explorer
+    {
+        get
+        {
+            SurvivalControl control = GlobalTools.GetController<SurvivalControl>();
+            return control ? control.TheEventManager.CurrentExpeditionChar : null;
+        }
+    }
+
+    private Item Template(string name)
+    {
+        SurvivalControl control = GlobalTools.GetController<SurvivalControl>();
+        return control ? control.TheItemManager.GetItemTemplate(name) : null;
+    }
+
+    /// <summary>
     /// In the shelter; with includeExplorers, also in the bag of who is out on an expedition.
     /// </summary>
     public bool IsAvailable(string name, bool includeExplorers = true)
@@ -169,13 +187,8 @@ public class GameSessionData : MonoBehaviour, ISaveable
         int count;
         if (_items.TryGetValue(name, out count) && count > 0)
             return true;
-        if (includeExplorers)
-        {
-            SurvivalControl control = GlobalTools.GetController<SurvivalControl>();
-            Character explorer = control ? control.TheEventManager.CurrentExpeditionChar : null;
-            return explorer != null && explorer.HasInInventory(name);
-        }
-        return false;
+        Character explorer = includeExplorers ? Explorer : null;
+        return explorer != null && explorer.HasInInventory(name);
     }
 
     /// <summary>
@@ -183,10 +196,7 @@ public class GameSessionData : MonoBehaviour, ISaveable
     /// </summary>
     public Item GetAvailableItem(string name)
     {
-        if (!IsAvailable(name, false))
-            return null;
-        SurvivalControl control = GlobalTools.GetController<SurvivalControl>();
-        return control ? control.TheItemManager.GetItemTemplate(name) : null;
+        return IsAvailable(name, false) ? Template(name) : null;
     }
 
     /// <summary>
@@ -200,13 +210,9 @@ public class GameSessionData : MonoBehaviour, ISaveable
     public int GetAvailableItemCount(bool includeExplorers)
     {
         int count = _items.Values.Sum();
-        if (includeExplorers)
-        {
-            SurvivalControl control = GlobalTools.GetController<SurvivalControl>();
-            Character explorer = control ? control.TheEventManager.CurrentExpeditionChar : null;
-            if (explorer != null)
-                count += explorer.Inventory.Count;
-        }
+        Character explorer = includeExplorers ? Explorer : null;
+        if (explorer != null)
+            count += explorer.Inventory.Count;
         return count;
     }
 
@@ -237,8 +243,7 @@ public class GameSessionData : MonoBehaviour, ISaveable
 
     public bool CanBeDamaged(string name)
     {
-        SurvivalControl control = GlobalTools.GetController<SurvivalControl>();
-        Item template = control ? control.TheItemManager.GetItemTemplate(name) : null;
+        Item template = Template(name);
         return template != null && template.CanBeDamaged;
     }
 
