@@ -109,7 +109,7 @@ public static partial class Scenes
         InventoryItem[] inventory = Enumerable.Range(1, 4).Select(i => Decision<InventoryItem>("Inventory" + i, inventoryPanel, string.Empty).GetComponent<InventoryItem>()).ToArray();
         dfSprite planExpedition = Decision<ExpeditionConfirm>("PlanExpedition", eventPanel, string.Empty);
 
-        dfPanel expeditionPanel = Df<dfPanel>("ExpeditionPanel", journal);
+        dfPanel expeditionPanel = Df<dfPanel>("ExpeditionPanel", expeditionEvent);
         dfRichTextLabel expeditionStatus = Df<dfRichTextLabel>("ExpeditionStatusLabel", expeditionPanel);
         dfLabel[] expeditionLabels = Family.Select(name => Df<dfLabel>("Expedition" + Capital(name) + "Label", expeditionPanel)).ToArray();
         dfPanel endPanel = Df<dfPanel>("EndPanel", journal, false);

@@ -1416,7 +1416,7 @@ public class Character : ISaveable
 
 							if (gotSick)
 							{
-								ChangeHealth(Random.Range(SurvivalControl.TheCharacterManager.ExpeditionSickHealthDecreaseMin, SurvivalControl.TheCharacterManager.ExpeditionSickHealthDecreaseMax));
+								ChangeHealth(-Random.Range(SurvivalControl.TheCharacterManager.ExpeditionSickHealthDecreaseMin, SurvivalControl.TheCharacterManager.ExpeditionSickHealthDecreaseMax));
 								if (_health == 0)
 								{
 									_health = PARAM_MIN_RAND_VALUE;

@@ -182,7 +182,7 @@ public class GameSessionData : MonoBehaviour, ISaveable
     /// <summary>
     /// In the shelter; with includeExplorers, also in the bag of who is out on an expedition.
     /// </summary>
-    public bool IsAvailable(string name, bool includeExplorers = true)
+    public bool IsAvailable(string name, bool includeExplorers = false)
     {
         int count;
         if (_items.TryGetValue(name, out count) && count > 0)

@@ -37,9 +37,6 @@ public class SurvivalControl : MonoBehaviour
     public event Action PageTurned;
     public event Action SceneFadeIn;
     public event Action SceneFadeOut;
-    public event Action TimerFadeIn;
-    public event Action TimerFadeOut;
-    public event Action ShowNextButton;
 
     [SerializeField]
     private SurvivalGUI _survivalGUI = new SurvivalGUI();
@@ -218,15 +215,19 @@ public class SurvivalControl : MonoBehaviour
         _survivalGUI.ProcessStatusText3();
         _survivalGUI.ShowStatusDoodle3(30);
 
-        _survivalGUI.RationText.Remove(0, _survivalGUI.RationText.Length);
-        _eventManager.GetRationInfo(_survivalGUI.RationText);
-        _survivalGUI.SetRationText(_survivalGUI.RationText.ToString());
+        ShowRationText();
 
+        // The day before's decision panel goes; the new event shows its own.
+        _survivalGUI.ShowEventYesNoDecisionPanel(false);
+        _survivalGUI.ShowEventItemDecisionPanel(false, false, null, false, false);
+        _survivalGUI.ShowEventExpeditionPanel(false, false, null);
         if (firstDay)
             _eventManager.SelectEvent(true, true, data.DaysSurvived, true);
         else
             _eventManager.SelectEventWithExpeditionPlanning(false, data.DaysSurvived, true);
         _eventManager.PlanExpedition(false);
+        if (_eventManager.SurvivalEventType == ESurvivalEventType.EXPEDITION_EVENT)
+            ShowExpeditionText();
         ShowPlanExpedition();
         _survivalGUI.EventText.Remove(0, _survivalGUI.EventText.Length);
         _eventManager.GetEventInfo(_survivalGUI.EventText);
@@ -253,11 +254,30 @@ public class SurvivalControl : MonoBehaviour
         _characterManager.ShowCharacters();
         ShowDayTitle();
         _survivalGUI.ProcessStatusText3();
+        ShowRationText();
         ShowPlanExpedition();
         if (OnDayStart != null)
             OnDayStart();
         SetState(EJournalState.STATUS);
         yield return OpenDay();
+    }
+
+    /// <summary>
+    /// The expedition panel: the danger outside and how fit each member is to go.
+    /// </summary>
+    private void ShowExpeditionText()
+    {
+        _survivalGUI.ClearExpeditionText();
+        _eventManager.GetExpeditionInfo(_survivalGUI.ExpeditionText, Data.DaysSurvived);
+        _survivalGUI.SetExpeditionText(_survivalGUI.ExpeditionText.ToString(), _eventManager.GetExpeditionInfoCharacter("dad"),
+            _eventManager.GetExpeditionInfoCharacter("mom"), _eventManager.GetExpeditionInfoCharacter("daughter"), _eventManager.GetExpeditionInfoCharacter("son"));
+    }
+
+    private void ShowRationText()
+    {
+        _survivalGUI.RationText.Remove(0, _survivalGUI.RationText.Length);
+        _eventManager.GetRationInfo(_survivalGUI.RationText);
+        _survivalGUI.SetRationText(_survivalGUI.RationText.ToString());
     }
 
     private void ShowDayTitle()
@@ -412,6 +432,8 @@ public class SurvivalControl : MonoBehaviour
         List<string> parameters = new List<string>();
         foreach (Character c in _characterManager.GetCharacters())
         {
+            if (c.Dead && !c.DeadChanged)
+                continue;
             bool more = true;
             bool checkDead = true;
             while (more)
@@ -445,8 +467,10 @@ public class SurvivalControl : MonoBehaviour
     {
         DeleteSave();
         GameSessionData data = Data;
-        StringBuilder outro = new StringBuilder();
+        StringBuilder outro = _survivalGUI.StatusText;
+        AppendCharactersStatus(outro);
         _eventManager.GetOutroInfo(outro, outro);
+        ShowDayTitle();
         _survivalGUI.ResetStatus();
         _survivalGUI.SetStatusText(outro.ToString());
         _survivalGUI.ProcessStatusText3();
@@ -586,8 +610,6 @@ public class SurvivalControl : MonoBehaviour
     {
         if (_nextButton != null)
             _nextButton.IsVisible = true;
-        if (ShowNextButton != null)
-            ShowNextButton();
     }
 
     /// <summary>
@@ -646,16 +668,15 @@ public class SurvivalControl : MonoBehaviour
         _survivalGUI.ShowJournalTemp(true);
     }
 
+    /// <summary>
+    /// The day's timer fades in and out with the scene; the scene animates it.
+    /// </summary>
     public void InvokeTimerFadeIn()
     {
-        if (TimerFadeIn != null)
-            TimerFadeIn();
     }
 
     public void InvokeTimerFadeOut()
     {
-        if (TimerFadeOut != null)
-            TimerFadeOut();
     }
 
     public void InvokeSceneFadeIn()

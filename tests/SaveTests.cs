@@ -32,6 +32,7 @@ public class SaveTests : GameTest
         SurvivalTests.EndDay();
         SurvivalTests.EndDay();
         string seen = Host("screen");
+        string rations = Host("click NextButton", "screen", "click PrevButton");
         string state = State(control);
 
         Restart();
@@ -39,6 +40,7 @@ public class SaveTests : GameTest
         Assert.Equal("level_survival", SceneManager.GetActiveScene().name);
         control = Object.FindObjectOfType<SurvivalControl>();
         Assert.Equal(seen, Host("screen"));
+        Assert.Equal(rations, Host("click NextButton", "screen", "click PrevButton"));
         Assert.Equal(state, State(control));
 
         Assert.Contains("TitleLabel: Day 4", SurvivalTests.EndDay());

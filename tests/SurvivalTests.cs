@@ -66,6 +66,12 @@ public class SurvivalTests : GameTest
             status = EndDay();
         Assert.True(other.IsThirsty());
         Assert.Contains("thirst", status.ToLower());
+
+        // Dad drinks; the other dies of thirst, and is not reported after that.
+        for (int day = 0; day < 6 && !other.Dead; day++)
+            status = Host("click NextButton", "click WaterDad", "click PrevButton") + EndDay();
+        Assert.Equal(EDeathReason.THIRST, other.DeathReason);
+        Assert.DoesNotContain("dying of thirst", Host("click NextButton", "click WaterDad", "click PrevButton") + EndDay());
     }
 
     [Fact]
@@ -84,7 +90,8 @@ public class SurvivalTests : GameTest
         Assert.Equal(1, GameSessionData.Instance.Conclusion.YesCount);
 
         Assert.Equal("CustomSupplyTruck", control.TheEventManager.CurrentEvent.Name);
-        Host("click NextButton", "click NextButton", "click EventItem3_2");
+        Assert.DoesNotContain("ButtonYes", Host("click NextButton", "click NextButton", "screen"));
+        Host("click EventItem3_2");
         Assert.Equal("map", control.TheEventManager.LastItemUsed.SurvivalName);
         water = control.TheRationManager.Water;
         Assert.Contains("way through the sewers", EndDay());
@@ -96,11 +103,13 @@ public class SurvivalTests : GameTest
     {
         SurvivalControl control = StartSurvival(events: null);
         GameSessionData.Instance.AddAvailableItem("flashlight");
+        Host("click NextButton", "click NextButton", "click PlanExpedition");
         EndDay();
+        Assert.NotEqual(ESurvivalEventType.EXPEDITION_EVENT, control.TheEventManager.SurvivalEventType);
         Host("click NextButton", "click NextButton", "click PlanExpedition");
         EndDay();
         Assert.Equal(ESurvivalEventType.EXPEDITION_EVENT, control.TheEventManager.SurvivalEventType);
-        Host("click NextButton", "click NextButton", "click ExpeditionMom");
+        Assert.Contains("Mom is in good shape for an expedition.", Host("click NextButton", "click NextButton", "click ExpeditionMom", "screen"));
         InventoryItem slot = Object.FindObjectsOfType<InventoryItem>().First(i => i.name == "Inventory1");
         for (int i = 0; i < 20 && slot.ItemName != "flashlight"; i++)
             Host("wait 0.3", "click Inventory1");
@@ -118,7 +127,10 @@ public class SurvivalTests : GameTest
         if (mom.Dead)
             Assert.Equal(EDeathReason.LOST_ON_EXPEDITION, mom.DeathReason);
         else
+        {
             Assert.Contains("Mom came back", status);
+            Assert.True(GameSessionData.Instance.IsAvailable("flashlight") || status.Contains("The flashlight broke"));
+        }
     }
 
     [Fact]
@@ -131,6 +143,8 @@ public class SurvivalTests : GameTest
             screen = EndDay();
         Assert.True(dad.Dead);
         Assert.Contains("days in the shelter", screen);
+        Assert.Contains("TitleLabel: Day " + GameSessionData.Instance.DaysSurvived, screen);
+        Assert.Contains(": Dad died of", screen);
         Assert.False(GameSessionData.Instance.CanBeLoaded);
 
         Host("click NextButton", "wait 3");

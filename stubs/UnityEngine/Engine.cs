@@ -409,6 +409,9 @@ namespace UnityEngine
             var es = Object.FindObjectOfType<EventSystems.EventSystem>();
             bool ui = (!es || es.enabled) && IsShown(go, true);
             var data = new EventSystems.PointerEventData(es) { position = Input.mousePosition, pointerPress = go };
+            // The df library sends no mouse events to the scripts of a control that takes no input.
+            var df = go.GetComponent<dfControl>();
+            bool mouse = !df || df.TakesInput;
             foreach (Component c in go.components.ToArray())
             {
                 if (!c || (c is Behaviour b && !b.isActiveAndEnabled)) continue;
@@ -417,7 +420,7 @@ namespace UnityEngine
                 if (ui && c is EventSystems.IPointerClickHandler click) click.OnPointerClick(data);
                 if (ui && c is UI.Selectable s && s.IsInteractable() && c is UI.Button button) button.onClick.Invoke();
                 if (ui && c is UI.Toggle toggle && toggle.IsInteractable()) toggle.isOn = !toggle.isOn;
-                if (c is MonoBehaviour mb && !(c is dfControl)) { Call(mb, "OnMouseDown"); Call(mb, "OnMouseUpAsButton"); Call(mb, "OnMouseUp"); }
+                if (mouse && c is MonoBehaviour mb && !(c is dfControl)) { Call(mb, "OnMouseDown"); Call(mb, "OnMouseUpAsButton"); Call(mb, "OnMouseUp"); }
                 if (c is dfControl control) control.RaiseClick();
             }
         }
