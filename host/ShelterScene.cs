@@ -33,9 +33,10 @@ public static partial class Scenes
             ShelterInteraction(ESurvivalInteractionType.REPORT_FOOD, "_parameters", new[] { "srv_info_food_header", "srv_info_soup" }));
         ShelterSpot("WaterSpot", interactionLayer, null, null,
             ShelterInteraction(ESurvivalInteractionType.REPORT_WATER, "_parameters", new[] { "srv_info_water_header", "srv_info_water" }));
+        // A family member's spot answers while a body part of them shows.
         foreach (string name in Family)
-            ShelterSpot(Capital(name) + "Spot", interactionLayer, scene.Find(name), "srv_tooltip_" + name,
-                ShelterInteraction(ESurvivalInteractionType.REPORT_CHARACTER, "_parameters", new[] { name }));
+            Set(ShelterSpot(Capital(name) + "Spot", interactionLayer, scene.Find(name), "srv_tooltip_" + name,
+                ShelterInteraction(ESurvivalInteractionType.REPORT_CHARACTER, "_parameters", new[] { name })), "_bindedItemsChildrenTest", true);
         dfControl fan = scene.Find("Fan");
         fan.Tooltip = "srv_tooltip_fan";
         ShelterSpot("FanSpot", interactionLayer, fan, null, ShelterInteraction(ESurvivalInteractionType.TOGGLE_FAN, "_delay", 1f));

@@ -118,10 +118,8 @@ public static partial class Scenes
         dfButton previous = Df<dfButton>("PrevButton", journal, false);
         previous.Click += (c, e) => control.PullState();
 
-        dfLabel tooltip1 = Df<dfLabel>("Tooltip1", null, false);
-        tooltip1.gameObject.AddComponent<dfTweenFloat>();
-        dfLabel tooltip2 = Df<dfLabel>("Tooltip2", null, false);
-        tooltip2.gameObject.AddComponent<dfTweenFloat>();
+        dfLabel tooltip1 = Tooltip("Tooltip1");
+        dfLabel tooltip2 = Tooltip("Tooltip2");
 
         var gui = (SurvivalGUI)Get(control, "_survivalGUI");
         object[] guiFields =
@@ -159,9 +157,9 @@ public static partial class Scenes
         object items = Get(control, "_itemManager");
         Item[] templates = ItemTemplates();
         Set(items, "_itemTemplates", templates);
-        // The shelter shows each kind of item; events find them by the item's name.
+        // Each kind of item has its object in the shelter, shown while the shelter holds it; events find them by the item's name.
         foreach (Item template in templates)
-            Df<dfSprite>(template.SurvivalName, scene);
+            Df<dfSprite>(template.SurvivalName, scene, false);
         Set(items, "_foodDecor", new[] { foodDecor });
         Set(items, "_waterDecor", new[] { waterDecor });
 
@@ -197,6 +195,16 @@ public static partial class Scenes
         Add<T>(sprite.gameObject, "_characterName", character);
         Add<dfDataObjectProxy>(Df<dfSprite>("Disabled", sprite, false).gameObject);
         return sprite;
+    }
+
+    /// <summary>A tooltip: shown, it fades out after two seconds and hides.</summary>
+    private static dfLabel Tooltip(string name)
+    {
+        dfLabel label = Df<dfLabel>(name, null, false);
+        var fade = Add<dfTweenFloat>(label.gameObject, "delayBeforeStarting", 2f, "startValue", 1f);
+        fade.Target = new dfComponentMemberInfo { Component = label, MemberName = "Opacity" };
+        fade.TweenCompleted += t => label.Hide();
+        return label;
     }
 
     private static void BodyPart(dfControl character, string name, string type, string flag = null, bool value = false)

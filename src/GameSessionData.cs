@@ -221,6 +221,7 @@ public class GameSessionData : MonoBehaviour, ISaveable
         int old;
         _items.TryGetValue(name, out old);
         _items[name] = old + count;
+        ShowInShelter();
     }
 
     /// <summary>
@@ -233,6 +234,7 @@ public class GameSessionData : MonoBehaviour, ISaveable
         _items[name]--;
         if (damage && CanBeDamaged(name) && !_damagedItems.Contains(name))
             _damagedItems.Add(name);
+        ShowInShelter();
         return true;
     }
 
@@ -268,6 +270,7 @@ public class GameSessionData : MonoBehaviour, ISaveable
             return null;
         string name = items[UnityEngine.Random.Range(0, items.Count)];
         _items[name]--;
+        ShowInShelter();
         return name;
     }
 
@@ -275,6 +278,17 @@ public class GameSessionData : MonoBehaviour, ISaveable
     {
         _items.Clear();
         _damagedItems.Clear();
+        ShowInShelter();
+    }
+
+    /// <summary>
+    /// The shelter in play shows what it holds now.
+    /// </summary>
+    private void ShowInShelter()
+    {
+        SurvivalControl control = GlobalTools.GetController<SurvivalControl>();
+        if (control)
+            control.ShowItems();
     }
 
     /// <summary>

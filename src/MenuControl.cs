@@ -874,6 +874,7 @@ public class MenuControl : MonoBehaviour
         switch(GameSessionData.Instance.Setup.GameType)
         {            
             case EGameType.TUTORIAL:
+                InitializeSurvivalGame();
                 GameSessionData.Instance.CustomEventsPath = "Events/Tutorial";
                 _gameLevel = "level_tutorial";
                 break;
@@ -957,7 +958,7 @@ public class MenuControl : MonoBehaviour
     private void InitializeSurvivalGame()
     {
         var Data = GameSessionData.Instance;
-        if(Data.Setup.GameType == EGameType.SURVIVAL)
+        if(Data.Setup.GameType == EGameType.SURVIVAL || Data.Setup.GameType == EGameType.TUTORIAL)
         {
             bool enableShelter = true;
             bool enableSuitcase = true;

@@ -209,6 +209,7 @@ public class SurvivalControl : MonoBehaviour
         else
             AppendCharactersStatus(status);
         _characterManager.ShowCharacters();
+        ShowItems();
 
         _survivalGUI.ResetStatus();
         _survivalGUI.SetStatusText(status.ToString());
@@ -252,6 +253,7 @@ public class SurvivalControl : MonoBehaviour
     private IEnumerator ResumeDay()
     {
         _characterManager.ShowCharacters();
+        ShowItems();
         ShowDayTitle();
         _survivalGUI.ProcessStatusText3();
         ShowRationText();
@@ -695,6 +697,15 @@ public class SurvivalControl : MonoBehaviour
     #endregion
 
     #region The shelter
+
+    /// <summary>
+    /// The shelter shows the items that it holds, and only those.
+    /// </summary>
+    public void ShowItems()
+    {
+        foreach (Item item in _itemManager.Templates)
+            _survivalGUI.ShowItem(item.SurvivalName, Data.IsAvailable(item.SurvivalName));
+    }
 
     public void ShowItem(GameObject item, bool show)
     {

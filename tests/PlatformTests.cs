@@ -16,14 +16,11 @@ public class PlatformTests : GameTest
         try
         {
             GameHost.Start();
-            Action loading = Engine.SceneBuilders["loading"];
-            Engine.SceneBuilders["loading"] = () => { loading(); new GameObject("Canvas").AddComponent<CanvasScaler>(); };
-            Engine.SceneBuilders["level_test"] = () => new GameObject("Canvas").AddComponent<CanvasScaler>();
             Engine.Step();
             Assert.Equal("loading", SceneManager.GetActiveScene().name);
             Assert.Equal(0f, Find<CanvasScaler>("Canvas").matchWidthOrHeight);
 
-            SceneManager.LoadScene("level_test");
+            SceneManager.LoadScene("main_menu");
             Engine.Step();
             Assert.Equal(1f, Find<CanvasScaler>("Canvas").matchWidthOrHeight);
         }
@@ -31,7 +28,6 @@ public class PlatformTests : GameTest
         {
             Screen.width = width;
             Screen.height = height;
-            Engine.SceneBuilders.Remove("level_test");
         }
     }
 

@@ -152,6 +152,7 @@ public class ScavengeTests : GameTest
         Assert.Equal(1, data.FoodCollected);
         Assert.Equal(1, data.WaterCollected);
         Assert.Equal(new[] { "radio" }, data.GetAvailableItems());
+        Assert.DoesNotContain("Tooltip1", Host("wait 3", "click HideJournalButton", "wait 1.5", "click MapSpot", "screen"));
         Assert.False(data.EnableShelter);
         Assert.Equal(1, Settings.Data.PlayerProfile.GetRecord<int>("SurvivedScavenge"));
         Assert.Equal(3, Settings.Data.PlayerProfile.GetRecord<int>("TotalItemsCollected"));

@@ -25,6 +25,8 @@ public class ShelterTests : GameTest
         Assert.Contains("Tooltip2: Soup cans: " + control.TheRationManager.FoodWithConsumption, food);
         control.TheCharacterManager.GetCharacter("dad").Sick = true;
         Assert.Contains("Tooltip2: Sick", Host("click DadSpot", "screen"));
+        control.TheCharacterManager.GetCharacter("mom").Hide();
+        Assert.DoesNotContain("Tooltip1: Mom", Host("click MomSpot", "screen"));
         Host("click LightsSpot");
         Assert.False(Find<dfControl>("Lights").IsVisible);
         Host("wait 0.5");
@@ -37,6 +39,7 @@ public class ShelterTests : GameTest
         Assert.Contains(shelf, Host("wait 1.1", "click ShelfSpot", "screen"));
         Host("click PipesSpot");
         Assert.NotNull(GameObject.Find("Sound PipesRattle"));
+        control.Data.AddAvailableItem("map");
         Host("click MapSpot");
         Assert.True(Find<dfControl>("marker").IsVisible);
         Assert.Equal(7, control.TheEventManager.NextExpeditionReturnChanceBonus);
@@ -51,6 +54,7 @@ public class ShelterTests : GameTest
         }
         Host("wait 1.1", "click RadioSpot");
         Assert.Null(GameObject.Find("Sound RadioStatic"));
+        Assert.DoesNotContain("Tooltip1", Host("wait 3", "screen"));
     }
 
     [Fact]
@@ -111,6 +115,7 @@ public class ShelterTests : GameTest
 
         // The tutorial's days run to its end, whatever is decided; whoever is in the shelter lives through them.
         var family = control.TheCharacterManager.GetCharacters().Where(c => !c.Dead).Select(c => c.Name).ToList();
+        Assert.True(family.Count > 1 && control.TheRationManager.Food > 0 && control.TheRationManager.Water > 0);
         for (int i = 0; i < 60 && SceneManager.GetActiveScene().name == "level_tutorial"; i++)
         {
             GameObject yes = GameObject.Find("ButtonYes");
@@ -119,7 +124,6 @@ public class ShelterTests : GameTest
             Host("click NextButton", "wait 1.5");
         }
         Assert.Equal("conclusion", SceneManager.GetActiveScene().name);
-        Assert.NotEmpty(family);
         Assert.All(family, name => Assert.True(GameSessionData.Instance.Conclusion.HasSurvived(name)));
     }
 }
