@@ -24,7 +24,7 @@ public static partial class Scenes
     {
         ("Soup", "food", 1), ("Water", "water", 1), ("Son", "son", 2), ("Radio", "radio", 1),
         ("Mom", "mom", 3), ("Suitcase", "suitcase", 1), ("Gasmask", "gasmask", 1), ("Daughter", "daughter", 2),
-        ("Medkit", "medkit", 1), ("Soup2", "food", 1), ("Water2", "water", 1), ("Flashlight", "flashlight", 1),
+        ("Medkit", "firstaid", 1), ("Soup2", "food", 1), ("Water2", "water", 1), ("Flashlight", "flashlight", 1),
     };
 
     /// <summary>
@@ -55,13 +55,20 @@ public static partial class Scenes
                 "_iconName", "icon_" + HouseItems[i].SurvivalName, "_weight", HouseItems[i].Weight);
         }
 
+        // A crate stands in the hall halfway from the player to the first item: walked into, it is pushed, and breaks after enough hits.
+        GameObject crate = Obj("Crate");
+        crate.transform.position = new Vector3(0f, 0.5f, 3.5f);
+        Add<BoxCollider>(crate);
+        Add<Rigidbody>(crate);
+        Add<DestructionEffector>(crate);
+
         GameObject player = Obj("Player");
         player.transform.position = ScavengeStart;
         var animator = Add<Animator>(player);
         var inventory = Add<PlayerInventory>(player, "_maxWeight", 4, "_freeSlotIcon", "slot_free", "_blockedSlotIcon", string.Empty);
         var movement = Add<PlayerMovement>(player, "_gameCameraController", rig,
             "_currentRunTrail1", Add<ParticleSystem>(Obj("RunTrail1", player)), "_currentRunTrail2", Add<ParticleSystem>(Obj("RunTrail2", player)),
-            "_collisionEffect", Add<ParticleSystem>(Obj("CollisionEffect", player, false)),
+            "_collisionEffect", Add<ParticleSystem>(Obj("CollisionEffect", player, false)), "_pushEnabled", true,
             "_camInputManager", camInput, "_camTPPInput", tppInput, "_camTPPConfig", tppConfig,
             "animator", animator, "characterController", Add<CharacterController>(player));
         var interaction = Add<PlayerInteraction>(player, "_inventory", inventory, "_animator", animator, "_shelterDoor", shelter.transform);

@@ -135,13 +135,14 @@ public class ScavengeTests : GameTest
     [Fact]
     public void AFullGameGoesToTheShelterWithWhatWasBroughtIn()
     {
-        LoadLevel(EGameType.FULL, 30);
+        LoadLevel(EGameType.FULL, 40);
         Grab("Soup");
         Grab("Water");
         Grab("Son");
         WalkTo(1f);
         Host("wait 1");
         Grab("Radio");
+        Grab("Medkit");
         WalkTo(1f);
         WaitFor(() => SceneManager.GetActiveScene().name == "level_survival");
 
@@ -151,11 +152,31 @@ public class ScavengeTests : GameTest
         Assert.Equal(1, data.FamilyMembersCollected);
         Assert.Equal(1, data.FoodCollected);
         Assert.Equal(1, data.WaterCollected);
-        Assert.Equal(new[] { "radio" }, data.GetAvailableItems());
-        Assert.DoesNotContain("Tooltip1", Host("wait 3", "click HideJournalButton", "wait 1.5", "click MapSpot", "screen"));
+        Assert.Equal(new[] { "radio", "firstaid" }, data.GetAvailableItems());
+        Host("wait 3");
+        Find<RationsCharacter>("RationsDad").DoActivateMedkit();
+        Assert.Equal("dad", Object.FindObjectOfType<SurvivalControl>().TheRationManager.MedkitTarget?.Name);
+        Assert.DoesNotContain("Tooltip1", Host("click HideJournalButton", "wait 1.5", "click MapSpot", "screen"));
         Assert.False(data.EnableShelter);
         Assert.Equal(1, Settings.Data.PlayerProfile.GetRecord<int>("SurvivedScavenge"));
-        Assert.Equal(3, Settings.Data.PlayerProfile.GetRecord<int>("TotalItemsCollected"));
+        Assert.Equal(4, Settings.Data.PlayerProfile.GetRecord<int>("TotalItemsCollected"));
+    }
+
+    [Fact]
+    public void WalkingIntoTheCratePushesItAndBreaksItAfterEnoughHits()
+    {
+        LoadLevel(EGameType.SCAVENGE);
+        Rigidbody crate = Find<Rigidbody>("Crate");
+        WalkTo(4.5f);
+        Assert.True(crate.velocity.z > 0f);
+        Assert.Equal(1, Settings.Data.PlayerProfile.GetRecord<int>("Collisions"));
+        for (int i = 0; i < 5 && crate; i++)
+        {
+            WalkTo(2f);
+            WalkTo(4.5f);
+        }
+        Assert.Null(GameObject.Find("Crate"));
+        Assert.Equal(3, Settings.Data.PlayerProfile.GetRecord<int>("Collisions"));
     }
 
     [Fact]

@@ -1,5 +1,6 @@
 // Stand-in for the engine's physics, animation and particles: plain holders. A CharacterController
-// moves its object by the speed it is given each frame; there are no collisions.
+// moves its object by the speed it is given each frame, and a move into another collider's bounds
+// reports the hit (OnControllerColliderHit); nothing stops or moves a body.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -47,6 +48,11 @@ namespace UnityEngine
         {
             velocity = new Vector3(speed.x, 0f, speed.z);
             transform.position += velocity * Time.deltaTime;
+            if (velocity != Vector3.zero)
+                foreach (Collider other in Object.FindObjectsOfType<Collider>())
+                    if (other != this && other.enabled && !other.isTrigger && bounds.Intersects(other.bounds))
+                        gameObject.SendMessage("OnControllerColliderHit", new ControllerColliderHit { collider = other, moveDirection = velocity.normalized },
+                            SendMessageOptions.DontRequireReceiver);
             return true;
         }
     }
