@@ -218,10 +218,6 @@ public class SurvivalControl : MonoBehaviour
 
         ShowRationText();
 
-        // The day before's decision panel goes; the new event shows its own.
-        _survivalGUI.ShowEventYesNoDecisionPanel(false);
-        _survivalGUI.ShowEventItemDecisionPanel(false, false, null, false, false);
-        _survivalGUI.ShowEventExpeditionPanel(false, false, null);
         if (firstDay)
             _eventManager.SelectEvent(true, true, data.DaysSurvived, true);
         else
@@ -359,6 +355,10 @@ public class SurvivalControl : MonoBehaviour
 
         _survivalGUI.ClearStatusText();
         _eventManager.ResetAddedAndRemoved();
+        // The day's decision panel goes with its event; the next event shows its own.
+        _survivalGUI.ShowEventYesNoDecisionPanel(false);
+        _survivalGUI.ShowEventItemDecisionPanel(false, false, null, false, false);
+        _survivalGUI.ShowEventExpeditionPanel(false, false, null);
         SendExpedition();
         _eventManager.ExecuteEvent(Data.DaysSurvived, false, true);
         _rationManager.Consume();

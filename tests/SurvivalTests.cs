@@ -96,6 +96,7 @@ public class SurvivalTests : GameTest
         water = control.TheRationManager.Water;
         Assert.Contains("way through the sewers", EndDay());
         Assert.Equal(water + 2, control.TheRationManager.Water);
+        Assert.False(Find<dfControl>("ItemPanel3").IsVisible);
     }
 
     [Fact]
