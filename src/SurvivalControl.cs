@@ -671,7 +671,7 @@ public class SurvivalControl : MonoBehaviour
     }
 
     /// <summary>
-    /// The day's timer fades in and out with the scene; the scene animates it.
+    /// SurvivalGUI.ShowTimer calls these as the day's timer shows and hides; nothing else listens for them.
     /// </summary>
     public void InvokeTimerFadeIn()
     {
