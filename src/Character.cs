@@ -875,7 +875,7 @@ public class Character : ISaveable
 	
 	public bool HasInInventory(Item item)
 	{
-		return HasInInventory(item.Name);
+		return HasInInventory(item.SurvivalName);
 	}
 
 	public void Hide()

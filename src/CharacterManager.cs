@@ -237,7 +237,7 @@ public class CharacterManager : ISaveable
             var charC = GetControlChar(i);
             if (charC == null)
             {
-                break;
+                continue;
             }
 
             if (charC.Name == c.Name)

@@ -46,11 +46,12 @@ public class CompactLoading : MonoBehaviour
     }
 
     /// <summary>
-    /// Shows the overlay again and clears I. The frame counter is already spent, so Update no
-    /// longer hides it.
+    /// Shows the overlay again and clears I. The frame counter is spent, so Update no longer
+    /// hides it.
     /// </summary>
     public void Use()
     {
+        _updatesCount = 0;
         Show();
         this.gameObject.SetActive(true);
         I = null;

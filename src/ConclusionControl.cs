@@ -108,7 +108,7 @@ public class ConclusionControl : MonoBehaviour
 		}
 		if (!string.IsNullOrEmpty(soundToPlay))
 		{
-			GlobalTools.PlaySound(soundToPlay, false, 0f, float.MaxValue, float.MaxValue, null);
+			_jingle = GlobalTools.PlaySound(soundToPlay, false, 0f, float.MaxValue, float.MaxValue, null);
 		}
 	}
 

@@ -118,6 +118,7 @@ public class EventEffect
 				_target = effect.Target;
 				_action = effect.Action;
 				_value = effect.Value;
+				_flagValue = effect._flagValue;
 				_chance = effect.Chance;
 				_exclusive = effect.Exclusive;
 				_description = effect.Description;
@@ -912,8 +913,8 @@ public class EventEffect
 		private bool SetGone(bool protection)
 		{
 			bool	gone = Convert.ToBoolean(_value);
-			// Protection blocks only the clearing of Gone; setting Gone still goes through.
-			if (protection && !gone)
+			// Protection blocks only the setting of Gone; bringing a survivor back still goes through.
+			if (protection && gone)
 			{
 				return false;
 			}

@@ -101,7 +101,7 @@ public class EventInitializer
 
 		StringBuilder descriptionBuilder = new StringBuilder();
 		bool forceWater=false;
-		for(int i=0; i < quantity; i++)
+		for(int i=0; i < quantity && items.Count > 0; i++)
 		{
 			//First item must be available to player.
 			int lootIndex = UnityEngine.Random.Range(0,items.Count);
@@ -135,6 +135,9 @@ public class EventInitializer
 			// Removing the chosen reward keeps it from also being picked as the item to give up.
 			if(lootIndex >= 0)
 				items.RemoveAt(lootIndex);
+			// With no item left to give up, no trade is made.
+			if(items.Count == 0)
+				break;
 			
 			//Second Item can be anything.
 			int offerIndex = UnityEngine.Random.Range(0,items.Count);

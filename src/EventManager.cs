@@ -1037,7 +1037,7 @@ public class EventManager : ISaveable
 			if ( events != null && !string.IsNullOrEmpty(tag1) )
 			{
 				evt = events.Find((SurvivalEvent x) => x.TestTag(tag1) && ( string.IsNullOrEmpty(tag2) || x.TestTag(tag2) ) && ( string.IsNullOrEmpty(tag3) || x.TestTag(tag3) )  );
-				if ( evt != null )
+				if ( evt != null && remove )
 				{
 					events.Remove( evt );
 				}
@@ -1493,7 +1493,7 @@ public class EventManager : ISaveable
 				} else if ( this._goalFailed )
 				{
 					outroParameters.Add( "nogoal" );
-					if ( _endCountdownActive && _endCountdownVal == 0 )
+					if ( _endCountdownActive && _endCountdownVal <= 0 )
 					{
 						outroParameters.Add( "countdown" );
 					}

@@ -41,7 +41,7 @@ public class InputHandler : MonoBehaviour
         _activeControlSetup.Clear();
         foreach (string control in Settings.Data.Controls.Keys)
         {
-            if (control.Contains(tag))
+            if (control.StartsWith(tag) && control.Length > tag.Length)
             {
                 int firstIndex = tag.Length + 1;
                 _activeControlSetup.Add(control.Substring(tag.Length + 1, control.Length - firstIndex), Settings.Data.Controls[control]);

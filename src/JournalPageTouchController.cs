@@ -150,6 +150,7 @@ public class JournalPageTouchController : MonoBehaviour
     private void SurvivalController_ShowTheJournalTemp()
     {
         _hidingJournal = false;
+        control.MouseDown -= Control_MouseDown_ToShow;
         var myP = this.control.transform;
         _storedScale = Mathf.Clamp(_storedScale, MinScale, MaxScale);
         
@@ -183,7 +184,9 @@ public class JournalPageTouchController : MonoBehaviour
 
     private System.Collections.IEnumerator AllowMouseDownToShow(float duration) {
         yield return new WaitForSeconds(duration);
-        control.MouseDown += Control_MouseDown_ToShow;
+        control.MouseDown -= Control_MouseDown_ToShow;
+        if (_hidingJournal)
+            control.MouseDown += Control_MouseDown_ToShow;
     }
 
     private void Control_MouseDown_ToShow(dfControl control, dfMouseEventArgs mouseEvent)

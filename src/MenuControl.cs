@@ -120,8 +120,8 @@ public class MenuControl : MonoBehaviour
 
     private void Start()
     {
-        // ReloadMenu is added here and removed only in ReloadMenuDelayed, so every settings update
-        // from now on triggers a full scene reload.
+        // ReloadMenu is added here and removed in ReloadMenuDelayed or OnDestroy, so every settings
+        // update while the menu stands triggers a full scene reload.
         Settings.Data.OnSettingsUpdated += ReloadMenu;
         Settings.Data.LocalizationManager.Bind(Settings.Data.CurrentLanguageCode);
         GameSessionData.Instance.Reset();
@@ -160,6 +160,11 @@ public class MenuControl : MonoBehaviour
     {
         _buttonPanel.LanguageCustomize(Settings.Data.CurrentLanguageCode);
         _difficultyPanel.LanguageCustomize(Settings.Data.CurrentLanguageCode);
+    }
+
+    private void OnDestroy()
+    {
+        Settings.Data.OnSettingsUpdated -= ReloadMenu;
     }
 
     /// <summary>
@@ -797,8 +802,11 @@ public class MenuControl : MonoBehaviour
     /// </summary>
     public void ExitGame()
     {
-        _endAction = EMenuEndAction.EXIT_GAME;
-        StartCoroutine(EndMenu());
+        if (_endAction != EMenuEndAction.EXIT_GAME)
+        {
+            _endAction = EMenuEndAction.EXIT_GAME;
+            StartCoroutine(EndMenu());
+        }
     }
 
     private void DoExitGame()

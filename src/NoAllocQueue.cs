@@ -18,7 +18,7 @@ public class NoAllocQueue<T> {
     // A null item always reports false.
     if (item == null)
       return false;
-    for (int index = 0; index < this.array.Length; ++index) {
+    for (int index = this.startingPos; index < this.startingPos + this.Count; ++index) {
       if ((object) this.array[index] != null && this.array[index].Equals((object) item))
         return true;
     }
@@ -26,10 +26,17 @@ public class NoAllocQueue<T> {
   }
 
   public void Enqueue(T item) {
-    // Grows whenever the tail reaches the array end, even with free slots at the front. For
-    // example, length 4, start 3, count 1 becomes length 8 with the item moved to index 0.
-    if (this.startingPos + this.Count >= this.array.Length)
-      this.Grow();
+    // When the tail reaches the array end, the items move to the front if slots are free there,
+    // else the array grows. For example, length 4, start 3, count 1 keeps length 4 with the item
+    // moved to index 0.
+    if (this.startingPos + this.Count >= this.array.Length) {
+      if (this.Count < this.array.Length) {
+        Array.Copy((Array) this.array, this.startingPos, (Array) this.array, 0, this.Count);
+        Array.Clear((Array) this.array, this.Count, this.startingPos);
+        this.startingPos = 0;
+      } else
+        this.Grow();
+    }
     this.array[this.startingPos + this.Count++] = item;
   }
 

@@ -172,12 +172,12 @@ public class PauseMenuControl : MonoBehaviour
     {
         if (!_exit)
         {
-            if (_inputManager)
-                _inputManager.enabled = false;
-
             // This must run before _exit is set below, because HandlePause does nothing once _exit
             // is true. It puts time scale and sound back to the unpaused state.
             if (_paused) HandlePause();
+
+            if (_inputManager)
+                _inputManager.enabled = false;
 
             if (gameFlow != null)
                 StartCoroutine(GUIHelper.DoCircleFade(false, 1f, 0f, false, true, gameFlow.ExitGame, false, null));

@@ -383,9 +383,11 @@ public class PlayerMovement : MonoBehaviour
             _currentRunTrail1.loop = false;
 			_currentRunTrail1.enableEmission = false;
 			_currentRunTrail1.Stop();
+			_currentRunTrail1.gameObject.SetActive(false);
             _currentRunTrail2.loop = false;
 			_currentRunTrail2.enableEmission = false;
 			_currentRunTrail2.Stop();
+			_currentRunTrail2.gameObject.SetActive(false);
 		}
 	}
 

@@ -163,6 +163,7 @@ public class RationManager : ISaveable {
             ShowRation (_waterSlots, _shownWater, false, _shownWater[i]);
         }
 
+        ShowRation( _waterSlots, _shownWater, !Mathf.Approximately(tempWater - Mathf.Floor(tempWater), 0), _specialWaterSlot, false );
 	}
 	
     GameObject AssignSlot( GameObject[] availableSlots, List<GameObject> usedSlots, GameObject forcedSlot )

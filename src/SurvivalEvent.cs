@@ -395,7 +395,7 @@ public class SurvivalEvent : ScriptableObject
 					// and only when the caller asks for it.
 					if( useDescriptionIfEffects && lineCount == 0 )
 					{
-						gui.StatusText.Append( Settings.Data.LocalizationManager.GetValue( GetRandomDescription() ) );
+						gui.StatusText.Append( GetRandomDescription() );
 						SurvivalGUI.AddLineBreak( gui.StatusText, 2 );
 					}
 
@@ -443,7 +443,7 @@ public class SurvivalEvent : ScriptableObject
 				{
 					if( useDescriptionIfEffects && lineCount == 0 )
 					{
-						gui.StatusText.Append( Settings.Data.LocalizationManager.GetValue( GetRandomDescription() ) );
+						gui.StatusText.Append( GetRandomDescription() );
 						SurvivalGUI.AddLineBreak( gui.StatusText, 2 );
 					}
 

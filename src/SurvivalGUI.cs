@@ -1173,9 +1173,9 @@ public class SurvivalGUI : ISaveable
 	{
 		if (sb != null && sb.Length > 0)
 		{
-			int startIndex = sb.Length - 1 - ("<br>".Length * count);
+			int startIndex = sb.Length - ("<br>".Length * count);
 
-			if (startIndex > 0)
+			if (startIndex >= 0)
 			{
 				sb.Replace("<br>", string.Empty, startIndex, "<br>".Length * count);
 			}

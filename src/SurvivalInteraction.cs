@@ -89,6 +89,7 @@ public class SurvivalInteraction
 	private const string SUPPLY_REPORT_FORMAT_OUTRO_ARGS = "{0}\n";
 	private const string ACH_EVENT_ID = "Pankrowa";
 	private const string ACH_ID = "ACH_PAN_KROWA";
+	private const int MAX_TEXT_ROLLS = 16;
 	#endregion
 
 	/// <summary>
@@ -230,18 +231,18 @@ public class SurvivalInteraction
 	}
 
 	/// <summary>
-	/// Rolls again whenever the localized text equals the last shown text, so the same line never
-	/// appears twice in a row.
+	/// Rolls again, up to MAX_TEXT_ROLLS times, while the localized text equals the last shown text,
+	/// so the same line seldom appears twice in a row and a collection of one line still gives it.
 	/// </summary>
-	private static string GetRandomText(SurvivalInteraction interaction)
+	private static string GetRandomText(SurvivalInteraction interaction, int roll = 1)
 	{
 		if(interaction.TextData != null)
 		{
 			TextEntry entry = interaction.TextData.GetRandomText();
 			string result = Settings.Data.LocalizationManager.GetValue(entry.Text);
-			if(result == interaction.LastResult)
+			if(result == interaction.LastResult && roll < MAX_TEXT_ROLLS)
 			{
-				return GetRandomText(interaction);
+				return GetRandomText(interaction, roll + 1);
 			}
 			return result;
 		}

@@ -59,7 +59,8 @@ public class BootTests : GameTest
             Assert.Equal(Signature("YOUR_SECRET_KEY" + report["Condition"] + report["StackTrace"]), report["Signature"]);
 
             received = listener.GetContextAsync();
-            Debug.LogError("a logged error");
+            await Task.Run(() => Debug.LogError("a logged error"));
+            Engine.Step();
             report = await Receive(received);
             Assert.Equal("a logged error", report["Condition"]);
         }

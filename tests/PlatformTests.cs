@@ -45,6 +45,9 @@ public class PlatformTests : GameTest
         var watch = UnityEngine.Object.FindObjectOfType<Watch>();
         Vector2 end = ((dfTweenVector2)SceneKit.Get(watch, "_watchShowAnim")).EndValue;
         Assert.Equal((Vector2)SceneKit.Get(watch, "defaultPosition") - new Vector2(50, 0), end);
+        Input.deviceOrientation = DeviceOrientation.LandscapeLeft;
+        Host("wait 0.1");
+        Assert.Equal(SceneKit.Get(watch, "defaultPosition"), ((dfTweenVector2)SceneKit.Get(watch, "_watchShowAnim")).EndValue);
 
         data.Setup = GameSetup.LoadGameSetup(EGameType.TUTORIAL)[0];
         data.CustomEventsPath = "Events/Tutorial";

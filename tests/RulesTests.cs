@@ -16,10 +16,10 @@ public class RulesTests : GameTest
         return condition.Test(null, null, false);
     }
 
-    private static bool Effect(EEventEffectAction action, string target = "", int value = 0)
+    private static bool Effect(EEventEffectAction action, string target = "", int value = 0, bool protection = false)
     {
         var effect = JsonUtility.FromJson<EventEffect>("{\"_action\":\"" + action + "\",\"_value\":" + value + ",\"_target\":\"" + target + "\"}");
-        return effect.Execute(false);
+        return effect.Execute(false, protection);
     }
 
     private static object Field(object target, string name)
@@ -73,6 +73,56 @@ public class RulesTests : GameTest
         Assert.True(mom.Hurt);
         Assert.True(Effect(EEventEffectAction.SET_DEAD, "son", 1));
         Assert.False(Effect(EEventEffectAction.SET_HURT, "son", 1));
+
+        // Protection keeps a survivor from being sent away, as it keeps them from being killed.
+        Assert.False(Effect(EEventEffectAction.SET_GONE, "mom", 1, protection: true));
+        Assert.False(mom.Gone);
+        Assert.True(Effect(EEventEffectAction.SET_GONE, "mom", 1));
+        Assert.True(mom.Gone);
+
+        var copy = new EventEffect();
+        copy.CopyFrom(JsonUtility.FromJson<EventEffect>("{\"_action\":\"SET_FLAG_INT\",\"_target\":\"copied\",\"_flagValue\":\"5\"}"));
+        copy.Execute(false);
+        Assert.Equal(5, control.TheEventManager.GetFlag<int>("copied"));
+    }
+
+    [Fact]
+    public void ATradeOrAShelfTextWithTooFewToChooseFromStillEnds()
+    {
+        SurvivalControl control = SurvivalTests.StartSurvival(events: null);
+        var trade = JsonUtility.FromJson<EventInitializer>("{\"_initializerType\":\"TRADE_BARTER\",\"_parameters\":[\"2\",\"fmt\",\"radio\"]}");
+        var evt = ScriptableObject.CreateInstance<SurvivalEvent>();
+        trade.Run(evt);
+        Assert.Empty(evt.SuccessEffects);
+
+        var shelf = JsonUtility.FromJson<SurvivalInteraction>("{\"_interactionType\":\"GET_RANDOM_TEXT\",\"_textData\":{\"_entries\":[{\"_text\":\"srv_shelf_manual\",\"_params\":[]}]}}");
+        var text = new System.Text.StringBuilder();
+        shelf.Run(new System.Text.StringBuilder(), text);
+        shelf.Run(new System.Text.StringBuilder(), text);
+        Assert.Equal(shelf.LastResult + shelf.LastResult, text.ToString());
+    }
+
+    [Fact]
+    public void TrailingLineBreaksComeOffTheStatus()
+    {
+        var status = new System.Text.StringBuilder("Dad went mad.<br><br><br>");
+        SurvivalGUI.RemoveLineBreak(status, 3);
+        Assert.Equal("Dad went mad.", status.ToString());
+    }
+
+    [Fact]
+    public void TheQueueHoldsOnlyWhatWasEnqueuedAndReusesItsSlots()
+    {
+        var queue = new NoAllocQueue<int>();
+        Assert.False(queue.Contains(0));
+        for (int i = 1; i <= 100; i++)
+        {
+            queue.Enqueue(i);
+            queue.Enqueue(-i);
+            Assert.Equal(i, queue.Dequeue());
+            Assert.Equal(-i, queue.Dequeue());
+        }
+        Assert.Equal(4, ((int[])Field(queue, "array")).Length);
     }
 
     [Fact]

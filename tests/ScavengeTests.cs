@@ -97,6 +97,13 @@ public class ScavengeTests : GameTest
         Assert.Equal(z, Player.position.z);
         Host("hold S", "wait 0.5", "release S");
         Assert.InRange(Player.position.z, z - 2.7f, z - 2.5f);
+
+        // At full speed the smoke trails play, and again after a stop.
+        PlayerMovement movement = Object.FindObjectOfType<PlayerMovement>();
+        movement.EnableLimitedMove(false, true);
+        var trail = (ParticleSystem)SceneKit.Get(movement, "_currentRunTrail1");
+        Host("hold UpArrow", "wait 0.3", "release UpArrow", "wait 0.3", "hold UpArrow", "wait 0.3");
+        Assert.True(trail.isPlaying);
     }
 
     [Fact]

@@ -21,7 +21,6 @@ namespace Assets.Scripts.Utils
 		// Use this for initialization
 		void Start()
 		{
-			Destroy(this);
 			CurrentOrientation = DeviceOrientation.Unknown;
 		}
 

@@ -1,6 +1,7 @@
 using Loading;
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Text;
@@ -28,6 +29,12 @@ namespace Assets.Scripts.Utils
         [SerializeField]
         private string secretKey = "YOUR_SECRET_KEY";
 
+        /// <summary>
+        /// Logged errors wait here for Update: they may come from any thread, and a report is sent
+        /// from the main thread.
+        /// </summary>
+        private ConcurrentQueue<string[]> loggedErrors = new ConcurrentQueue<string[]>();
+
         public static ErrorReporter I { get { return instance; } }
 
         public void SendRaport(string condition, string stackTrace)
@@ -47,6 +54,13 @@ namespace Assets.Scripts.Utils
         {
             Loader.OnLoadDone += Loader_OnLoadDone;
             Loader.OnLoadReady += Loader_OnLoadReady;
+        }
+
+        private void Update()
+        {
+            string[] error;
+            while (loggedErrors.TryDequeue(out error))
+                SendRaport(error[0], error[1]);
         }
 
         private void Loader_OnLoadReady(string levelName, float progress, bool complete)
@@ -95,7 +109,7 @@ namespace Assets.Scripts.Utils
             {
                 case LogType.Error:
                 case LogType.Exception:
-                    SendRaport(condition, stackTrace);
+                    loggedErrors.Enqueue(new[] { condition, stackTrace });
                     break;
             }
         }        

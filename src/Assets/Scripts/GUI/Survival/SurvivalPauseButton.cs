@@ -48,6 +48,7 @@ namespace Assets.Scripts.GUI.Survival
 
 		private void _survivalControl_OnDayEnd()
 		{
+			StopAllCoroutines();
 			StartCoroutine(SetIinteractable(0, false));
 		}
 
@@ -83,7 +84,7 @@ namespace Assets.Scripts.GUI.Survival
 
 		public void OnPointerUp(PointerEventData eventData)
 		{
-			_inputManger.enabled = true;
+			_inputManger.enabled = _button.interactable;
 		}
 
 		#endregion
