@@ -43,11 +43,11 @@ public class PlatformTests : GameTest
         SceneManager.LoadScene("level_scavenge_house");
         Host("wait 0.1");
         var watch = UnityEngine.Object.FindObjectOfType<Watch>();
-        Vector2 end = ((dfTweenVector2)SceneKit.Get(watch, "_watchShowAnim")).EndValue;
-        Assert.Equal((Vector2)SceneKit.Get(watch, "defaultPosition") - new Vector2(50, 0), end);
+        var show = (dfTweenVector2)SceneKit.Get(watch, "_watchShowAnim");
+        Assert.Equal((Vector2)SceneKit.Get(watch, "defaultPosition") - new Vector2(50, 0), show.EndValue);
         Input.deviceOrientation = DeviceOrientation.LandscapeLeft;
         Host("wait 0.1");
-        Assert.Equal(SceneKit.Get(watch, "defaultPosition"), ((dfTweenVector2)SceneKit.Get(watch, "_watchShowAnim")).EndValue);
+        Assert.Equal(SceneKit.Get(watch, "defaultPosition"), show.EndValue);
 
         data.Setup = GameSetup.LoadGameSetup(EGameType.TUTORIAL)[0];
         data.CustomEventsPath = "Events/Tutorial";

@@ -89,7 +89,7 @@ public class RulesTests : GameTest
     [Fact]
     public void ATradeOrAShelfTextWithTooFewToChooseFromStillEnds()
     {
-        SurvivalControl control = SurvivalTests.StartSurvival(events: null);
+        SurvivalTests.StartSurvival(events: null);
         var trade = JsonUtility.FromJson<EventInitializer>("{\"_initializerType\":\"TRADE_BARTER\",\"_parameters\":[\"2\",\"fmt\",\"radio\"]}");
         var evt = ScriptableObject.CreateInstance<SurvivalEvent>();
         trade.Run(evt);
