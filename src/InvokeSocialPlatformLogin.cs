@@ -4,7 +4,7 @@ using GooglePlayGames.OurUtils;
 
 public class InvokeSocialPlatformLogin : MonoBehaviour {
   bool askedAlready = false;
-  bool saveAlredy = false;
+  bool savedAlready = false;
 
   void Awake() {
     UnityEngine.SceneManagement.SceneManager.sceneLoaded += SceneManager_sceneLoaded;
@@ -22,23 +22,23 @@ public class InvokeSocialPlatformLogin : MonoBehaviour {
   /// Login runs once, on the first load of "loading". After that, statistics are saved on reaching
   /// "main_menu", once per visit; loading any other scene allows the next save.
   /// </summary>
-  private void SceneManager_sceneLoaded(UnityEngine.SceneManagement.Scene arg0, UnityEngine.SceneManagement.LoadSceneMode arg1) {
+  private void SceneManager_sceneLoaded(UnityEngine.SceneManagement.Scene scene, UnityEngine.SceneManagement.LoadSceneMode mode) {
     if (askedAlready) {
-      if (arg0.name == "main_menu") {
-        if (!saveAlredy) {
+      if (scene.name == "main_menu") {
+        if (!savedAlready) {
           Settings.Data.PlayerProfile.SavesStatistics();
           GameSessionData.Instance.Setup = null;
-          saveAlredy = true;
+          savedAlready = true;
         }
       } else {
-        saveAlredy = false;
+        savedAlready = false;
       }
       return;
     }
 
-    if (arg0.name == "loading") {
-      // Setting saveAlredy here keeps the first "main_menu" load after login from saving.
-      saveAlredy = askedAlready = true;
+    if (scene.name == "loading") {
+      // Setting savedAlready here keeps the first "main_menu" load after login from saving.
+      savedAlready = askedAlready = true;
       GameSessionData.Instance.Setup = null;
       Settings.Data.PlayerProfile.InvokeSocialPlatformLogin();
     }

@@ -1178,7 +1178,7 @@ public class MenuControl : MonoBehaviour
         }
         catch (System.Exception e)
         {
-            ErrorReporter.I.SendRaport(e.Message, e.StackTrace);
+            ErrorReporter.I.SendReport(e.Message, e.StackTrace);
         }
     }
 

@@ -19,7 +19,7 @@ public class NoAllocQueue<T> {
     if (item == null)
       return false;
     for (int index = this.startingPos; index < this.startingPos + this.Count; ++index) {
-      if ((object) this.array[index] != null && this.array[index].Equals((object) item))
+      if (this.array[index] != null && this.array[index].Equals(item))
         return true;
     }
     return false;
@@ -31,8 +31,8 @@ public class NoAllocQueue<T> {
     // moved to index 0.
     if (this.startingPos + this.Count >= this.array.Length) {
       if (this.Count < this.array.Length) {
-        Array.Copy((Array) this.array, this.startingPos, (Array) this.array, 0, this.Count);
-        Array.Clear((Array) this.array, this.Count, this.startingPos);
+        Array.Copy(this.array, this.startingPos, this.array, 0, this.Count);
+        Array.Clear(this.array, this.Count, this.startingPos);
         this.startingPos = 0;
       } else
         this.Grow();
@@ -43,23 +43,23 @@ public class NoAllocQueue<T> {
   public T Dequeue() {
     if (this.Count == 0)
       throw new InvalidOperationException();
-    T obj = this.array[this.startingPos];
+    T item = this.array[this.startingPos];
     this.array[this.startingPos++] = default(T);
     --this.Count;
-    return obj;
+    return item;
   }
 
   private void Grow() {
-    T[] objArray = this.array;
+    T[] oldArray = this.array;
     this.array = new T[this.array.Length * 2];
-    Array.Copy((Array) objArray, this.startingPos, (Array) this.array, 0, this.Count);
+    Array.Copy(oldArray, this.startingPos, this.array, 0, this.Count);
     this.startingPos = 0;
   }
 
   private void Shrink() {
-    T[] objArray = this.array;
+    T[] oldArray = this.array;
     this.array = new T[this.array.Length / 2];
-    Array.Copy((Array) objArray, this.startingPos, (Array) this.array, 0, this.Count);
+    Array.Copy(oldArray, this.startingPos, this.array, 0, this.Count);
     this.startingPos = 0;
   }
 }

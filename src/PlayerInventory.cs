@@ -149,10 +149,10 @@ public class PlayerInventory : MonoBehaviour
 		_item2 = _freeSlotIcon;
 		_item3 = _freeSlotIcon;
 		_item4 = _freeSlotIcon;
-		_item1Opacity = 1f;
-		_item2Opacity = 1f;
-		_item3Opacity = 1f;
-		_item4Opacity = 1f;
+		_item1Opacity = FULL_OPACITY;
+		_item2Opacity = FULL_OPACITY;
+		_item3Opacity = FULL_OPACITY;
+		_item4Opacity = FULL_OPACITY;
 		Main main = Object.FindObjectOfType<Main>();
 		main.NoRoomTween.EventSource = this;
 		main.NoRoomTween.StartEvent = "InvokeNoRoom";
@@ -178,7 +178,7 @@ public class PlayerInventory : MonoBehaviour
 		for (int i = 0; i < _weight; i++)
 		{
 			PlayerInventoryAction swapReport = GetSwapReport(i);
-			StartCoroutine(SetItemPreview(i, _freeSlotIcon, swapReport, 1f));
+			StartCoroutine(SetItemPreview(i, _freeSlotIcon, swapReport, FULL_OPACITY));
 		}
 		_items.Clear();
 		_weight = 0;
@@ -216,26 +216,26 @@ public class PlayerInventory : MonoBehaviour
 	/// Fires the swap event, waits 0.75 s before changing the slot, then waits another 0.75 s
 	/// before checking whether the bag is full.
 	/// </summary>
-	private IEnumerator SetItemPreview(int index, string name, PlayerInventoryAction swapReport, float opacity)
+	private IEnumerator SetItemPreview(int index, string icon, PlayerInventoryAction swapReport, float opacity)
 	{
 		swapReport();
 		yield return new WaitForSeconds(0.75f);
 		switch (index)
 		{
 		case 0:
-			_item1 = name;
+			_item1 = icon;
 			_item1Opacity = opacity;
 			break;
 		case 1:
-			_item2 = name;
+			_item2 = icon;
 			_item2Opacity = opacity;
 			break;
 		case 2:
-			_item3 = name;
+			_item3 = icon;
 			_item3Opacity = opacity;
 			break;
 		case 3:
-			_item4 = name;
+			_item4 = icon;
 			_item4Opacity = opacity;
 			break;
 		}
@@ -249,24 +249,24 @@ public class PlayerInventory : MonoBehaviour
 		}
 	}
 
-	private void ShowItem(string showName, int weight)
+	private void ShowItem(string iconName, int weight)
 	{
 		// Each weight unit takes one slot, so the item starts at slot _weight. With weight 1
 		// already held, a weight-3 item shows its icon in slot 1 and marks slots 2 and 3.
-		int num = _weight;
-		int num2 = weight - 1;
-		StartCoroutine(SetItemPreview(num, showName, GetSwapReport(num), 1f));
-		if (num2 > 0)
+		int slot = _weight;
+		int extraSlots = weight - 1;
+		StartCoroutine(SetItemPreview(slot, iconName, GetSwapReport(slot), FULL_OPACITY));
+		if (extraSlots > 0)
 		{
-			bool flag = string.IsNullOrEmpty(_blockedSlotIcon);
+			bool noBlockedIcon = string.IsNullOrEmpty(_blockedSlotIcon);
 			// Extra slots show the blocked icon, or the item's own icon at 0.6 opacity when no
 			// blocked icon is set.
-			string name = ((!flag) ? _blockedSlotIcon : showName);
-			float opacity = ((!flag) ? 1f : 0.6f);
-			num++;
-			for (int i = num; i < num + num2; i++)
+			string extraIcon = ((!noBlockedIcon) ? _blockedSlotIcon : iconName);
+			float opacity = ((!noBlockedIcon) ? FULL_OPACITY : PARTIAL_OPACITY);
+			slot++;
+			for (int i = slot; i < slot + extraSlots; i++)
 			{
-				StartCoroutine(SetItemPreview(i, name, GetSwapReport(i), opacity));
+				StartCoroutine(SetItemPreview(i, extraIcon, GetSwapReport(i), opacity));
 			}
 		}
 	}

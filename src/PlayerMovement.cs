@@ -187,8 +187,7 @@ public class PlayerMovement : MonoBehaviour
                 return;
             }
 
-            float pushPower = _pushPower;
-            body.AddForce(hit.moveDirection * pushPower, ForceMode.Impulse);
+            body.AddForce(hit.moveDirection * _pushPower, ForceMode.Impulse);
 
             if (_collisionEffect != null)
             {
@@ -216,11 +215,11 @@ public class PlayerMovement : MonoBehaviour
                 
                     _collisionEffectQueue.Enqueue(collisionEffect);
 
-                    DestructionEffector des = body.GetComponent<DestructionEffector>();
+                    DestructionEffector destructionEffector = body.GetComponent<DestructionEffector>();
 
-                    if (des != null)
+                    if (destructionEffector != null)
                     {
-                        des.Hit(10);
+                        destructionEffector.Hit(10);
                     }
 
                     Settings.Data.PlayerProfile.ProgressAchievement("ACH_KAMIKAZE", "Collisions", 1, 1337, false, false);

@@ -46,10 +46,10 @@ public class RestartRadialButton : MonoBehaviour
 		}
 		RadialSprite.FillAmount = _fillAmount;
 		
-		if (_fillAmount >= 1f) Invoke();
+		if (_fillAmount >= 1f) Restart();
 	}
 	
-	void Invoke()
+	void Restart()
 	{
 		_invoked = true;
 	    _gameFlow.RestartGame();

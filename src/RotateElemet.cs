@@ -9,15 +9,15 @@ public class RotateElemet : MonoBehaviour
     /// Текущая скоросьт вращения
     /// </summary>
     public Vector3 Speed;
-    private Rigidbody Rigidbody;
+    private Rigidbody _rigidbody;
 
     private void Start()
     {
-        Rigidbody = GetComponent<Rigidbody>();
+        _rigidbody = GetComponent<Rigidbody>();
         // Rotation has to be unfrozen first, or the torque applied next has no visible effect.
-        Rigidbody.freezeRotation = false;
+        _rigidbody.freezeRotation = false;
         // Torque is applied only once, at start. From then on, physics alone decides the spin.
-        Rigidbody.AddTorque(Speed);
+        _rigidbody.AddTorque(Speed);
     }
 
     void FixedUpdate()

@@ -37,7 +37,7 @@ public static class SocialFacade
         }
         catch (Exception e)
         {
-            ErrorReporter.I.SendRaport(e.Message, e.StackTrace);
+            ErrorReporter.I.SendReport(e.Message, e.StackTrace);
             Debug.Log(e.Message + ": " + achievementID);
         }
     }
@@ -62,7 +62,7 @@ public static class SocialFacade
         }
         catch (Exception e)
         {
-            ErrorReporter.I.SendRaport(e.Message, e.StackTrace);
+            ErrorReporter.I.SendReport(e.Message, e.StackTrace);
             Debug.Log(e.Message);
         }
     }
@@ -86,7 +86,7 @@ public static class SocialFacade
         }
         catch (Exception e)
         {
-            ErrorReporter.I.SendRaport(e.Message, e.StackTrace);
+            ErrorReporter.I.SendReport(e.Message, e.StackTrace);
             Debug.Log(e.Message);
         }
     }
@@ -107,7 +107,7 @@ public static class SocialFacade
         }
         catch (Exception e)
         {
-            ErrorReporter.I.SendRaport(e.Message, e.StackTrace);
+            ErrorReporter.I.SendReport(e.Message, e.StackTrace);
             Debug.Log(e.Message);
         }
         return result;
@@ -138,12 +138,12 @@ public static class SocialFacade
     {
         if (game == null)
         {
-            ErrorReporter.I.SendRaport("SocialFacade.SaveSgame", "game is null");
+            ErrorReporter.I.SendReport("SocialFacade.SaveSgame", "game is null");
             return;
         }
         if (savedData == null)
         {
-            ErrorReporter.I.SendRaport("SocialFacade.SaveSgame", "savedData is null");
+            ErrorReporter.I.SendReport("SocialFacade.SaveSgame", "savedData is null");
             return;
         }
         ISavedGameClient savedGameClient = PlayGamesPlatform.Instance.SavedGame;

@@ -59,7 +59,7 @@ public class Startup : MonoBehaviour
         }
         catch(Exception e)
         {
-            ErrorReporter.I.SendRaport(e.Message, e.StackTrace);
+            ErrorReporter.I.SendReport(e.Message, e.StackTrace);
             _errorText.text = e.Message;
         }
     }

@@ -26,8 +26,7 @@ public class VisibilityAlternator : MonoBehaviour
         _controls[0].enabled = true;
         for (int i = 1; i < _controls.Length; i++)
         {
-            Image item = _controls[i];
-            item.enabled = false;
+            _controls[i].enabled = false;
         }
         _counter = _duration;
     }

@@ -89,9 +89,9 @@ public class Watch : MonoBehaviour
         DeviceChange.OnOrientationChange += DeviceChange_OnOrientationChange;
     }
 
-    private void DeviceChange_OnOrientationChange(DeviceOrientation obj)
+    private void DeviceChange_OnOrientationChange(DeviceOrientation orientation)
     {
-        switch (obj)
+        switch (orientation)
         {
             case DeviceOrientation.LandscapeLeft:
                 {

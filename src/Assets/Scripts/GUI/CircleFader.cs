@@ -62,20 +62,20 @@ namespace Assets.Scripts.GUI
 			circleFaderMaterial = null;
 		}
 
-		public void SetRadius(float _radius)
+		public void SetRadius(float radius)
 		{
-			_currentRadius = _radius;
+			_currentRadius = radius;
 			if(!circleFaderMaterial)
 			{
 				// Covers calls made before Start has created the material.
 				Start();
 			}
-			circleFaderMaterial.SetFloat(_radiusPropertyName, _radius);
-			_image.material.SetFloat(_radiusPropertyName, _radius);
+			circleFaderMaterial.SetFloat(_radiusPropertyName, radius);
+			_image.material.SetFloat(_radiusPropertyName, radius);
 			if(_eventSystem)
 			{
 				// Input stays off while the radius is below 1 and turns back on at 1 or above.
-				_eventSystem.enabled = _radius >= 1;
+				_eventSystem.enabled = radius >= 1;
 			}
 		}
 

@@ -47,21 +47,21 @@ namespace Assets.Scripts.Utils
             SceneManager.sceneLoaded += SceneManager_sceneLoaded;
         }
 
-        void SceneManager_sceneLoaded(Scene scene, LoadSceneMode arg1)
+        void SceneManager_sceneLoaded(Scene scene, LoadSceneMode mode)
         {
             // Only one scaler per scene is adjusted.
-            var cs = FindObjectOfType<CanvasScaler>();
-            if (cs)
+            var scaler = FindObjectOfType<CanvasScaler>();
+            if (scaler)
             {
-                var r = (float)Screen.width / (float)Screen.height;
+                var aspectRatio = (float)Screen.width / Screen.height;
 
                 foreach (var item in ratioCanvasMatch)
                 {
                     if (!SceneNames.Contains(scene.name))
                     {
-                        if(r >= item.ratio)
+                        if(aspectRatio >= item.ratio)
                         {
-                            cs.matchWidthOrHeight = item.match;
+                            scaler.matchWidthOrHeight = item.match;
                             break;
                         }
                     }

@@ -21,7 +21,7 @@ namespace Assets.Scripts.Utils
         /// Buffer of the last loadingRaportCount loader events. They are sent with the next report
         /// and then cleared.
         /// </summary>
-        private List<LoadingRaport> loadingRaports = new List<LoadingRaport>();
+        private List<LoadingReport> loadingReports = new List<LoadingReport>();
 
         [SerializeField]
         private int loadingRaportCount = 20;
@@ -37,9 +37,9 @@ namespace Assets.Scripts.Utils
 
         public static ErrorReporter I { get { return instance; } }
 
-        public void SendRaport(string condition, string stackTrace)
+        public void SendReport(string condition, string stackTrace)
         {
-            StartCoroutine(ESendRaport(condition, stackTrace));
+            StartCoroutine(ESendReport(condition, stackTrace));
         }
 
         #region Life cycle
@@ -60,7 +60,7 @@ namespace Assets.Scripts.Utils
         {
             string[] error;
             while (loggedErrors.TryDequeue(out error))
-                SendRaport(error[0], error[1]);
+                SendReport(error[0], error[1]);
         }
 
         private void Loader_OnLoadReady(string levelName, float progress, bool complete)
@@ -79,24 +79,24 @@ namespace Assets.Scripts.Utils
         private void AddLoadingReport(string state, string levelName, float progress, bool complete)
         {
             // The oldest entry goes first, so with the default of 20 the list holds the newest 20.
-            if (loadingRaports.Count >= loadingRaportCount)
+            if (loadingReports.Count >= loadingRaportCount)
             {
-                loadingRaports.RemoveAt(0);
+                loadingReports.RemoveAt(0);
             }
-            loadingRaports.Add(new LoadingRaport(state, levelName, progress, complete));
+            loadingReports.Add(new LoadingReport(state, levelName, progress, complete));
         }
 
         /// <summary>
         /// Clears the buffer, so each batch of loader events goes out with one report only.
         /// </summary>
-        private string GetLoadingRaport()
+        private string GetLoadingReport()
         {
             string s = "START \n";
-            foreach (LoadingRaport item in loadingRaports)
+            foreach (LoadingReport item in loadingReports)
             {
                 s += string.Format("{0}\n", item.ToString());
             }
-            loadingRaports.Clear();
+            loadingReports.Clear();
             return s;
         }
 
@@ -114,7 +114,7 @@ namespace Assets.Scripts.Utils
             }
         }        
 
-        private IEnumerator ESendRaport(string condition, string stackTrace)
+        private IEnumerator ESendReport(string condition, string stackTrace)
         {
             // Empty values are replaced before both the form and the signature use them, so the
             // signature covers the same text the server receives.
@@ -142,7 +142,7 @@ namespace Assets.Scripts.Utils
             form.AddField("ActiveScene", SceneManager.GetActiveScene().name);
             form.AddField("TargetScene", Loader.NextLevelName);
             form.AddField("LoadingScene", Loader.LoadingLevelName);
-            form.AddField("LoadingRaport", GetLoadingRaport());
+            form.AddField("LoadingRaport", GetLoadingReport());
             // Must be computed from the same condition and stackTrace values that are sent in the
             // form.
             form.AddField("Signature", GenerateSignature(secretKey, condition, stackTrace));
@@ -169,14 +169,14 @@ namespace Assets.Scripts.Utils
         /// One loader event, written as "state: level progress complete", for example "OnLoadDone:
         /// level1 1 True".
         /// </summary>
-        private class LoadingRaport
+        private class LoadingReport
         {
             private string state;
             private string levelName;
             private float progress;
             private bool complete;
 
-            public LoadingRaport(string state, string levelName, float progress, bool complete)
+            public LoadingReport(string state, string levelName, float progress, bool complete)
             {
                 this.state = state;
                 this.levelName = levelName;

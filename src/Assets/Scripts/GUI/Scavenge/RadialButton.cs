@@ -26,7 +26,7 @@ namespace Assets.Scripts.GUI.Scavenge
         [SerializeField]
         public EventSystem _eventSystem;
 
-        public System.Action<float> onProgress = (proggres)=> { };
+        public System.Action<float> onProgress = (progress)=> { };
         public System.Action onMouseDown = () => { };
         public System.Action onMouseUp = () => { };
 

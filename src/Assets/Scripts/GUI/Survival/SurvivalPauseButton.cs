@@ -42,31 +42,31 @@ namespace Assets.Scripts.GUI.Survival
 			if (!_inputManger)
 				_inputManger = FindObjectOfType<dfInputManager>();
 
-			SurvivalControl.SceneFadeIn += _survivalControl_OnDayStart;
-			SurvivalControl.SceneFadeOut += _survivalControl_OnDayEnd;
+			SurvivalControl.SceneFadeIn += SurvivalControl_SceneFadeIn;
+			SurvivalControl.SceneFadeOut += SurvivalControl_SceneFadeOut;
 		}
 
-		private void _survivalControl_OnDayEnd()
+		private void SurvivalControl_SceneFadeOut()
 		{
 			StopAllCoroutines();
-			StartCoroutine(SetIinteractable(0, false));
+			StartCoroutine(SetInteractable(0, false));
 		}
 
 		/// <summary>
 		/// Input returns 1.5 seconds after a fade-in starts. A fade-out blocks it with zero delay.
 		/// </summary>
-		private void _survivalControl_OnDayStart()
+		private void SurvivalControl_SceneFadeIn()
 		{
-			StartCoroutine(SetIinteractable(1.5f ,true));
+			StartCoroutine(SetInteractable(1.5f ,true));
 		}
 
 		/// <summary>
 		/// The button and the input manager are always switched together, so they stay in the same
 		/// state.
 		/// </summary>
-		private IEnumerator SetIinteractable(float deley, bool value)
+		private IEnumerator SetInteractable(float delay, bool value)
 		{
-			yield return new WaitForSeconds(deley);
+			yield return new WaitForSeconds(delay);
 			_button.interactable = value;
 			_inputManger.enabled = value;
 		}
