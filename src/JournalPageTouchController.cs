@@ -34,7 +34,7 @@ public class JournalPageTouchController : MonoBehaviour
     private bool isMouseDown;
     private Vector2 scrollMomentum;
     private bool _hidingJournal = false;
-    private bool HandsHidden;
+    private bool _handsHidden;
     private List<dfSprite> _handSprites = new List<dfSprite>(7);
     private bool _isFlickingAllowed = true;
     private float _storedScale = 1f;
@@ -83,17 +83,17 @@ public class JournalPageTouchController : MonoBehaviour
     /// already hidden or inactive.
     /// </summary>
     private void HideHands() {
-        if(HandsHidden)
+        if(_handsHidden)
             return;
         if(Hands == null)
             return;
         if(!Hands.activeInHierarchy)
             return;
-        HandsHidden = true;
-        StartCoroutine(_hideHands(HideHandsDuration));
+        _handsHidden = true;
+        StartCoroutine(FadeOutHands(HideHandsDuration));
     }
     
-    private System.Collections.IEnumerator _hideHands (float duration) {
+    private System.Collections.IEnumerator FadeOutHands(float duration) {
         // Waits a frame before the fade, then dims the panel's opacity and darkens the child
         // sprites from white to black together.
         yield return null;
@@ -127,10 +127,10 @@ public class JournalPageTouchController : MonoBehaviour
     private void SurvivalController_ShowTheJournal()
     {
         _hidingJournal = false;
-        var myP = this.control.transform;
+        var pageTransform = this.control.transform;
         _storedScale = Mathf.Clamp(_storedScale, MinScale, MaxScale);
         this.StartCoroutine(MoveToX(ShowDuration, -960f));
-        this.StartCoroutine(ScaleTo(ShowDuration, myP.localScale.x, _storedScale));
+        this.StartCoroutine(ScaleTo(ShowDuration, pageTransform.localScale.x, _storedScale));
         this.StartCoroutine(AllowFlicking(ShowDuration));
     }
 
@@ -138,24 +138,24 @@ public class JournalPageTouchController : MonoBehaviour
     {
         _isFlickingAllowed = false;
         _hidingJournal = true;
-        var myP = this.control.transform;
+        var pageTransform = this.control.transform;
         // Remembers the current zoom so showing the journal restores it, while hiding animates
         // back to scale 1.
-        _storedScale = myP.localScale.x;
+        _storedScale = pageTransform.localScale.x;
         StartCoroutine(MoveToX(HideDuration, 960f));
         StartCoroutine(MoveToY(HideDuration, 540f));
-        StartCoroutine(ScaleTo(HideDuration, myP.localScale.x, 1f));
+        StartCoroutine(ScaleTo(HideDuration, pageTransform.localScale.x, 1f));
     }
 
     private void SurvivalController_ShowTheJournalTemp()
     {
         _hidingJournal = false;
         control.MouseDown -= Control_MouseDown_ToShow;
-        var myP = this.control.transform;
+        var pageTransform = this.control.transform;
         _storedScale = Mathf.Clamp(_storedScale, MinScale, MaxScale);
         
         this.StartCoroutine(MoveToX(TempShowDuration, -960f));
-        this.StartCoroutine(ScaleTo(TempShowDuration, myP.localScale.x, _storedScale));
+        this.StartCoroutine(ScaleTo(TempShowDuration, pageTransform.localScale.x, _storedScale));
         this.StartCoroutine(AllowFlicking(TempShowDuration));
     }
 
@@ -170,14 +170,14 @@ public class JournalPageTouchController : MonoBehaviour
         // after the show duration.
         _isFlickingAllowed = false;
         _hidingJournal = true;
-        var myP = this.control.transform;
-        _storedScale = myP.localScale.x;
+        var pageTransform = this.control.transform;
+        _storedScale = pageTransform.localScale.x;
 
         // Temp-hide parks the page far to the left; a tap only restores it after the slide has
         // finished.
         this.StartCoroutine(MoveToX(TempHideDuration, -2235f));
         this.StartCoroutine(MoveToY(TempHideDuration, 540f));
-        this.StartCoroutine(ScaleTo(TempHideDuration, myP.localScale.x, 1f));
+        this.StartCoroutine(ScaleTo(TempHideDuration, pageTransform.localScale.x, 1f));
 
         StartCoroutine(AllowMouseDownToShow(TempHideDuration));
     }
@@ -256,7 +256,7 @@ public class JournalPageTouchController : MonoBehaviour
         var step = 1.0f / duration;
         var t = 0.0f;
         scrollMomentum = Vector2.zero;
-        var myP = this.control.transform;
+        var pageTransform = this.control.transform;
         // The target is clamped, but `from` is not, so the tween may start outside the range and
         // still end within it.
         to = Mathf.Clamp(to, MinScale, MaxScale);
@@ -264,14 +264,14 @@ public class JournalPageTouchController : MonoBehaviour
         {
             t += Time.deltaTime * step;
             var s = dfEasingFunctions.easeInOutQuint(from, to, t);
-            myP.localScale = new Vector3(s, s, s);
+            pageTransform.localScale = new Vector3(s, s, s);
 
             // Pushes toward the top every frame while scaling, which keeps the page anchored
             // during zoom.
             ScrollToTop();
             yield return null;
         }
-        myP.localScale = new Vector3(to, to, to);
+        pageTransform.localScale = new Vector3(to, to, to);
     }
 
     public System.Collections.IEnumerator MoveToX(float duration, float to)
@@ -333,19 +333,19 @@ public class JournalPageTouchController : MonoBehaviour
     {
         var newPos = control.RelativePosition + (Vector3)delta;
 
-        var eH = Background.Height;
-        var adjust = PageHeightAdjust * eH;
+        var backgroundHeight = Background.Height;
+        var adjust = PageHeightAdjust * backgroundHeight;
 
-        var eH2 = control.transform.localScale.x;
+        var scale = control.transform.localScale.x;
 
         // Page height in screen pixels: background height × PageHeightAdjust × scale, normalized
         // to a 1080-pixel-tall screen.
-        var eH3 = adjust * eH2 * Screen.height / 1080f;
+        var pageScreenHeight = adjust * scale * Screen.height / 1080f;
 
         // Scaling the panel means we need to space out the movement
         //      in order to keep it feeling 'natural'
 
-        var screenHInPage = Screen.height - eH3;
+        var screenHInPage = Screen.height - pageScreenHeight;
 
         // If the page fits on screen, it eases toward y=0 instead of scrolling. Otherwise y is
         // clamped to ±half the overflow.
@@ -360,10 +360,9 @@ public class JournalPageTouchController : MonoBehaviour
         }
         else
         {
-            var hH = -screenHInPage * 0.5f;
+            var halfOverflow = -screenHInPage * 0.5f;
         
-            float clamp = Mathf.Clamp(newPos.y, -hH, hH);
-            newPos.y = clamp;
+            newPos.y = Mathf.Clamp(newPos.y, -halfOverflow, halfOverflow);
             control.RelativePosition = newPos;
         }
     }
@@ -397,9 +396,9 @@ public class JournalPageTouchController : MonoBehaviour
 
         // Works in pixel width: a 1000 px page at scale 1 growing by 100 gives a scale of 1.1,
         // then clamped.
-        float oldScale = control.Width * tr.localScale.x;
-        float newScale = oldScale + delta;
-        var finalScale = (newScale / oldScale) * tr.localScale.x;
+        float oldWidth = control.Width * tr.localScale.x;
+        float newWidth = oldWidth + delta;
+        var finalScale = (newWidth / oldWidth) * tr.localScale.x;
 
         finalScale = Mathf.Clamp(finalScale, MinScale, MaxScale);
 

@@ -100,17 +100,17 @@ public class RationManager : ISaveable {
         for (int i = 0; i < foodElems; i++)
         {
             string foodName = bf.Deserialize (file) as string;
-            GameObject obj = GameObject.Find (foodName);
-            if (obj != null)
-                _shownFood.Add (obj);
+            GameObject slot = GameObject.Find (foodName);
+            if (slot != null)
+                _shownFood.Add (slot);
         }
         int waterElems = (int)bf.Deserialize(file);
         for (int i = 0; i < waterElems; i++)
         {
             string waterName = bf.Deserialize (file) as string;
-            GameObject obj = GameObject.Find (waterName);
-            if (obj != null)
-                _shownWater.Add (obj);
+            GameObject slot = GameObject.Find (waterName);
+            if (slot != null)
+                _shownWater.Add (slot);
         }
 	}
 	
@@ -271,8 +271,8 @@ public class RationManager : ISaveable {
             int chance = UnityEngine.Random.Range (0, 100);
             if (chance < _foodDecorShowChance)
             {
-                GameObject o = SurvivalControl.TheItemManager.GetRandomFoodDecor();
-                SurvivalControl.TheSurvivalGUI.ShowItem(o, true);
+                GameObject decor = SurvivalControl.TheItemManager.GetRandomFoodDecor();
+                SurvivalControl.TheSurvivalGUI.ShowItem(decor, true);
             }
         }
 
@@ -281,8 +281,8 @@ public class RationManager : ISaveable {
             int chance = UnityEngine.Random.Range (0, 100);
             if (chance < _waterDecorShowChance)
             {
-                GameObject o = SurvivalControl.TheItemManager.GetRandomWaterDecor();
-                SurvivalControl.TheSurvivalGUI.ShowItem(o, true);
+                GameObject decor = SurvivalControl.TheItemManager.GetRandomWaterDecor();
+                SurvivalControl.TheSurvivalGUI.ShowItem(decor, true);
             }
         }
 
@@ -311,22 +311,22 @@ public class RationManager : ISaveable {
 		return PlanConsumption( plan? food:-food, plan? water:-water );
 	}
 	
-	public float PlanConsumption( int people, bool food, bool plan )
+	public float PlanConsumption( int people, bool isFood, bool plan )
 	{
-		float food1 = 0;
-		float water = 0;
-		if(food)
+		float foodAmount = 0;
+		float waterAmount = 0;
+		if(isFood)
 		{
-			food1 = _foodPerPerson * people;
+			foodAmount = _foodPerPerson * people;
 		}
 		else
 		{
-			water = _waterPerPerson * people;
+			waterAmount = _waterPerPerson * people;
 		}
 
-		if( PlanConsumption( plan? food1:-food1, plan? water:-water ) )
+		if( PlanConsumption( plan? foodAmount:-foodAmount, plan? waterAmount:-waterAmount ) )
 		{
-			return food? food1:water;
+			return isFood? foodAmount:waterAmount;
 		}
 		
 		return 0;

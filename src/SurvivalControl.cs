@@ -213,8 +213,8 @@ public class SurvivalControl : MonoBehaviour
 
         _survivalGUI.ResetStatus();
         _survivalGUI.SetStatusText(status.ToString());
-        _survivalGUI.ProcessStatusText3();
-        _survivalGUI.ShowStatusDoodle3(30);
+        _survivalGUI.ProcessStatusText();
+        _survivalGUI.ShowStatusDoodle(30);
 
         ShowRationText();
 
@@ -251,7 +251,7 @@ public class SurvivalControl : MonoBehaviour
         _characterManager.ShowCharacters();
         ShowItems();
         ShowDayTitle();
-        _survivalGUI.ProcessStatusText3();
+        _survivalGUI.ProcessStatusText();
         ShowRationText();
         ShowPlanExpedition();
         if (OnDayStart != null)
@@ -475,7 +475,7 @@ public class SurvivalControl : MonoBehaviour
         ShowDayTitle();
         _survivalGUI.ResetStatus();
         _survivalGUI.SetStatusText(outro.ToString());
-        _survivalGUI.ProcessStatusText3();
+        _survivalGUI.ProcessStatusText();
         _survivalGUI.ShowEnd();
 
         ConclusionData conclusion = data.Conclusion;
@@ -651,18 +651,18 @@ public class SurvivalControl : MonoBehaviour
             HideTheJournal();
     }
 
-    public void InvokeShowJournalTemp(CustomAction a)
+    public void InvokeShowJournalTemp(CustomAction onFinished)
     {
         if (ShowTheJournalTemp != null)
             ShowTheJournalTemp();
-        StartCoroutine(_survivalGUI.TransitionJournalTemp(a));
+        StartCoroutine(_survivalGUI.TransitionJournalTemp(onFinished));
     }
 
-    public void InvokeHideJournalTemp(CustomAction a)
+    public void InvokeHideJournalTemp(CustomAction onFinished)
     {
         if (HideTheJournalTemp != null)
             HideTheJournalTemp();
-        StartCoroutine(_survivalGUI.TransitionJournalTemp(a));
+        StartCoroutine(_survivalGUI.TransitionJournalTemp(onFinished));
     }
 
     public void ShowJournalTemp()

@@ -470,11 +470,11 @@ public class SurvivalGUI : ISaveable
 	}
 
 	private void ShowRationPanelValue(
-		float val,
+		float amount,
 		dfSprite[] rations,
 		dfLabel extraRations)
 	{
-		int wholeUnits = Mathf.FloorToInt(val);
+		int wholeUnits = Mathf.FloorToInt(amount);
 
 		extraRations.IsVisible = false;
 
@@ -484,23 +484,23 @@ public class SurvivalGUI : ISaveable
 			rations[i].FillAmount = 1;
 		}
 
-		extraRations.IsVisible = (val > rations.Length);
+		extraRations.IsVisible = (amount > rations.Length);
 
 		if (extraRations.IsVisible)
 		{
-			int ex = Mathf.FloorToInt(val - rations.Length);
+			int extraCount = Mathf.FloorToInt(amount - rations.Length);
 
-			if (ex == 0)
+			if (extraCount == 0)
 			{
 				extraRations.Text = string.Format("+{0}", string.Empty);
 			}
 			else
 			{
-				extraRations.Text = string.Format("+{0}", ex);
+				extraRations.Text = string.Format("+{0}", extraCount);
 			}
 		}
 
-		float part = val - wholeUnits;
+		float part = amount - wholeUnits;
 
 		if (part > 0)
 		{
@@ -564,11 +564,11 @@ public class SurvivalGUI : ISaveable
 			}
 			invPanel.IsVisible = show;
 
-			SurvivalEvent t = SurvivalControl.TheEventManager.CurrentEvent;
+			SurvivalEvent currentEvent = SurvivalControl.TheEventManager.CurrentEvent;
 
-			if (t != null)
+			if (currentEvent != null)
 			{
-				invPanel.IsVisible = !t.IgnoreInventoryChoice;
+				invPanel.IsVisible = !currentEvent.IgnoreInventoryChoice;
 			}
 
 			dfControl charPanel = _eventExpeditionPanel.Find("CharacterPanel");
@@ -635,11 +635,11 @@ public class SurvivalGUI : ISaveable
 
 			if (items.Count > i)
 			{
-				Item t = SurvivalControl.TheItemManager.GetItemTemplate(items[i]);
+				Item template = SurvivalControl.TheItemManager.GetItemTemplate(items[i]);
 
-				item.ItemName = t.SurvivalName;
+				item.ItemName = template.SurvivalName;
 				item.DecisionItem = SurvivalControl.Data.GetAvailableItem(items[i]);
-				child.SpriteName = t.IconName;
+				child.SpriteName = template.IconName;
 			}
 		}
 	}
@@ -647,11 +647,11 @@ public class SurvivalGUI : ISaveable
 	public void ShowEventItemDecisionPanel(bool show, bool showItem, Item item, bool foodItem, bool waterItem)
 	{
 		dfPanel pnl = null;
-		SurvivalEvent t = SurvivalControl.TheEventManager.CurrentEvent;
+		SurvivalEvent currentEvent = SurvivalControl.TheEventManager.CurrentEvent;
 
-		if (t != null && !t.YesAndNoDecision)
+		if (currentEvent != null && !currentEvent.YesAndNoDecision)
 		{
-			switch (t.GetItems().Count)
+			switch (currentEvent.GetItems().Count)
 			{
 				case 1:
 					{
@@ -848,20 +848,20 @@ public class SurvivalGUI : ISaveable
 		EnableInteractionLayer(false, false);
 	}
 
-	public void EnableInteractionLayer(bool enable, bool flag)
+	public void EnableInteractionLayer(bool enable, bool rememberState)
 	{
 		if (_interactionLayer != null)
 		{
 			_interactionLayer.gameObject.SetActive(enable);
 		}
 
-		if (flag)
+		if (rememberState)
 		{
 			_interactionLayerActive = enable;
 		}
 	}
 
-	public void ShowJournalTemp(bool show, SurvivalControl.CustomAction a = null)
+	public void ShowJournalTemp(bool show, SurvivalControl.CustomAction onFinished = null)
 	{
 		if (!_journalTransitioning)
 		{
@@ -870,7 +870,7 @@ public class SurvivalGUI : ISaveable
 				if (_journalHiddenTemp)
 				{
 					_journalHiddenTemp = false;
-					SurvivalControl.InvokeShowJournalTemp(a);
+					SurvivalControl.InvokeShowJournalTemp(onFinished);
 					EnableInteractionLayer(false, true);
 				}
 			}
@@ -879,22 +879,22 @@ public class SurvivalGUI : ISaveable
 				if (!_journalHiddenTemp)
 				{
 					_journalHiddenTemp = true;
-					SurvivalControl.InvokeHideJournalTemp(a);
+					SurvivalControl.InvokeHideJournalTemp(onFinished);
 					EnableInteractionLayer(true, true);
 				}
 			}
 		}
 	}
 
-	public IEnumerator TransitionJournalTemp(SurvivalControl.CustomAction a)
+	public IEnumerator TransitionJournalTemp(SurvivalControl.CustomAction onFinished)
 	{
 		_journalTransitioning = true;
 		yield return new WaitForSeconds(1.0f);
 		_journalTransitioning = false;
 
-		if (a != null)
+		if (onFinished != null)
 		{
-			a();
+			onFinished();
 		}
 	}
 
@@ -1029,7 +1029,7 @@ public class SurvivalGUI : ISaveable
 		}
 	}
 
-	public void ProcessStatusText3(string append = null, int pageAppend = 0)
+	public void ProcessStatusText(string append = null, int pageAppend = 0)
 	{
 		if (_statusPagesLabels != null && _statusPagesLabels.Length > 0)
 		{
@@ -1083,9 +1083,9 @@ public class SurvivalGUI : ISaveable
 					{
 						float diff = initHeight - contentHeight;
 						_lastStatusDiff = diff;
-						int ldCount = Mathf.RoundToInt(diff / _statusPagesLabels[0].FontSize);
+						int lineBreakCount = Mathf.RoundToInt(diff / _statusPagesLabels[0].FontSize);
 
-						AddLineBreak(_statusText, ldCount, true);
+						AddLineBreak(_statusText, lineBreakCount, true);
 
 						break;
 					}
@@ -1221,7 +1221,7 @@ public class SurvivalGUI : ISaveable
 		}
 	}
 
-	public void ShowStatusDoodleLong3(int chance = 100)
+	public void ShowStatusDoodleLong(int chance = 100)
 	{
 		// remove last page doodle
 		if (!string.IsNullOrEmpty(_activeLongStatusDoodle))
@@ -1257,7 +1257,7 @@ public class SurvivalGUI : ISaveable
 		}
 	}
 
-	public void ShowStatusDoodle3(int chance = 100)
+	public void ShowStatusDoodle(int chance = 100)
 	{
 		// remove last page doodle
 		if (!string.IsNullOrEmpty(_activeStatusDoodle))
@@ -1353,17 +1353,17 @@ public class SurvivalGUI : ISaveable
 		return false;
 	}
 
-	private void ShowTooltip(dfLabel tooltip, bool show, string val, Vector2 offset)
+	private void ShowTooltip(dfLabel tooltip, bool show, string text, Vector2 offset)
 	{
 		if (tooltip != null)
 		{
 			if (show)
 			{
-				if (!string.IsNullOrEmpty(val))
+				if (!string.IsNullOrEmpty(text))
 				{
 					ResolutionHandler resHandler = GameObject.FindObjectOfType<ResolutionHandler>();
 
-					tooltip.Text = val;
+					tooltip.Text = text;
 
 					Vector2 vOffset = new Vector2(0, tooltip.Height + 25);
 
@@ -1399,13 +1399,13 @@ public class SurvivalGUI : ISaveable
 		}
 	}
 
-	public void ShowTooltip(bool show, string val1, string val2)
+	public void ShowTooltip(bool show, string text1, string text2)
 	{
-		bool val2Cond = !string.IsNullOrEmpty(val2);
+		bool hasText2 = !string.IsNullOrEmpty(text2);
 
-		ShowTooltip(_tooltip2, (show && val2Cond), val2, Vector2.zero);
+		ShowTooltip(_tooltip2, (show && hasText2), text2, Vector2.zero);
 
-		ShowTooltip(_tooltip1, show, val1, ((val2Cond) ? new Vector2(0, _tooltip2.Height) : Vector2.zero));
+		ShowTooltip(_tooltip1, show, text1, ((hasText2) ? new Vector2(0, _tooltip2.Height) : Vector2.zero));
 
 		_tooltip2.Position = new Vector3(_tooltip1.Position.x, _tooltip2.Position.y, _tooltip2.Position.z);
 	}
