@@ -406,8 +406,8 @@ public class Character : ISaveable
 			}
 			else if (!_gone)
 			{
-				bool energy = !_hurt;
-				bool health = (!CanGetSick() || _sick) && !_hurt;
+				bool regainEnergy = !_hurt;
+				bool regainHealth = (!CanGetSick() || _sick) && !_hurt;
 				if (_daysSinceFood <= 1)
 				{
 					ChangeHunger(manager.HungerIncreasePerMeal);
@@ -531,19 +531,19 @@ public class Character : ISaveable
 					if (_sick)
 					{
 						ChangeHealth(Random.Range(manager.SickHealthDropMin, manager.SickHealthDropMax));
-						health = false;
+						regainHealth = false;
 					}
 					if (_hurt)
 					{
 						ChangeHealth(Random.Range(manager.HurtHealthDropMin, manager.HurtHealthDropMax));
-						health = false;
+						regainHealth = false;
 					}
 
-					if (health)
+					if (regainHealth)
 					{
 						ChangeHealth(Random.Range(manager.HealthIncreaseMin, manager.HealthIncreaseMax));
 					}
-					if (energy)
+					if (regainEnergy)
 					{
 						ChangeEnergy(Random.Range(manager.EnergyIncreaseMin, manager.EnergyIncreaseMax));
 					}
@@ -844,7 +844,7 @@ public class Character : ISaveable
 		_inventory.Add(item.SurvivalName);
 	}
 
-	public void dRemoveFromInventory(string name)
+	public void RemoveFromInventory(string name)
 	{
 		for (int i = 0; i < _inventory.Count; i++)
 		{
@@ -908,12 +908,12 @@ public class Character : ISaveable
 			if (!ShowBestSpecialMatch(_specials) && !_dead)
 			{
 				ShowBestMatch(_bodies);
-				CharBodyPartData result = _activeParts.Count > 0 ? _activeParts[_activeParts.Count - 1] : null;
-				ShowBestMatch(_heads, result == null ? 0 : result.Variant);
-				ShowBestMatch(_eyelids, result == null ? 0 : result.Variant);
+				CharBodyPartData body = _activeParts.Count > 0 ? _activeParts[_activeParts.Count - 1] : null;
+				ShowBestMatch(_heads, body == null ? 0 : body.Variant);
+				ShowBestMatch(_eyelids, body == null ? 0 : body.Variant);
 				OpenEyelids(true);
 				// then all matching layers
-				ShowAllThatMatch(_layers, result == null ? 0 : result.Variant);
+				ShowAllThatMatch(_layers, body == null ? 0 : body.Variant);
 			}
 		}
 	}
@@ -1326,7 +1326,7 @@ public class Character : ISaveable
 
 			CharacterManager characterManager = SurvivalControl.TheCharacterManager;
 			EventManager eventManager = SurvivalControl.TheEventManager;
-			bool res = true;
+			bool notCaptured = true;
 
 			int chanceBonus = SurvivalControl.TheEventManager.NextExpeditionReturnChanceBonus;
 			SurvivalControl.TheEventManager.NextExpeditionReturnChanceBonus = 0;
@@ -1347,11 +1347,11 @@ public class Character : ISaveable
 			{
 				if (SetDead(EDeathReason.CAPTURED_ON_EXPEDITION))
 				{
-					res = false;
+					notCaptured = false;
 				}
 			}
 
-			if (res)
+			if (notCaptured)
 			{
 				bool success = !autoFail && (IsComingBackFromExpedition(chanceBonus) || _ignoreExpeditionRisks);
 				if (success)
@@ -1500,9 +1500,9 @@ public class Character : ISaveable
 		CharacterManager characterManager = SurvivalControl.TheCharacterManager;
 
 		int averageCondition = (_energy + _health + _sanity) / 3;
-		int temp = GameSessionData.Instance.Setup.GameType == EGameType.TUTORIAL ? Character.PARAM_MAX_VALUE : averageCondition + Random.Range(characterManager.ExpeditionChanceMin, characterManager.ExpeditionChanceMax);
-		temp += chanceBonus;
-		bool success = _special ? true : Random.Range(0, PARAM_MAX_VALUE) < temp || SurvivalControl.TheEventManager.CanUseProtection();
+		int returnChance = GameSessionData.Instance.Setup.GameType == EGameType.TUTORIAL ? PARAM_MAX_VALUE : averageCondition + Random.Range(characterManager.ExpeditionChanceMin, characterManager.ExpeditionChanceMax);
+		returnChance += chanceBonus;
+		bool success = _special ? true : Random.Range(0, PARAM_MAX_VALUE) < returnChance || SurvivalControl.TheEventManager.CanUseProtection();
 		return success;
 	}
 
@@ -1606,23 +1606,23 @@ public class Character : ISaveable
 	public void ChangeEnergy(int delta)
 	{
 		_energy += delta;
-		_energy = Mathf.Clamp(_energy, 0, PARAM_MAX_VALUE);
+		_energy = Mathf.Clamp(_energy, PARAM_MIN_VALUE, PARAM_MAX_VALUE);
 	}
 
 	public void ChangeEnergy(bool max)
 	{
-		_energy = max ? PARAM_MAX_VALUE : 0;
+		_energy = max ? PARAM_MAX_VALUE : PARAM_MIN_VALUE;
 	}
 
 	public void ChangeHealth(int delta)
 	{
 		_health += delta;
-		_health = Mathf.Clamp(_health, 0, PARAM_MAX_VALUE);
+		_health = Mathf.Clamp(_health, PARAM_MIN_VALUE, PARAM_MAX_VALUE);
 	}
 
 	public void ChangeHealth(bool max)
 	{
-		_health = max ? PARAM_MAX_VALUE : 0;
+		_health = max ? PARAM_MAX_VALUE : PARAM_MIN_VALUE;
 	}
 
 	public void ChangeHunger(int delta)
@@ -1633,18 +1633,18 @@ public class Character : ISaveable
 
 	public void ChangeHunger(bool max)
 	{
-		_hunger = max ? PARAM_MAX_VALUE : 0;
+		_hunger = max ? PARAM_MAX_VALUE : PARAM_MIN_VALUE;
 	}
 
 	public void ChangeSanity(int delta)
 	{
 		_sanity += delta;
-		_sanity = Mathf.Clamp(_sanity, 0, PARAM_MAX_VALUE);
+		_sanity = Mathf.Clamp(_sanity, PARAM_MIN_VALUE, PARAM_MAX_VALUE);
 	}
 
 	public void ChangeSanity(bool max)
 	{
-		_sanity = max ? PARAM_MAX_VALUE : 0;
+		_sanity = max ? PARAM_MAX_VALUE : PARAM_MIN_VALUE;
 	}
 
 	public void SetCrazy(bool crazy, bool forceLevel, bool maxedLevel = false)

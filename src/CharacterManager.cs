@@ -234,13 +234,13 @@ public class CharacterManager : ISaveable
     {
         for (int i = 0; i < MAX_CHARACTER_COUNT; ++i)
         {
-            var charC = GetControlChar(i);
-            if (charC == null)
+            var controlChar = GetControlChar(i);
+            if (controlChar == null)
             {
                 continue;
             }
 
-            if (charC.Name == c.Name)
+            if (controlChar.Name == c.Name)
             {
                 return true;
             }

@@ -90,7 +90,7 @@ public class Fly : MonoBehaviour
     private void SelectPath() {
         // Right-moving flights flip the sprite horizontally. If the chosen side has no paths,
         // _currentPath stays null and the fly doesn't move.
-        _movingRight = UnityEngine.Random.Range(0, 2) > 0 ? true : false;
+        _movingRight = UnityEngine.Random.Range(0, 2) > 0;
         GetComponent<dfSprite>().Flip = (_movingRight ? dfSpriteFlip.FlipHorizontal : dfSpriteFlip.None);
         if(_movingRight) {
             if(_pathsRight != null && _pathsRight.Length > 0)

@@ -26,7 +26,7 @@ public class InvokeSocialPlatformLogin : MonoBehaviour {
     if (askedAlready) {
       if (scene.name == "main_menu") {
         if (!savedAlready) {
-          Settings.Data.PlayerProfile.SavesStatistics();
+          Settings.Data.PlayerProfile.SaveStatistics();
           GameSessionData.Instance.Setup = null;
           savedAlready = true;
         }

@@ -41,41 +41,41 @@ public class ItemManager {
 	
 	public Item AddRandomItem( bool signalAdd=false, bool testExplorer=false )
 	{
-		GameSessionData GlobalData = SurvivalControl.Data;
-		EventManager TheEventManager = SurvivalControl.TheEventManager;
+		GameSessionData data = SurvivalControl.Data;
+		EventManager eventManager = SurvivalControl.TheEventManager;
 
 		Item [] items = Templates;
-		int StartCheckIndex = UnityEngine.Random.Range(0, items.Length );
-		int CheckIndex = StartCheckIndex;
-		Item CheckItem = items[ CheckIndex ];
-		while(GlobalData.IsAvailable(CheckItem.SurvivalName, testExplorer))
+		int startIndex = UnityEngine.Random.Range(0, items.Length );
+		int index = startIndex;
+		Item item = items[ index ];
+		while(data.IsAvailable(item.SurvivalName, testExplorer))
 		{
-			CheckIndex++;
-			if( CheckIndex >= items.Length )
+			index++;
+			if( index >= items.Length )
 			{
-				CheckIndex = 0;
+				index = 0;
 			}
-			if( StartCheckIndex == CheckIndex )
+			if( startIndex == index )
 			{
-				CheckItem = null;
+				item = null;
 				break;
 			}
 			else
 			{
-				CheckItem = items[CheckIndex];
+				item = items[index];
 			}
 		}
 		
-		if(CheckItem!=null)
+		if(item!=null)
 		{
-			GlobalData.AddAvailableItem( CheckItem.SurvivalName, 1 );
+			data.AddAvailableItem( item.SurvivalName, 1 );
 			
 			if(signalAdd)
 			{
-				TheEventManager.AddAddedItem(CheckItem);
+				eventManager.AddAddedItem(item);
 			}
 		}
-		return CheckItem;
+		return item;
 	}
 	
 	public GameObject GetRandomFoodDecor()

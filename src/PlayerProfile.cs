@@ -87,7 +87,7 @@ public class PlayerProfile
         Records.TryGetValue(key, out old);
         Records[key] = old + value;
         if (save)
-            SavesStatistics();
+            SaveStatistics();
     }
 
     /// <summary>
@@ -98,7 +98,7 @@ public class PlayerProfile
         if (TestRecordBitfield(key, index))
             return;
         Records[key] = GetRecord<long>(key) + (long)Math.Pow(10, index);
-        SavesStatistics();
+        SaveStatistics();
     }
 
     public bool TestRecordBitfield(string key, int index)
@@ -120,7 +120,7 @@ public class PlayerProfile
         return true;
     }
 
-    public void SavesStatistics()
+    public void SaveStatistics()
     {
         File.WriteAllLines(FilePath, Records.Select(kv => kv.Key + "\t" + kv.Value.ToString("R", CultureInfo.InvariantCulture)));
     }
@@ -135,7 +135,7 @@ public class PlayerProfile
         if (IsAchievementUnlocked(name))
             return;
         Records[name] = 1;
-        SavesStatistics();
+        SaveStatistics();
         SocialFacade.ReportProgress(name, 100.0, null);
     }
 

@@ -89,14 +89,14 @@ public class RationsCharacter : DecisionCharacter
     		if(activate) {
     			// When planning, asks the manager for one unit; otherwise reuses the stored
     			// amount. A zero result means nothing was available.
-    			float foodConsumption = plan ? ration.PlanConsumption(1, isFood, true) : (isFood ? _currentFoodConsumption : _currentWaterConsumption);
-    			if(!Mathf.Approximately(foodConsumption, 0)) {
+    			float consumption = plan ? ration.PlanConsumption(1, isFood, true) : (isFood ? _currentFoodConsumption : _currentWaterConsumption);
+    			if(!Mathf.Approximately(consumption, 0)) {
                     res = true;
     				button.Opacity = _activeOpacity;
                     if(isFood)
-                        _currentFoodConsumption = foodConsumption;
+                        _currentFoodConsumption = consumption;
                     else
-                        _currentWaterConsumption = foodConsumption;
+                        _currentWaterConsumption = consumption;
     			}
     		}
     		else {
@@ -116,17 +116,17 @@ public class RationsCharacter : DecisionCharacter
     
     public void DoActivateFull()
     {
-        var isActive = FoodRationed;
-        var isActiveCharacter = WaterRationed;
+        var foodRationed = FoodRationed;
+        var waterRationed = WaterRationed;
         // Only resources not yet rationed get toggled on; when both are rationed, both get toggled
         // off.
-        var isFood = isActive && isActiveCharacter || (!isActive && !isActiveCharacter) || !isActive;
-        var isWater = isActive && isActiveCharacter || (!isActive && !isActiveCharacter) || !isActiveCharacter;
-        if (isFood)
-            isFood = ActivateRation(!isActive, true);
-        if (isWater)
-            isWater = ActivateRation(!isActiveCharacter, false);
-        if (isFood || isWater) {
+        var toggleFood = foodRationed && waterRationed || (!foodRationed && !waterRationed) || !foodRationed;
+        var toggleWater = foodRationed && waterRationed || (!foodRationed && !waterRationed) || !waterRationed;
+        if (toggleFood)
+            toggleFood = ActivateRation(!foodRationed, true);
+        if (toggleWater)
+            toggleWater = ActivateRation(!waterRationed, false);
+        if (toggleFood || toggleWater) {
             GlobalTools.PlaySound ("DiaryConfirm", false);
         }
     }

@@ -45,9 +45,9 @@ public class ShelterInventory : MonoBehaviour
             _items.Clear();
         else
         {
-            var index = _items.Count - count;
+            var excess = _items.Count - count;
 
-            if (index > 0)
+            if (excess > 0)
             {
                 _items.RemoveRange(count, _items.Count - count);
             }
