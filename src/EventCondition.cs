@@ -10,10 +10,10 @@ public class EventCondition
     {
         get
         {
-            if (!(bool)_survivalControl)
+            if (!_survivalControl)
             {
                 _survivalControl = GlobalTools.GetController<SurvivalControl>();
-                if ((bool)_survivalControl)
+                if (_survivalControl)
                 {
                     _survivalControl.onDestroy += delegate
                     {
@@ -131,7 +131,7 @@ public class EventCondition
                 result = WasItemUsed(itemUsed);
                 break;
             case EEventCondition.WAS_EVENT_SUCCESFUL:
-                result = WasEventSuccesful();
+                result = WasEventSuccessful();
                 break;
             case EEventCondition.WAS_EVENT_FAILED:
                 result = WasEventFailed();
@@ -287,7 +287,7 @@ public class EventCondition
         return !string.IsNullOrEmpty(_target) && itemUsed == _target;
     }
 
-    bool WasEventSuccesful()
+    bool WasEventSuccessful()
     {
         return SurvivalControl.TheEventManager.WasEventSuccessful(_target);
     }
@@ -485,8 +485,7 @@ public class EventCondition
 
     bool TestFlag()
     {
-        bool flag = SurvivalControl.TheEventManager.GetFlag<bool>(_target);
-        return flag;
+        return SurvivalControl.TheEventManager.GetFlag<bool>(_target);
     }
 
     bool HasItemIncludingExplorers()
@@ -587,8 +586,8 @@ public class EventCondition
         {
             for (int i = 0; i < SurvivalControl.TheCharacterManager.GetCharacters().Count; ++i)
             {
-                Character data = SurvivalControl.TheCharacterManager.GetCharacters()[i];
-                if (data.ExpeditionCount > 0)
+                Character character = SurvivalControl.TheCharacterManager.GetCharacters()[i];
+                if (character.ExpeditionCount > 0)
                 {
                     return true;
                 }

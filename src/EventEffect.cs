@@ -168,8 +168,7 @@ public class EventEffect
 				}
 				else
 				{
-					bool?	oldResult = testResult;
-					testResult = conditionResult == true || oldResult == true;
+					testResult = conditionResult == true || testResult == true;
 				}
 			}
 
@@ -183,7 +182,7 @@ public class EventEffect
 		/// only on an effect that could apply. The flag in _setFlagName is set only after a
 		/// successful action.
 		/// </summary>
-		public bool Execute(bool otherEventsAlreadyExecuted, bool protection = false)
+		public bool Execute(bool otherEffectsAlreadyExecuted, bool protection = false)
 		{
 			if (_action == EEventEffectAction.NONE)
 			{
@@ -292,21 +291,21 @@ public class EventEffect
 				}
 			}
 
-			CharacterManager	attr = SurvivalControl.TheCharacterManager;
-			Character			character2 = attr.GetCharacter(_target);
+			CharacterManager	characterManager = SurvivalControl.TheCharacterManager;
+			Character			targetCharacter = characterManager.GetCharacter(_target);
 			// A named survivor must be alive and, unless expedition survivors are allowed, at
 			// home. SET_ALIVE inverts this and needs a dead one.
-			if (character2 != null)
+			if (targetCharacter != null)
 			{
 				if (_action == EEventEffectAction.SET_ALIVE)
 				{
-					if (!character2.Dead)
+					if (!targetCharacter.Dead)
 					{
 						return false;
 					}
 				}
-				else if ((character2.AwayOnExpedition && useCharactersOnExpeditionAsWell == false) 
-					|| character2.Dead)
+				else if ((targetCharacter.AwayOnExpedition && useCharactersOnExpeditionAsWell == false) 
+					|| targetCharacter.Dead)
 				{
 					return false;
 				}
@@ -314,7 +313,7 @@ public class EventEffect
 
 			// An exclusive effect runs only when no other effect of the event has already
 			// executed.
-			if (otherEventsAlreadyExecuted && _exclusive)
+			if (otherEffectsAlreadyExecuted && _exclusive)
 			{
 				return false;
 			}
@@ -527,8 +526,8 @@ public class EventEffect
 		{
 			for (int j = 0; j < SurvivalControl.Data.GetAvailableItems().Count; j++)
 			{
-				Item Item = SurvivalControl.TheItemManager.GetItemTemplate(SurvivalControl.Data.GetAvailableItems()[j]);
-				SurvivalControl.TheEventManager.AddRemovedItem(Item);
+				Item item = SurvivalControl.TheItemManager.GetItemTemplate(SurvivalControl.Data.GetAvailableItems()[j]);
+				SurvivalControl.TheEventManager.AddRemovedItem(item);
 			}
 			SurvivalControl.TheEventManager.AddFoodChange(SurvivalControl.TheRationManager.Food);
 			SurvivalControl.TheEventManager.AddWaterChange(SurvivalControl.TheRationManager.Water);
@@ -632,11 +631,11 @@ public class EventEffect
 		private void SendExpedition()
 		{
 			EventManager	eventManager = SurvivalControl.TheEventManager;
-			Character chara = SurvivalControl.TheCharacterManager.GetCharacter(_target);
-			if (chara != null && eventManager.CurrentEvent != null)
+			Character character = SurvivalControl.TheCharacterManager.GetCharacter(_target);
+			if (character != null && eventManager.CurrentEvent != null)
 			{
 				int expTime = eventManager.CurrentEvent.CustomExpeditionTime;
-				chara.GoOnExpedition(expTime, expTime, eventManager.CurrentEvent.IgnoreExpeditionEvent, eventManager.CurrentEvent.IgnoreExpeditionRisks);
+				character.GoOnExpedition(expTime, expTime, eventManager.CurrentEvent.IgnoreExpeditionEvent, eventManager.CurrentEvent.IgnoreExpeditionRisks);
 			}
 		}
 

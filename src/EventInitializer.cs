@@ -83,7 +83,7 @@ public class EventInitializer
 			return false;
 		
 		int quantity = int.Parse(_parameters[0]);
-		string formatLocName = Settings.Data.LocalizationManager.GetValue(_parameters[1]);
+		string localizedFormat = Settings.Data.LocalizationManager.GetValue(_parameters[1]);
 		ItemManager itemManager = SurvivalControl.TheItemManager;
 		GameSessionData sessionData = SurvivalControl.Data;
 		
@@ -93,9 +93,9 @@ public class EventInitializer
 		// smaller than the parameter list.
 		for(int i=2; i < _parameters.Length; i++)
 		{
-			Item temp = itemManager.GetItemTemplate(_parameters[i]);
-			if(temp != null)
-				items.Add(temp);
+			Item template = itemManager.GetItemTemplate(_parameters[i]);
+			if(template != null)
+				items.Add(template);
 		}
 		//Do all calculations.
 
@@ -166,7 +166,7 @@ public class EventInitializer
 
 			// The format string gets the reward icon as {0} and the offered item's icon as {1};
 			// each trade's text is appended in order.
-			descriptionBuilder.AppendFormat(formatLocName, playerItem.IconName, offerItem.IconName);
+			descriptionBuilder.AppendFormat(localizedFormat, playerItem.IconName, offerItem.IconName);
 		}
 		
 		if(descriptionBuilder.Length > 0)

@@ -17,7 +17,7 @@ public class EventItem : DecisionCharacter
         {
             bool food = _itemName == "food";
             bool water = _itemName == "water";
-            bool med = _itemName == "firstaid";
+            bool medkit = _itemName == "firstaid";
             if(food || water)
             {
                 if (food)
@@ -25,22 +25,22 @@ public class EventItem : DecisionCharacter
                     // Food is disabled only when under 1 unit remains after planned consumption
                     // and food is not the current pick. This lets a chosen food still be
                     // deselected.
-                    var cond1 = SurvivalControl.TheRationManager.FoodWithConsumption < 1;
-                    var cond2 = SurvivalControl.TheEventManager.LastItemUsed == null ||
+                    var tooLittleFood = SurvivalControl.TheRationManager.FoodWithConsumption < 1;
+                    var foodNotPicked = SurvivalControl.TheEventManager.LastItemUsed == null ||
                                 (SurvivalControl.TheEventManager.LastItemUsed != null &&
                                  SurvivalControl.TheEventManager.LastItemUsed.SurvivalName != "food");
-                    var cond3 = !SurvivalControl.TheEventManager.LastItemUsedFood;
-                    return cond1 && cond2 && cond3;
+                    var foodNotUsed = !SurvivalControl.TheEventManager.LastItemUsedFood;
+                    return tooLittleFood && foodNotPicked && foodNotUsed;
                 }
                 // Water follows the same rule as food, using its own totals and flags.
-                var cond1_ = SurvivalControl.TheRationManager.WaterWithConsumption < 1;
-                var cond2_ = SurvivalControl.TheEventManager.LastItemUsed == null ||
+                var tooLittleWater = SurvivalControl.TheRationManager.WaterWithConsumption < 1;
+                var waterNotPicked = SurvivalControl.TheEventManager.LastItemUsed == null ||
                             (SurvivalControl.TheEventManager.LastItemUsed != null &&
                              SurvivalControl.TheEventManager.LastItemUsed.SurvivalName != "water");
-                var cond3_ = !SurvivalControl.TheEventManager.LastItemUsedWater;
-                return cond1_ && cond2_ && cond3_;
+                var waterNotUsed = !SurvivalControl.TheEventManager.LastItemUsedWater;
+                return tooLittleWater && waterNotPicked && waterNotUsed;
             }
-            if (med)
+            if (medkit)
             {
 				
 				// The medkit is disabled when a target is already set or no medkit is available.

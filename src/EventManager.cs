@@ -401,7 +401,7 @@ public class EventManager : ISaveable
             for (int i = 0; i < _scheduledEvents.Count; ++i)
             {
                 bf.Serialize(file, _scheduledEvents[i].Name);
-                bf.Serialize(file, _scheduledEvents[i].NextOcurrenceDay);
+                bf.Serialize(file, _scheduledEvents[i].NextOccurrenceDay);
             }
 
             bf.Serialize( file, _goalAchieved );
@@ -479,7 +479,7 @@ public class EventManager : ISaveable
             for (int i = 0; i < scheduledEventCount; ++i)
             {
                 string eventName = bf.Deserialize(file) as string;
-                int nextOcurrenceDay = (int)bf.Deserialize(file);
+                int nextOccurrenceDay = (int)bf.Deserialize(file);
                 SurvivalEvent scheduledEvent = FindEvent(eventName, true);
                 if (scheduledEvent == null && _currentEvent != null && _currentEvent.Name == eventName)
                 {
@@ -487,7 +487,7 @@ public class EventManager : ISaveable
                 }
                 if (scheduledEvent != null)
                 {
-                    scheduledEvent.NextOcurrenceDay = nextOcurrenceDay;
+                    scheduledEvent.NextOccurrenceDay = nextOccurrenceDay;
                     _scheduledEvents.Add(scheduledEvent);
                 }
             }
@@ -535,22 +535,22 @@ public class EventManager : ISaveable
             int addedItemsCount = (int)bf.Deserialize( file );
             for (int i = 0; i < addedItemsCount; ++i)
             {
-                string item = bf.Deserialize( file ) as string;
-                Item itItem = im.GetItemTemplate(item);
-                if (itItem!=null)
+                string itemName = bf.Deserialize( file ) as string;
+                Item template = im.GetItemTemplate(itemName);
+                if (template!=null)
                 {
-                    _addedItems.Add(itItem);
+                    _addedItems.Add(template);
                 }
             }
 
             int removedItemsCount = (int)bf.Deserialize( file );
             for (int i = 0; i < removedItemsCount; ++i)
             {
-                string item = bf.Deserialize( file ) as string;
-                Item itItem = im.GetItemTemplate(item);
-                if (itItem!=null)
+                string itemName = bf.Deserialize( file ) as string;
+                Item template = im.GetItemTemplate(itemName);
+                if (template!=null)
                 {
-                    _removedItems.Add(itItem);
+                    _removedItems.Add(template);
                 }
             }
 
@@ -629,9 +629,9 @@ public class EventManager : ISaveable
 			{
 				orderedEntries.Sort( delegate( TextEntry x, TextEntry y )
                     {
-					int xDay = int.Parse( x.GetParam( 0 ) );
-					int yDay = int.Parse( y.GetParam( 0 ) );
-					return xDay.CompareTo( yDay );
+					int xIndex = int.Parse( x.GetParam( 0 ) );
+					int yIndex = int.Parse( y.GetParam( 0 ) );
+					return xIndex.CompareTo( yIndex );
 				} );
 			}
 			return orderedEntries.ToArray();
@@ -780,7 +780,7 @@ public class EventManager : ISaveable
                 }
                 else
                 {
-                    bool selectedEvent = true;
+                    bool noEventSelected = true;
 
                     _scheduledEvents.Sort(delegate(SurvivalEvent l, SurvivalEvent r)
                     {
@@ -792,10 +792,10 @@ public class EventManager : ISaveable
                         if (_scheduledEvents[i].Test(_scheduledEvents[i], null, day))
                         {
                             bool recurring = _scheduledEvents[i].IsRecurring();
-                            if (selectedEvent)
+                            if (noEventSelected)
                             {
                                 this.SetEvent(_scheduledEvents[i]);
-                                selectedEvent = false;
+                                noEventSelected = false;
                                 if (!recurring)
                                 {
                                     _scheduledEvents.RemoveAt(i);
@@ -816,7 +816,7 @@ public class EventManager : ISaveable
                         }
                     }
 
-                    if (selectedEvent)
+                    if (noEventSelected)
                     {
                         int eventSelection = UnityEngine.Random.Range(0, 100);
                         if (!skipDecisions && this.SurvivalControl.Data.DaysSurvived > _daysWithoutDecisions && eventSelection < _eventChance)
@@ -874,16 +874,16 @@ public class EventManager : ISaveable
 				}
 			} else
 			{
-				bool selectedEvent = true;
+				bool noEventSelected = true;
 				for ( int i = 0; i < _scheduledEvents.Count; ++i )
 				{
 					if ( _scheduledEvents[i].Test( _scheduledEvents[i], null, day ) )
 					{
 						bool recurring = _scheduledEvents[i].IsRecurring();
-						if ( selectedEvent )
+						if ( noEventSelected )
 						{
 							this.SetEvent( _scheduledEvents[i] );
-							selectedEvent = false;
+							noEventSelected = false;
 							if (!recurring )
 							{
 								_scheduledEvents.RemoveAt( i );
@@ -904,7 +904,7 @@ public class EventManager : ISaveable
 					}
 				}
 
-				if ( selectedEvent )
+				if ( noEventSelected )
 				{
 					int eventSelection = UnityEngine.Random.Range( 0, 100 );
 					if ( !skipDecisions && this.SurvivalControl.Data.DaysSurvived > this._daysWithoutDecisions && eventSelection < this._eventChance )
@@ -1116,16 +1116,16 @@ public class EventManager : ISaveable
 					int currentDay = this.SurvivalControl.Data.DaysSurvived;
 					if ( e.IsRecurring() )
 					{
-						e.NextOcurrenceDay = currentDay + e.Recurrence;
+						e.NextOccurrenceDay = currentDay + e.Recurrence;
 					}
 					else
 					{
-						e.NextOcurrenceDay = currentDay;
+						e.NextOccurrenceDay = currentDay;
 					}					
 				}
 				else
 				{
-					e.NextOcurrenceDay = day;
+					e.NextOccurrenceDay = day;
 				}
 
 				return true;
@@ -1358,46 +1358,46 @@ public class EventManager : ISaveable
 				int day = this.SurvivalControl.Data.DaysSurvived;
 				int counter = 0;
 				bool finished = false;
-				int event_selection = UnityEngine.Random.Range( 0, events.Count );
+				int eventIndex = UnityEngine.Random.Range( 0, events.Count );
 
 				while ( !finished )
 				{
 					bool passItem = itemRequired == null;
 					if ( !passItem )
 					{
-						for ( int i = 0; i < events[event_selection].GetItems().Count; ++i )
+						for ( int i = 0; i < events[eventIndex].GetItems().Count; ++i )
 						{
-							if ( events[event_selection].GetItems()[i] == itemRequired.SurvivalName )
+							if ( events[eventIndex].GetItems()[i] == itemRequired.SurvivalName )
 							{
 								passItem = true;
 								break;
 							}
 						}
 					}
-					if ( !checkPastEvents || ( checkPastEvents && TestPreviousEvents( prevEventsTested, events[event_selection] ) ) )
+					if ( !checkPastEvents || ( checkPastEvents && TestPreviousEvents( prevEventsTested, events[eventIndex] ) ) )
 					{
-						if ( !conditionCheck || ( conditionCheck && events[event_selection].Test( events[event_selection], null, day ) ) )
+						if ( !conditionCheck || ( conditionCheck && events[eventIndex].Test( events[eventIndex], null, day ) ) )
 						{
-							if ( passItem && events[event_selection].CanBeRandomlyChosen )
+							if ( passItem && events[eventIndex].CanBeRandomlyChosen )
 							{
-								SurvivalEvent evt = events[event_selection];
+								SurvivalEvent evt = events[eventIndex];
 								if ( evt.RemoveAfterUse )
 								{
-									events.RemoveAt( event_selection );
+									events.RemoveAt( eventIndex );
 								}
 								return evt;
 							}
 						}
 					}
-					++event_selection;
+					++eventIndex;
 					++counter;
 					if ( counter == events.Count )
 					{
 						break;
 					}
-					if ( event_selection >= events.Count )
+					if ( eventIndex >= events.Count )
 					{
-						event_selection = 0;
+						eventIndex = 0;
 						++limit;
 						if ( limit > 1 )
 						{

@@ -231,7 +231,7 @@ public class SurvivalEvent : ScriptableObject
 
 	public bool Test( SurvivalEvent parentEvent, string itemUsed, int day )
 	{
-		bool tester = true;
+		bool defaultValue = true;
 
 		if( !CanOccurOnDay( day ) )
 		{
@@ -272,11 +272,9 @@ public class SurvivalEvent : ScriptableObject
 			}
 			else
 			{
-				bool? lastResult = result;
-
 				// the result is not exclusive to the rest of the conditions, so as long as the test passed
 				// don't set the final result to false
-				result = testResult ? true : lastResult;
+				result = testResult ? true : result;
 			}
 		}
 
@@ -284,7 +282,7 @@ public class SurvivalEvent : ScriptableObject
 		// passing non-exclusive condition makes it true, and any failing exclusive condition
 		// returns false at once; only a seed from a failing non-exclusive condition with no later
 		// pass yields false.
-		return result == null || ( result == tester && result != null );
+		return result == null || ( result == defaultValue && result != null );
 	}
 
 	public bool TestTag( string tag )
@@ -719,15 +717,15 @@ public class SurvivalEvent : ScriptableObject
 	{
 		// With recurrence 3 and day 10 the event can next occur on day 13. A recurrence of zero
 		// schedules the same day.
-		_nextOcurrenceDay = day + _recurrence;
+		_nextOccurrenceDay = day + _recurrence;
 	}
 
 	public bool HasExpired( int day )
 	{
-		// once the event's ocurring day has passed it is considered expired
-		// to deal with recurring events that don't have a set day for the next ocurrence, keep them all from
+		// once the event's occurring day has passed it is considered expired
+		// to deal with recurring events that don't have a set day for the next occurrence, keep them all from
 		// expiring until the last minute
-        return day > _canOccurFromDay && day > _canOccurToDay || ( !IsRecurring() && _nextOcurrenceDay < day );
+        return day > _canOccurFromDay && day > _canOccurToDay || ( !IsRecurring() && _nextOccurrenceDay < day );
 	}
 
 	public bool CanOccurOnDay( int day )
@@ -736,7 +734,7 @@ public class SurvivalEvent : ScriptableObject
 		{
             // A next day of zero means no occurrence has been scheduled, so any day in the window
             // qualifies; otherwise the day must have reached the scheduled one.
-            return _nextOcurrenceDay == 0 || !( _nextOcurrenceDay > day );
+            return _nextOccurrenceDay == 0 || !( _nextOccurrenceDay > day );
 		}
 
 		return false;
@@ -836,10 +834,10 @@ public class SurvivalEvent : ScriptableObject
 		get{ return _recordPriority; }
 	}
 
-    public int NextOcurrenceDay
+    public int NextOccurrenceDay
     {
-        get{ return _nextOcurrenceDay; }
-        set{ _nextOcurrenceDay = value; }
+        get{ return _nextOccurrenceDay; }
+        set{ _nextOccurrenceDay = value; }
     }
 
 	public bool CanBeRandomlyChosen
@@ -876,7 +874,7 @@ public class SurvivalEvent : ScriptableObject
 		get{ return _ignoreInventoryChoice; }
 	}
 
-    private int _nextOcurrenceDay  	        = 0;
+    private int _nextOccurrenceDay  	        = 0;
 
 	private EEventDatabaseType _eventType;
 }

@@ -93,10 +93,10 @@ public class SurvivalInteraction
 	#endregion
 
 	/// <summary>
-	/// s1 receives heading text and s2 receives body text. Both builders are shared by every
+	/// The heading text goes to header and the body text to body. Both builders are shared by every
 	/// interaction on the same interactor.
 	/// </summary>
-	public void Run(StringBuilder s1, StringBuilder s2)
+	public void Run(StringBuilder header, StringBuilder body)
 	{
 		string result = string.Empty;
 		// The cooldown is taken from the current _delay before the handler runs. A sound handler
@@ -126,13 +126,13 @@ public class SurvivalInteraction
 			ShowObject(this, _parameters);
 			break;
 			case ESurvivalInteractionType.REPORT_FOOD:
-			ReportFood(this, _parameters, s1, s2);
+			ReportFood(this, _parameters, header, body);
 			break;
 			case ESurvivalInteractionType.REPORT_WATER:
-			ReportWater(this, _parameters, s1, s2);
+			ReportWater(this, _parameters, header, body);
 			break;
 			case ESurvivalInteractionType.REPORT_CHARACTER:
-			ReportCharacter(this, _parameters, s2);
+			ReportCharacter(this, _parameters, body);
 			break;
 			case ESurvivalInteractionType.PLAY_SOUND_GROUP:
 			PlaySoundGroup(this, _parameters);
@@ -168,7 +168,7 @@ public class SurvivalInteraction
 		// appended.
 		if(_standardProcessing && !string.IsNullOrEmpty(result))
 		{
-			s2.Append(result);
+			body.Append(result);
 		}
 	}
 
@@ -277,7 +277,7 @@ public class SurvivalInteraction
 	/// Expects exactly one parameter, the character id. Dehydration replaces thirst and starvation
 	/// replaces hunger. Each condition adds one line. An unknown or dead character adds nothing.
 	/// </summary>
-	private static void ReportCharacter(SurvivalInteraction interaction, string[] parameters, StringBuilder s2)
+	private static void ReportCharacter(SurvivalInteraction interaction, string[] parameters, StringBuilder body)
 	{
 		if(ValidateParameters(parameters, false, 1, 1))
 		{
@@ -288,41 +288,41 @@ public class SurvivalInteraction
 				{
 					if(character.IsDehydrated())
 					{
-						s2.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO_ARGS, Settings.Data.LocalizationManager.GetValue("srv_info_dehydration"));
+						body.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO_ARGS, Settings.Data.LocalizationManager.GetValue("srv_info_dehydration"));
 					}
 					else if(character.IsThirsty())
 					{
-						s2.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO_ARGS, Settings.Data.LocalizationManager.GetValue("srv_info_thirsty"));
+						body.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO_ARGS, Settings.Data.LocalizationManager.GetValue("srv_info_thirsty"));
 					}
 
 					if(character.IsStarving())
 					{
-						s2.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO_ARGS, Settings.Data.LocalizationManager.GetValue("srv_info_starvation"));
+						body.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO_ARGS, Settings.Data.LocalizationManager.GetValue("srv_info_starvation"));
 					}
 					else if(character.IsHungry())
 					{
-						s2.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO_ARGS, Settings.Data.LocalizationManager.GetValue("srv_info_hungry"));
+						body.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO_ARGS, Settings.Data.LocalizationManager.GetValue("srv_info_hungry"));
 					}
 
 					if(character.Sick)
 					{
-						s2.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO_ARGS, Settings.Data.LocalizationManager.GetValue("srv_info_sick"));
+						body.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO_ARGS, Settings.Data.LocalizationManager.GetValue("srv_info_sick"));
 					}
 					if(character.Hurt)
 					{
-						s2.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO_ARGS, Settings.Data.LocalizationManager.GetValue("srv_info_hurt"));
+						body.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO_ARGS, Settings.Data.LocalizationManager.GetValue("srv_info_hurt"));
 					}
 					if(character.Crazy)
 					{
-						s2.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO_ARGS, Settings.Data.LocalizationManager.GetValue("srv_info_crazy"));
+						body.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO_ARGS, Settings.Data.LocalizationManager.GetValue("srv_info_crazy"));
 					}
 					if(character.Tired)
 					{
-						s2.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO_ARGS, Settings.Data.LocalizationManager.GetValue("srv_info_tired"));
+						body.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO_ARGS, Settings.Data.LocalizationManager.GetValue("srv_info_tired"));
 					}
 					if(character.Fatigued)
 					{
-						s2.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO_ARGS, Settings.Data.LocalizationManager.GetValue("srv_info_fatigued"));
+						body.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO_ARGS, Settings.Data.LocalizationManager.GetValue("srv_info_fatigued"));
 					}
 				}
 			}
@@ -331,23 +331,23 @@ public class SurvivalInteraction
 
 	/// <summary>
 	/// Two parameters, both localization keys: a heading and a label. With label "Rations" and 12
-	/// food, s2 gets "Rations: 12".
+	/// food, body gets "Rations: 12".
 	/// </summary>
-	private static void ReportFood(SurvivalInteraction interaction, string[] parameters, StringBuilder s1, StringBuilder s2)
+	private static void ReportFood(SurvivalInteraction interaction, string[] parameters, StringBuilder header, StringBuilder body)
 	{
 		if(ValidateParameters(parameters, false, 2, 2))
 		{
-			s1.AppendFormat(SUPPLY_REPORT_FORMAT_INTRO, Settings.Data.LocalizationManager.GetValue(parameters[0]));
-			s2.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO, (SurvivalControl.TheRationManager.FoodWithConsumption), Settings.Data.LocalizationManager.GetValue(parameters[1]));
+			header.AppendFormat(SUPPLY_REPORT_FORMAT_INTRO, Settings.Data.LocalizationManager.GetValue(parameters[0]));
+			body.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO, (SurvivalControl.TheRationManager.FoodWithConsumption), Settings.Data.LocalizationManager.GetValue(parameters[1]));
 		}
 	}
 
-	private static void ReportWater(SurvivalInteraction interaction, string[] parameters, StringBuilder s1, StringBuilder s2)
+	private static void ReportWater(SurvivalInteraction interaction, string[] parameters, StringBuilder header, StringBuilder body)
 	{
 		if(ValidateParameters(parameters, false, 2, 2))
 		{
-			s1.AppendFormat(SUPPLY_REPORT_FORMAT_INTRO, Settings.Data.LocalizationManager.GetValue(parameters[0]));
-			s2.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO, (SurvivalControl.TheRationManager.WaterWithConsumption), Settings.Data.LocalizationManager.GetValue(parameters[1]));
+			header.AppendFormat(SUPPLY_REPORT_FORMAT_INTRO, Settings.Data.LocalizationManager.GetValue(parameters[0]));
+			body.AppendFormat(SUPPLY_REPORT_FORMAT_OUTRO, (SurvivalControl.TheRationManager.WaterWithConsumption), Settings.Data.LocalizationManager.GetValue(parameters[1]));
 		}
 	}
 

@@ -27,8 +27,8 @@ public class SurvivalInteractor : MonoBehaviour
 	/// <summary>
 	/// These builders are reused and cleared at the start of each Interact.
 	/// </summary>
-	private StringBuilder _textBuilder1 = new StringBuilder();
-	private StringBuilder _textBuilder2 = new StringBuilder();
+	private StringBuilder _headerBuilder = new StringBuilder();
+	private StringBuilder _bodyBuilder = new StringBuilder();
 
 	private dfControl _selfControl = null;
 
@@ -148,23 +148,23 @@ public class SurvivalInteractor : MonoBehaviour
 		dfControl item = null;
 		if(IsAvailable(ref item))
 		{
-			if(_textBuilder1.Length > 0)
+			if(_headerBuilder.Length > 0)
 			{
-				_textBuilder1.Remove(0, _textBuilder1.Length);
+				_headerBuilder.Remove(0, _headerBuilder.Length);
 			}
-			if(_textBuilder2.Length > 0)
+			if(_bodyBuilder.Length > 0)
 			{
-				_textBuilder2.Remove(0, _textBuilder2.Length);
+				_bodyBuilder.Remove(0, _bodyBuilder.Length);
 			}
 
 			if(item != null && !string.IsNullOrEmpty(item.Tooltip))
 			{
-				_textBuilder1.Append(Settings.Data.LocalizationManager.GetValue(item.Tooltip));
+				_headerBuilder.Append(Settings.Data.LocalizationManager.GetValue(item.Tooltip));
 			}
 
 			if(!string.IsNullOrEmpty(_customText))
 			{
-				_textBuilder1.Append(Settings.Data.LocalizationManager.GetValue(_customText));
+				_headerBuilder.Append(Settings.Data.LocalizationManager.GetValue(_customText));
 			}
 
 			if(_interactions != null)
@@ -173,7 +173,7 @@ public class SurvivalInteractor : MonoBehaviour
 				{
 					if(_interactions[i].CanRun())
 					{
-						_interactions[i].Run(_textBuilder1, _textBuilder2);
+						_interactions[i].Run(_headerBuilder, _bodyBuilder);
 					}
 					else
 					{
@@ -181,13 +181,13 @@ public class SurvivalInteractor : MonoBehaviour
 						// tooltip keeps showing it.
 						if(!string.IsNullOrEmpty(_interactions[i].LastResult))
 						{
-							_textBuilder2.Append(_interactions[i].LastResult);
+							_bodyBuilder.Append(_interactions[i].LastResult);
 						}
 					}
 				}
 			}
 
-			SurvivalControl.ShowTooltip(true, _textBuilder1.ToString(), _textBuilder2.ToString());
+			SurvivalControl.ShowTooltip(true, _headerBuilder.ToString(), _bodyBuilder.ToString());
 			return true;
 		}
 		return false;
