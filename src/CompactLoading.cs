@@ -7,7 +7,7 @@ public class CompactLoading : MonoBehaviour
 {
     public static CompactLoading I;
 
-    private float _originalYPositon;
+    private float _originalYPosition;
     /// <summary>
     /// Number of frames the overlay stays active after Awake before it hides itself.
     /// </summary>
@@ -25,7 +25,7 @@ public class CompactLoading : MonoBehaviour
     {
         // Record y before Show moves it, so the 4:3 offset is always taken from this value and
         // never adds up.
-        _originalYPositon = this.transform.position.y;
+        _originalYPosition = this.transform.position.y;
         Show();
     }
 
@@ -70,7 +70,7 @@ public class CompactLoading : MonoBehaviour
             // On 4:3 screens the overlay sits 0.3 units below its original position.
             bool is43 = ResolutionHandler.Is43(resolutionHandler.SelectedAspectRatio.AspectRatio);
             if (is43)
-                currentPosition.y = _originalYPositon - 0.3f;
+                currentPosition.y = _originalYPosition - 0.3f;
         }
         currentPosition.z = -0.15f;
         panel.transform.position = currentPosition;

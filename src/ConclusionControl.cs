@@ -32,7 +32,7 @@ public class ConclusionControl : MonoBehaviour
 	private void Awake()
 	{
 		_text.color = new Color(0f, 0f, 0f, 0f);
-		if ((bool)GameSessionData.Instance)
+		if (GameSessionData.Instance)
 		{
 			GameSessionData.Instance.CurrentGameStage = ECurrentGameStage.CONCLUSION;
 		}
@@ -63,7 +63,7 @@ public class ConclusionControl : MonoBehaviour
 		string soundToPlay = null;
 		// Scavenge always gets the death tune. A reached goal with a resolution not listed below,
 		// or a failed goal not caused by raiders, plays nothing.
-		if ((bool)GameSessionData.Instance)
+		if (GameSessionData.Instance)
 		{
 			if (GameSessionData.Instance.Setup.GameType == EGameType.SCAVENGE)
 			{
@@ -116,7 +116,7 @@ public class ConclusionControl : MonoBehaviour
 	{
 		StartCoroutine(PlayJingle());
 		GenerateConclusionStats();
-		bool reachedBunkerAlive = (bool)GameSessionData.Instance && GameSessionData.Instance.GotToBunker && GameSessionData.Instance.Conclusion.ControlCharsAlive;
+		bool reachedBunkerAlive = GameSessionData.Instance && GameSessionData.Instance.GotToBunker && GameSessionData.Instance.Conclusion.ControlCharsAlive;
 		if (_ted != null)
 		{
 			// reachedBunkerAlive is false when there is no session, so Instance is never null when
@@ -124,7 +124,7 @@ public class ConclusionControl : MonoBehaviour
 			_ted.enabled = reachedBunkerAlive && GameSessionData.Instance.Conclusion.HasSurvived("dad");
 		}
 		bool survived = reachedBunkerAlive && !GameSessionData.Instance.Conclusion.GoalFailed;
-		if (_text != null && (bool)GameSessionData.Instance)
+		if (_text != null && GameSessionData.Instance)
 		{
 			string outcome = string.Empty;
 			// An absence failure overrides the alive or dead outcome.
@@ -173,7 +173,7 @@ public class ConclusionControl : MonoBehaviour
 	public void GenerateConclusionStats()
 	{
 		// All four column texts must be assigned, otherwise no stats are shown at all.
-		if (!(_conclusionLeftLabel != null) || !(_conclusionLeftValue != null) || !(_conclusionRightLabel != null) || !(_conclusionRightValue != null))
+		if (_conclusionLeftLabel == null || _conclusionLeftValue == null || _conclusionRightLabel == null || _conclusionRightValue == null)
 		{
 			return;
 		}
@@ -202,13 +202,13 @@ public class ConclusionControl : MonoBehaviour
 		}
 	}
 
-	private void AddRecord(string title, object[] val, int column)
+	private void AddRecord(string title, object[] values, int column)
 	{
-		if (string.IsNullOrEmpty(title) || val == null || val.Length <= 0)
+		if (string.IsNullOrEmpty(title) || values == null || values.Length <= 0)
 		{
 			return;
 		}
-		string label = string.Format(title, val);
+		string label = string.Format(title, values);
 		// Split just past the last colon and the space after it. In "Days survived: 12" the colon
 		// is at index 13, so the label keeps "Days survived: " and the value is "12".
 		int splitIndex = label.LastIndexOf(':') + 2;

@@ -41,11 +41,11 @@ public class LoadingSetup : MonoBehaviour
         {
             // Random.Range with int bounds excludes the upper bound, so any screen from 0 to
             // Length-1 can be picked.
-            SLoadingScreen an = _loadingScreens[Random.Range(0, _loadingScreens.Length)];
-            an.SetActive(true);
+            SLoadingScreen loadingScreen = _loadingScreens[Random.Range(0, _loadingScreens.Length)];
+            loadingScreen.SetActive(true);
             if (_backgroundImage)
             {
-                _backgroundImage.color = an.BackColor;
+                _backgroundImage.color = loadingScreen.BackColor;
                 StartCoroutine(RotateBackground());
             }
         }

@@ -196,14 +196,14 @@ public class MenuControl : MonoBehaviour
 
         // Escape is ignored while the circle fade is running, so a back press cannot start a
         // second transition halfway through a fade.
-        CheckBackButtton(Input.GetKeyDown(KeyCode.Escape) && CircleFader.IsActive == false);
+        CheckBackButton(Input.GetKeyDown(KeyCode.Escape) && CircleFader.IsActive == false);
     }
 
     /// <summary>
     /// manage Esc functionality 
     /// </summary>
     /// <param name="isKeyDown">Esc is pressed now</param>
-    void CheckBackButtton(bool isKeyDown)
+    void CheckBackButton(bool isKeyDown)
     {
         if(isKeyDown == false)
             return;
@@ -242,9 +242,9 @@ public class MenuControl : MonoBehaviour
             case EMenuCurrentView.MENU_CREDITS:
                 // The credits animation is reset before it is hidden, so the next visit to credits
                 // starts again from the beginning.
-                var animBcCredits = _creditsPanel.GetComponent<SimpleAnimation>();
-                if(animBcCredits)
-                    animBcCredits._Reset();
+                var creditsAnimation = _creditsPanel.GetComponent<SimpleAnimation>();
+                if(creditsAnimation)
+                    creditsAnimation._Reset();
                 SetCurrentMenuView(EMenuCurrentView.MENU);
                 ChangeView(_creditsPanel.gameObject, _buttonPanel.gameObject);
                 break;
@@ -265,16 +265,16 @@ public class MenuControl : MonoBehaviour
 
     void ChangeView(GameObject oldView, GameObject newView)
     {
-        var anim = oldView.GetComponent<SimpleAnimation>();
-        if(anim)
+        var oldViewAnimation = oldView.GetComponent<SimpleAnimation>();
+        if(oldViewAnimation)
         {
-            anim.Hide();
+            oldViewAnimation.Hide();
         }
 
-        var anim2 = newView.GetComponent<SimpleAnimation>();
-        if(anim2)
+        var newViewAnimation = newView.GetComponent<SimpleAnimation>();
+        if(newViewAnimation)
         {
-            anim2.Show();
+            newViewAnimation.Show();
         }
     }
 
@@ -343,17 +343,17 @@ public class MenuControl : MonoBehaviour
         }
     }
 
-    private string GetRatio(int val1, int val2)
+    private string GetRatio(int survived, int perished)
     {
         // The sum is computed in float, so the division below is a real division. For example, 3
         // survived and 1 perished gives 3/4 = 0.75, which shows as "75".
-        float total = val1+val2;
+        float total = survived+perished;
         // With no games at all, a localized "no data" text is returned instead of dividing by
         // zero.
         if(Mathf.Approximately(total, 0))
             return Settings.Data.LocalizationManager.GetValue("menu_score_ratio_no_data");
 
-        float ratio = ((float)val1/total);
+        float ratio = (survived/total);
 
         // The "0." format rounds to a whole percentage and prints no decimal part.
         return (ratio * 100).ToString("0.");        
@@ -363,8 +363,8 @@ public class MenuControl : MonoBehaviour
     /// Add record in score panel
     /// </summary>
     /// <param name="title">title from localization dictionary</param>
-    /// <param name="val1">first value</param>
-    /// <param name="val2">second value</param>
+    /// <param name="survived">first value</param>
+    /// <param name="perished">second value</param>
     private void AddRecord(string title, string val1, string val2)
     {
         if (_scorePanel != null)
@@ -410,10 +410,10 @@ public class MenuControl : MonoBehaviour
         {
             for (int i = 0; i < achievements.Length; i++)
             {
-                _scorePanel.LoadAchievemnts(i);
+                _scorePanel.LoadAchievement(i);
             }
 
-            _scorePanel.SetAchievemntPosition(new Vector3(-300, 400));
+            _scorePanel.SetAchievementPosition(new Vector3(-300, 400));
         }
     }
 
@@ -547,8 +547,8 @@ public class MenuControl : MonoBehaviour
 
             // The same template is formatted twice: once with colors for the main text, and once
             // all black for the shadow layer drawn under it.
-            _creditsPanel.CreaditsText.text = string.Format(creditsTxt, "white", "red", "yellow");
-            _creditsPanel.CreaditsTextShadow.text = string.Format(creditsTxt, "black", "black", "black");
+            _creditsPanel.CreditsText.text = string.Format(creditsTxt, "white", "red", "yellow");
+            _creditsPanel.CreditsTextShadow.text = string.Format(creditsTxt, "black", "black", "black");
         }
     }
 
@@ -589,11 +589,11 @@ public class MenuControl : MonoBehaviour
         }
     }
 
-    private string GetDifficultyText(string p1, string p2)
+    private string GetDifficultyText(string difficulty, string parameter)
     {
         if(_difficultyTexts != null)
         {
-            return _difficultyTexts.GetParametrisedEntry(null, null, new string[] { p1, p2 }, true);
+            return _difficultyTexts.GetParametrisedEntry(null, null, new string[] { difficulty, parameter }, true);
         }
 
         return string.Empty;
@@ -645,8 +645,8 @@ public class MenuControl : MonoBehaviour
                 break;
 
             case EGameType.SCAVENGE:
-                _difficultyPanel.DifficultyDataPanelScavrnge.SetValue("PrepTime", string.Format(Settings.Data.LocalizationManager.GetValue("menu_game_diff_seconds"), GameSessionData.Instance.GetCurrentDifficulty().PrepareTime.ToString()));
-                _difficultyPanel.DifficultyDataPanelScavrnge.SetValue("RunTime", string.Format(Settings.Data.LocalizationManager.GetValue("menu_game_diff_seconds"), GameSessionData.Instance.GetCurrentDifficulty().ScavengeTime.ToString()));
+                _difficultyPanel.DifficultyDataPanelScavenge.SetValue("PrepTime", string.Format(Settings.Data.LocalizationManager.GetValue("menu_game_diff_seconds"), GameSessionData.Instance.GetCurrentDifficulty().PrepareTime.ToString()));
+                _difficultyPanel.DifficultyDataPanelScavenge.SetValue("RunTime", string.Format(Settings.Data.LocalizationManager.GetValue("menu_game_diff_seconds"), GameSessionData.Instance.GetCurrentDifficulty().ScavengeTime.ToString()));
                 break;
 
             case EGameType.SURVIVAL:
@@ -831,11 +831,11 @@ public class MenuControl : MonoBehaviour
             var tabContainer = root.GetComponent<dfTabContainer>();
             tabContainer.SelectedIndex = 0;
 
-            var eButton = GameObject.Find("EasyButton");
-            if (eButton != null)
+            var easyButton = GameObject.Find("EasyButton");
+            if (easyButton != null)
             {
-                var eButtonCtrl = eButton.GetComponent<dfButton>();
-                eButtonCtrl.DoClick();
+                var easyButtonControl = easyButton.GetComponent<dfButton>();
+                easyButtonControl.DoClick();
             }
         }
     }
@@ -855,7 +855,7 @@ public class MenuControl : MonoBehaviour
                 GameSessionData.Instance.Setup = setup;
                 MinorButtonClick();
                 _difficultyPanel.DifficultyDataPanelFull.gameObject.SetActive(setup.GameType == EGameType.FULL);
-                _difficultyPanel.DifficultyDataPanelScavrnge.gameObject.SetActive(setup.GameType == EGameType.SCAVENGE);
+                _difficultyPanel.DifficultyDataPanelScavenge.gameObject.SetActive(setup.GameType == EGameType.SCAVENGE);
                 _difficultyPanel.DifficultyDataPanelSurvival.gameObject.SetActive(setup.GameType == EGameType.SURVIVAL);
                 // Picking a game type always resets the difficulty to NORMAL and refreshes the
                 // panels, whatever was selected before.
@@ -915,21 +915,21 @@ public class MenuControl : MonoBehaviour
     /// </summary>
     private void InitializeFullGame()
     {
-        var Data = GameSessionData.Instance;
-        if(Data.Setup.GameType == EGameType.FULL)
+        var sessionData = GameSessionData.Instance;
+        if(sessionData.Setup.GameType == EGameType.FULL)
         {
-            switch (Data.Difficulty)
+            switch (sessionData.Difficulty)
             {
                 case EGameDifficulty.EASY:
-                    Data.SetScavengeData(Data.Setup.Difficulties.Easy.PrepareTime, Data.Setup.Difficulties.Easy.ScavengeTime);
+                    sessionData.SetScavengeData(sessionData.Setup.Difficulties.Easy.PrepareTime, sessionData.Setup.Difficulties.Easy.ScavengeTime);
                     break;
 
                 case EGameDifficulty.NORMAL:
-                    Data.SetScavengeData(Data.Setup.Difficulties.Normal.PrepareTime, Data.Setup.Difficulties.Normal.ScavengeTime);
+                    sessionData.SetScavengeData(sessionData.Setup.Difficulties.Normal.PrepareTime, sessionData.Setup.Difficulties.Normal.ScavengeTime);
                     break;
 
                 case EGameDifficulty.HARD:
-                    Data.SetScavengeData(Data.Setup.Difficulties.Hard.PrepareTime, Data.Setup.Difficulties.Hard.ScavengeTime);
+                    sessionData.SetScavengeData(sessionData.Setup.Difficulties.Hard.PrepareTime, sessionData.Setup.Difficulties.Hard.ScavengeTime);
                     break;
             }
         }
@@ -940,21 +940,21 @@ public class MenuControl : MonoBehaviour
     /// </summary>
     private void InitializeScavengeGame()
     {
-        var Data = GameSessionData.Instance;
-        if (Data.Setup.GameType == EGameType.SCAVENGE)
+        var sessionData = GameSessionData.Instance;
+        if (sessionData.Setup.GameType == EGameType.SCAVENGE)
         {
-            switch (Data.Difficulty)
+            switch (sessionData.Difficulty)
             {
                 case EGameDifficulty.EASY:
-                    Data.SetScavengeData(Data.Setup.Difficulties.Easy.PrepareTime, Data.Setup.Difficulties.Easy.ScavengeTime);
+                    sessionData.SetScavengeData(sessionData.Setup.Difficulties.Easy.PrepareTime, sessionData.Setup.Difficulties.Easy.ScavengeTime);
                     break;
 
                 case EGameDifficulty.NORMAL:
-                    Data.SetScavengeData(Data.Setup.Difficulties.Normal.PrepareTime, Data.Setup.Difficulties.Normal.ScavengeTime);
+                    sessionData.SetScavengeData(sessionData.Setup.Difficulties.Normal.PrepareTime, sessionData.Setup.Difficulties.Normal.ScavengeTime);
                     break;
 
                 case EGameDifficulty.HARD:
-                    Data.SetScavengeData(Data.Setup.Difficulties.Hard.PrepareTime, Data.Setup.Difficulties.Hard.ScavengeTime);
+                    sessionData.SetScavengeData(sessionData.Setup.Difficulties.Hard.PrepareTime, sessionData.Setup.Difficulties.Hard.ScavengeTime);
                     break;
             }
         }
@@ -965,18 +965,18 @@ public class MenuControl : MonoBehaviour
     /// </summary>
     private void InitializeSurvivalGame()
     {
-        var Data = GameSessionData.Instance;
-        if(Data.Setup.GameType == EGameType.SURVIVAL || Data.Setup.GameType == EGameType.TUTORIAL)
+        var sessionData = GameSessionData.Instance;
+        if(sessionData.Setup.GameType == EGameType.SURVIVAL || sessionData.Setup.GameType == EGameType.TUTORIAL)
         {
             bool enableShelter = true;
             bool enableSuitcase = true;
 
             // Each survival amount is clamped into its [Value1, Value2] range. For example, a
             // Value of 9 with a range of 2 to 6 becomes 6.
-            int itemsCollected = Mathf.Clamp(Data.GetCurrentDifficulty().ItemsCollected.Value,  Data.GetCurrentDifficulty().ItemsCollected.Value1,  Data.GetCurrentDifficulty().ItemsCollected.Value2);
-            int familyMembers = Mathf.Clamp(Data.GetCurrentDifficulty().FamilyMembersCollected.Value,  Data.GetCurrentDifficulty().FamilyMembersCollected.Value1,  Data.GetCurrentDifficulty().FamilyMembersCollected.Value2);
-            int waterCount = Mathf.Clamp(Data.GetCurrentDifficulty().WaterCollected.Value,  Data.GetCurrentDifficulty().WaterCollected.Value1,  Data.GetCurrentDifficulty().WaterCollected.Value2);
-            int foodCount = Mathf.Clamp(Data.GetCurrentDifficulty().FoodCollected.Value,  Data.GetCurrentDifficulty().FoodCollected.Value1,  Data.GetCurrentDifficulty().FoodCollected.Value2);
+            int itemsCollected = Mathf.Clamp(sessionData.GetCurrentDifficulty().ItemsCollected.Value,  sessionData.GetCurrentDifficulty().ItemsCollected.Value1,  sessionData.GetCurrentDifficulty().ItemsCollected.Value2);
+            int familyMembers = Mathf.Clamp(sessionData.GetCurrentDifficulty().FamilyMembersCollected.Value,  sessionData.GetCurrentDifficulty().FamilyMembersCollected.Value1,  sessionData.GetCurrentDifficulty().FamilyMembersCollected.Value2);
+            int waterCount = Mathf.Clamp(sessionData.GetCurrentDifficulty().WaterCollected.Value,  sessionData.GetCurrentDifficulty().WaterCollected.Value1,  sessionData.GetCurrentDifficulty().WaterCollected.Value2);
+            int foodCount = Mathf.Clamp(sessionData.GetCurrentDifficulty().FoodCollected.Value,  sessionData.GetCurrentDifficulty().FoodCollected.Value1,  sessionData.GetCurrentDifficulty().FoodCollected.Value2);
 
             GameSessionData.Instance.SetSurvivalData(enableShelter, enableSuitcase, itemsCollected, familyMembers, waterCount, foodCount);
         }
@@ -1040,7 +1040,7 @@ public class MenuControl : MonoBehaviour
     /// </summary>
     public void ApplySettings()
     {
-        Settings.Data.ApplySettingsEnum();
+        Settings.Data.ApplySettings();
     }
     
     /// <summary>

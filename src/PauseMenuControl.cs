@@ -122,15 +122,15 @@ public class PauseMenuControl : MonoBehaviour
     {
         // The slider is found by GameObject name. A missing object or a missing dfSlider is
         // skipped without error.
-        var go = GameObject.Find(name);
+        var sliderObject = GameObject.Find(name);
 
-        if (go != null)
+        if (sliderObject != null)
         {
-            var dfs = go.GetComponent<dfSlider>();
-            if (dfs != null)
+            var slider = sliderObject.GetComponent<dfSlider>();
+            if (slider != null)
             {
-                dfs.Value = value;
-                dfs.OnValueChanged();
+                slider.Value = value;
+                slider.OnValueChanged();
             }
         }
     }
@@ -212,11 +212,11 @@ public class PauseMenuControl : MonoBehaviour
     {
         Settings.Data.SetSfxVolume();
         Settings.Data.SetMusicVolume();
-        Settings.Data.ApplySettingsEnum();
+        Settings.Data.ApplySettings();
 
-        var pl = FindObjectOfType<PlayerMovement>();
-        if (pl != null)
-            pl.UpdateRotationSensitivity();
+        var playerMovement = FindObjectOfType<PlayerMovement>();
+        if (playerMovement != null)
+            playerMovement.UpdateRotationSensitivity();
     }
 
     public void TogglePause()

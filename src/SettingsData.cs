@@ -98,7 +98,7 @@ public class SettingsData
     /// <summary>
     /// Keeps the working copy, saves it and tells the listeners.
     /// </summary>
-    public void ApplySettingsEnum()
+    public void ApplySettings()
     {
         _applied = _current.Copy();
         Save();
@@ -119,7 +119,7 @@ public class SettingsData
     public void ResetSettings()
     {
         _current = new Values();
-        ApplySettingsEnum();
+        ApplySettings();
     }
 
     /// <summary>

@@ -39,9 +39,9 @@ namespace Assets.GUI.MainMenu
             }
         }
 
-        private void onCanBeLoaded(bool obj)
+        private void onCanBeLoaded(bool canBeLoaded)
         {
-            continueButton.interactable = obj;
+            continueButton.interactable = canBeLoaded;
         }
 
         /// <summary>

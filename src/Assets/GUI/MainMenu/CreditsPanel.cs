@@ -13,7 +13,7 @@ namespace Assets.GUI.MainMenu
         [SerializeField]
         private Text _creditsTextShadow;
 
-        public Text CreaditsText { get { return _creditsText; } }
-        public Text CreaditsTextShadow { get { return _creditsTextShadow; } }
+        public Text CreditsText { get { return _creditsText; } }
+        public Text CreditsTextShadow { get { return _creditsTextShadow; } }
     }
 }

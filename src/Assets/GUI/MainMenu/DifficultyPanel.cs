@@ -30,16 +30,16 @@ namespace Assets.GUI.MainMenu
         public DifficultyButtons DifficultyButtons { get { return _difficultyButtons; } }
         public Text GameModeDescriptionLabel { get { return _gameModeDescriptionLabel; } }
         public DifficultyDataPanel DifficultyDataPanelFull { get { return _difficultyDataPanelFull; } }
-        public DifficultyDataPanel DifficultyDataPanelScavrnge { get { return _difficultyDataPanelScavenge; } }
+        public DifficultyDataPanel DifficultyDataPanelScavenge { get { return _difficultyDataPanelScavenge; } }
         public DifficultyDataPanel DifficultyDataPanelSurvival { get { return _difficultyDataPanelSurvival; } }
 
         /// <summary>
         /// Caps the best-fit font size of the description per language: 40 for RU, 37 for JA and 35
         /// for every other code.
         /// </summary>
-        public void LanguageCustomize(string currentLaunguage)
+        public void LanguageCustomize(string languageCode)
         {
-            switch (currentLaunguage)
+            switch (languageCode)
             {
                 case "RU":
                     _gameModeDescriptionLabel.resizeTextMaxSize = 40;

@@ -37,14 +37,14 @@ namespace Assets.GUI.MainMenu
         [SerializeField]
         private ScrollRect _scrollRect;
 
-        private Dictionary<int, Achievement> Achievements = new Dictionary<int, Achievement>();
+        private Dictionary<int, Achievement> _achievements = new Dictionary<int, Achievement>();
 
 
         /// <summary>
         /// True while MoveScroll runs. Clicks are ignored then, so two coroutines never share
         /// currentVelocity.
         /// </summary>
-        private bool Move { get; set; }
+        private bool IsMoving { get; set; }
 
         private float smoothTime = 0.1f;
         private float currentVelocity;
@@ -52,7 +52,7 @@ namespace Assets.GUI.MainMenu
         // Use this for initialization
         void Start()
         {
-            Move = false;
+            IsMoving = false;
             buttonDown.onClick.RemoveAllListeners();
             buttonDown.onClick.AddListener(onButtonClickDown);
             buttonUp.onClick.RemoveAllListeners();
@@ -61,20 +61,20 @@ namespace Assets.GUI.MainMenu
 
         void onButtonClickUp()
         {
-            if (!Move)
+            if (!IsMoving)
             {
                 // Each click moves by one entry: with 5 entries the step is 1/(5-1) = 0.25. With a
                 // single entry the step is infinite and MoveScroll clamps it to 1.
-                StartCoroutine(MoveScroll(_scrollRect.verticalNormalizedPosition + 1f/ ((float)Achievements.Count - 1f)));
+                StartCoroutine(MoveScroll(_scrollRect.verticalNormalizedPosition + 1f/ (_achievements.Count - 1f)));
             }
         }
         
         void onButtonClickDown()
         {
-            if (!Move)
+            if (!IsMoving)
             {
                 // Same step downwards. With a single entry it is clamped to 0.
-                StartCoroutine(MoveScroll(_scrollRect.verticalNormalizedPosition - 1f/((float)Achievements.Count - 1f)));
+                StartCoroutine(MoveScroll(_scrollRect.verticalNormalizedPosition - 1f/(_achievements.Count - 1f)));
             }
         }
 
@@ -88,7 +88,7 @@ namespace Assets.GUI.MainMenu
             {
                 newPosition = 1;
             }
-            Move = true;
+            IsMoving = true;
             // SmoothDamp only approaches the target, so stop within 0.0005 and snap to the exact
             // value after the loop.
             while (Mathf.Abs(_scrollRect.verticalNormalizedPosition - newPosition) > 0.0005f)
@@ -97,7 +97,7 @@ namespace Assets.GUI.MainMenu
                 yield return null;
             }
             _scrollRect.verticalNormalizedPosition = newPosition;
-            Move = false;
+            IsMoving = false;
         }
 
         public Text RecordText
@@ -112,12 +112,12 @@ namespace Assets.GUI.MainMenu
         {
             // With no names configured, the current picture is kept.
             if (familyMemoriesSpritesNames != null && familyMemoriesSpritesNames.Length > 0) {
-                int indx = UnityEngine.Random.Range(0, familyMemoriesSpritesNames.Length);
-                familyMemories.sprite = familyMemoriesSpritesAtlas.GetSprite(familyMemoriesSpritesNames[indx]);
+                int index = UnityEngine.Random.Range(0, familyMemoriesSpritesNames.Length);
+                familyMemories.sprite = familyMemoriesSpritesAtlas.GetSprite(familyMemoriesSpritesNames[index]);
             }
         }
 
-        public void SetAchievemntPosition(Vector3 position)
+        public void SetAchievementPosition(Vector3 position)
         {
             achievemtnsParent.anchoredPosition = position;
         }
@@ -132,7 +132,7 @@ namespace Assets.GUI.MainMenu
         /// Entries with an empty header or description are skipped. Locked entries show the
         /// "achiev_blocked" icon instead of their own.
         /// </summary>
-        public void LoadAchievemnts(int id)
+        public void LoadAchievement(int id)
         {
             string name, header, description, icon, popupName;
             Settings.Data.PlayerProfile.GetAchievementData(id, true, out name, out header, out description, out icon, out popupName);
@@ -144,28 +144,28 @@ namespace Assets.GUI.MainMenu
 
                 // Reloading a known id only refreshes its content. The parent height grows only
                 // when a new entry is added.
-                if (Achievements.ContainsKey(id))
+                if (_achievements.ContainsKey(id))
                 {
                     if (Settings.Data.PlayerProfile.IsAchievementUnlocked(name))
                     {
-                        Achievements[id].Set(header, description, achievemtnsParent, icon);
+                        _achievements[id].Set(header, description, achievemtnsParent, icon);
                     } else
                     {
-                        Achievements[id].Set(header, description, achievemtnsParent, "achiev_blocked");
+                        _achievements[id].Set(header, description, achievemtnsParent, "achiev_blocked");
                     }
                 }
                 else
                 {
                     if (Settings.Data.PlayerProfile.IsAchievementUnlocked(name))
                     { 
-                        Achievements.Add(id, Instantiate(_achievementPrefab).Set(header, description, achievemtnsParent, icon));
+                        _achievements.Add(id, Instantiate(_achievementPrefab).Set(header, description, achievemtnsParent, icon));
                     } else
                     {
-                        Achievements.Add(id, Instantiate(_achievementPrefab).Set(header, description, achievemtnsParent, "achiev_blocked"));
+                        _achievements.Add(id, Instantiate(_achievementPrefab).Set(header, description, achievemtnsParent, "achiev_blocked"));
                     }
                     // Grow the content height by the new entry plus 10 units of spacing so the
                     // scroll range covers it.
-                    achievemtnsParent.sizeDelta += new Vector2(0, Achievements[id].RectTransform.sizeDelta.y + 10);
+                    achievemtnsParent.sizeDelta += new Vector2(0, _achievements[id].RectTransform.sizeDelta.y + 10);
                 }
             }
         }
