@@ -27,7 +27,7 @@ public static partial class Scenes
         SimpleAnimation options = Panel("OptionsPanel", false, eventSystem);
         SimpleAnimation score = Panel("ScorePanel", false, eventSystem);
         SimpleAnimation credits = Panel("CreditsPanel", false, eventSystem);
-        Action<int, SimpleAnimation, SimpleAnimation> go = (view, from, to) =>
+        Action<int, SimpleAnimation, SimpleAnimation> switchView = (view, from, to) =>
         {
             menu.SetCurrentMenuView(view);
             from.Hide();
@@ -35,10 +35,10 @@ public static partial class Scenes
         };
 
         // The buttons of the top menu.
-        Button newGame = Btn("NewGameButton", buttons, "menu_new_game", () => go(5, buttons, game));
+        Button newGame = Btn("NewGameButton", buttons, "menu_new_game", () => switchView(5, buttons, game));
         Button continueButton = Btn("ContinueButton", buttons, "menu_continue", null);
-        Btn("SettingsButton", buttons, "menu_settings", () => { go(2, buttons, options); RefreshOptions(menu, options.gameObject); });
-        Btn("AchievementsButton", buttons, "menu_achievements", () => go(3, buttons, score));
+        Btn("SettingsButton", buttons, "menu_settings", () => { switchView(2, buttons, options); RefreshOptions(menu, options.gameObject); });
+        Btn("AchievementsButton", buttons, "menu_achievements", () => switchView(3, buttons, score));
         Btn("CreditsButton", buttons, "menu_credits", () => { menu.SetCurrentMenuView(4); menu.ShowCredits(); credits.Show(); });
         Btn("QuitButton", buttons, "menu_quit", menu.ExitGame);
         Add<ButtonPanel>(buttons.gameObject, "continueButton", continueButton, "newGameButton", newGame);
@@ -49,11 +49,11 @@ public static partial class Scenes
         foreach (EGameType type in new[] { EGameType.FULL, EGameType.SCAVENGE, EGameType.SURVIVAL, EGameType.TUTORIAL })
         {
             string mode = type.ToString().Substring(0, 1) + type.ToString().Substring(1).ToLower();
-            Button tile = Btn(mode + "ModeButton", game, "menu_mode_" + mode.ToLower(), () => go(6, game, difficulty));
+            Button tile = Btn(mode + "ModeButton", game, "menu_mode_" + mode.ToLower(), () => switchView(6, game, difficulty));
             Add<GamePanelButton>(tile.gameObject, "button", tile, "gameModeTitleLabel", tile.GetComponentInChildren<Text>(true),
                 "gameModeImage", tile.GetComponent<Image>(), "gameSetup", GameSetup.LoadGameSetup(type)[0]);
         }
-        Btn("GameBackButton", game, "menu_back", () => go(1, game, buttons));
+        Btn("GameBackButton", game, "menu_back", () => switchView(1, game, buttons));
 
         // The chosen mode with its difficulty figures.
         GameObject diffButtons = Obj("DifficultyButtons", difficulty.gameObject);
@@ -73,31 +73,31 @@ public static partial class Scenes
             "_difficultyDataPanelSurvival", Stats("SurvivalStats", difficulty.gameObject, "FamilyMembers", "family", "ItemsCollected", "items", "FoodCollected", "food",
                 "WaterCollected", "water", "ExpSicknessChance", "expsick", "ExpInvDmgChance", "dmg", "ExpRaidersFollowChance", "raiders", "TroubleChance", "trouble"),
             "_startButton", Btn("StartButton", difficulty, "menu_start", null));
-        Btn("DifficultyBackButton", difficulty, "menu_back", () => go(5, difficulty, game));
+        Btn("DifficultyBackButton", difficulty, "menu_back", () => switchView(5, difficulty, game));
 
         // The settings.
-        GameObject o = options.gameObject;
-        Slider sensitivity = Sld("SliderSensitivity", o, v => menu.ControlModeRotationSensitvity = v);
-        Slider music = Sld("SliderMusic", o, v => { menu.VolumeMusic = v; menu.SetPreviewMusic(); });
-        Slider sfx = Sld("SliderSfx", o, v => { menu.VolumeSfx = v; menu.SetPreviewSfx(); });
-        Tgl("PinnedStickToggle", o, "menu_options_pinned_stick", v => menu.PinnedStick = v);
-        Tgl("RightPanelRotateToggle", o, "menu_options_right_panel_rotate", v => menu.RightPanelRotate = v);
-        Tgl("SkipIntroToggle", o, "menu_options_skip_intro", v => menu.SkipIntro = v);
-        Tgl("DisableFlashesToggle", o, "menu_options_disable_flashes", v => menu.DisableFlashes = v);
-        Tgl("DataLoggingToggle", o, "menu_options_data_logging", v => menu.GameplayDataLogging = v);
-        Toggle vSync = Tgl("VSyncToggle", o, "vsync", v => menu.VSync = v);
-        Txt("LanguageLabel", o, string.Empty);
-        Btn("PrevLanguageButton", options, "<", () => { menu.PrevLanguage(); RefreshOptions(menu, o); });
-        Btn("NextLanguageButton", options, ">", () => { menu.NextLanguage(); RefreshOptions(menu, o); });
+        GameObject optionsObject = options.gameObject;
+        Slider sensitivity = Sld("SliderSensitivity", optionsObject, v => menu.ControlModeRotationSensitvity = v);
+        Slider music = Sld("SliderMusic", optionsObject, v => { menu.VolumeMusic = v; menu.SetPreviewMusic(); });
+        Slider sfx = Sld("SliderSfx", optionsObject, v => { menu.VolumeSfx = v; menu.SetPreviewSfx(); });
+        Tgl("PinnedStickToggle", optionsObject, "menu_options_pinned_stick", v => menu.PinnedStick = v);
+        Tgl("RightPanelRotateToggle", optionsObject, "menu_options_right_panel_rotate", v => menu.RightPanelRotate = v);
+        Tgl("SkipIntroToggle", optionsObject, "menu_options_skip_intro", v => menu.SkipIntro = v);
+        Tgl("DisableFlashesToggle", optionsObject, "menu_options_disable_flashes", v => menu.DisableFlashes = v);
+        Tgl("DataLoggingToggle", optionsObject, "menu_options_data_logging", v => menu.GameplayDataLogging = v);
+        Toggle vSync = Tgl("VSyncToggle", optionsObject, "vsync", v => menu.VSync = v);
+        Txt("LanguageLabel", optionsObject, string.Empty);
+        Btn("PrevLanguageButton", options, "<", () => { menu.PrevLanguage(); RefreshOptions(menu, optionsObject); });
+        Btn("NextLanguageButton", options, ">", () => { menu.NextLanguage(); RefreshOptions(menu, optionsObject); });
         Btn("ApplyButton", options, "menu_apply", menu.ApplySettings);
-        Btn("RejectButton", options, "menu_reject", () => { menu.RejectSettings(); RefreshOptions(menu, o); });
+        Btn("RejectButton", options, "menu_reject", () => { menu.RejectSettings(); RefreshOptions(menu, optionsObject); });
         Btn("ResetButton", options, "menu_reset", menu.ResetSettings);
-        Btn("SettingsBackButton", options, "menu_back", () => { menu.RejectSettings(); go(1, options, buttons); });
-        Add<OptionsPanel>(o, "_RotationSensitive", sensitivity, "_musicVolume", music, "_sfxVlume", sfx,
-            "_versionLabel", Txt("VersionLabel", o, string.Empty), "vSync", vSync.gameObject);
+        Btn("SettingsBackButton", options, "menu_back", () => { menu.RejectSettings(); switchView(1, options, buttons); });
+        Add<OptionsPanel>(optionsObject, "_RotationSensitive", sensitivity, "_musicVolume", music, "_sfxVlume", sfx,
+            "_versionLabel", Txt("VersionLabel", optionsObject, string.Empty), "vSync", vSync.gameObject);
 
         // The statistics and achievements.
-        GameObject s = score.gameObject;
+        GameObject scoreObject = score.gameObject;
         var atlas = new SpriteAtlas();
         GameObject prefabs = Obj("Prefabs");
         Add<CanvasGroup>(prefabs).alpha = 0f;
@@ -106,19 +106,19 @@ public static partial class Scenes
         templateRect.sizeDelta = new Vector2(600, 100);
         Achievement achievement = Add<Achievement>(template, "_icon", Add<Image>(Obj("Icon", template)), "_name", Txt("Name", template, string.Empty),
             "_description", Txt("Description", template, string.Empty), "_achievementAtlas", atlas, "_rectTranform", templateRect);
-        GameObject list = Obj("AchievementList", s);
-        Add<ScorePanel>(s, "_recordText", Txt("RecordText", s, string.Empty), "familyMemories", Add<Image>(Obj("FamilyMemory", s)),
+        GameObject list = Obj("AchievementList", scoreObject);
+        Add<ScorePanel>(scoreObject, "_recordText", Txt("RecordText", scoreObject, string.Empty), "familyMemories", Add<Image>(Obj("FamilyMemory", scoreObject)),
             "familyMemoriesSpritesNames", new[] { "memory_family", "memory_picnic", "memory_garden" }, "familyMemoriesSpritesAtlas", atlas,
             "achievemtnsParent", (RectTransform)list.transform, "_achievementPrefab", achievement,
             "buttonUp", Btn("ScrollUpButton", score, "^", null), "buttonDown", Btn("ScrollDownButton", score, "v", null),
-            "_scrollRect", Add<ScrollRect>(Obj("AchievementScroll", s), "content", (RectTransform)list.transform));
+            "_scrollRect", Add<ScrollRect>(Obj("AchievementScroll", scoreObject), "content", (RectTransform)list.transform));
         Btn("PlatformAchievementsButton", score, "menu_platform_achievements", menu.ShowAchievementsIfIOSorAndroid);
-        Btn("ScoreBackButton", score, "menu_back", () => go(1, score, buttons));
+        Btn("ScoreBackButton", score, "menu_back", () => switchView(1, score, buttons));
 
         // The credits.
         Add<CreditsPanel>(credits.gameObject, "_creditsText", Txt("CreditsText", credits.gameObject, string.Empty),
             "_creditsTextShadow", Txt("CreditsTextShadow", credits.gameObject, string.Empty));
-        Btn("CreditsBackButton", credits, "menu_back", () => go(1, credits, buttons));
+        Btn("CreditsBackButton", credits, "menu_back", () => switchView(1, credits, buttons));
 
         // The background: decorations shown at random and an animation that comes and goes.
         var decors = new List<Image> { Add<Image>(Obj("DecorCandle")), Add<Image>(Obj("DecorRadio")), Add<Image>(Obj("DecorCandle")) };
@@ -159,13 +159,13 @@ public static partial class Scenes
     /// <summary>A button with its label, a localization key that the label translates.</summary>
     private static Button Btn(string name, Component parent, string label, Action onClick)
     {
-        GameObject button = Obj(name, parent.gameObject);
-        Add<Image>(button);
-        Button b = Add<Button>(button);
-        Loc(button, label);
+        GameObject go = Obj(name, parent.gameObject);
+        Add<Image>(go);
+        Button button = Add<Button>(go);
+        Loc(go, label);
         if (onClick != null)
-            b.onClick.AddListener(() => onClick());
-        return b;
+            button.onClick.AddListener(() => onClick());
+        return button;
     }
 
     private static Button Btn(string name, GameObject parent, string label, Action onClick)

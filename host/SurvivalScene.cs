@@ -49,7 +49,7 @@ public static partial class Scenes
             "_decor", new[] { Df<dfSprite>(name + "_decor", scene, false).gameObject })).ToArray();
         dfControl radio = Df<dfSprite>("Radio", scene);
         radio.Tooltip = "srv_tooltip_radio";
-        Add<Text>(Obj("DayTimerText"));
+        Text dayTimer = Add<Text>(Obj("DayTimerText"));
         dfControl interactionLayer = Df<dfPanel>("InteractionLayer", null);
 
         // The journal.
@@ -124,7 +124,7 @@ public static partial class Scenes
         var gui = (SurvivalGUI)Get(control, "_survivalGUI");
         object[] guiFields =
         {
-            "_sceneControl", scene, "_datTimerText", GameObject.Find("DayTimerText").GetComponent<Text>(), "_textTitleLabel", title,
+            "_sceneControl", scene, "_datTimerText", dayTimer, "_textTitleLabel", title,
             "_statusPanels", new[] { statusPanel }, "_statusPagesLabels", new[] { statusLabel }, "_expeditionStatusLabel", expeditionStatus,
             "_expeditionPanel", expeditionPanel, "_rationPanel", rationPanel, "_eventPanel", eventPanel,
             "_eventExpeditionPanel", expeditionEvent, "_eventYesNoDecisionPanel", yesNo,

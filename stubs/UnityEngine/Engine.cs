@@ -418,7 +418,7 @@ namespace UnityEngine
                 if (ui && c is EventSystems.IPointerDownHandler down) down.OnPointerDown(data);
                 if (ui && c is EventSystems.IPointerUpHandler up) up.OnPointerUp(data);
                 if (ui && c is EventSystems.IPointerClickHandler click) click.OnPointerClick(data);
-                if (ui && c is UI.Selectable s && s.IsInteractable() && c is UI.Button button) button.onClick.Invoke();
+                if (ui && c is UI.Button button && button.IsInteractable()) button.onClick.Invoke();
                 if (ui && c is UI.Toggle toggle && toggle.IsInteractable()) toggle.isOn = !toggle.isOn;
                 if (mouse && c is MonoBehaviour mb && !(c is dfControl)) { Call(mb, "OnMouseDown"); Call(mb, "OnMouseUpAsButton"); Call(mb, "OnMouseUp"); }
                 if (c is dfControl control) control.RaiseClick();

@@ -20,8 +20,8 @@ namespace UnityEngine
 
         public static bool operator ==(Object a, Object b)
         {
-            bool aa = Alive(a), ba = Alive(b);
-            if (!aa || !ba) return !aa && !ba;
+            bool aliveA = Alive(a), aliveB = Alive(b);
+            if (!aliveA || !aliveB) return !aliveA && !aliveB;
             return ReferenceEquals(a, b);
         }
 
@@ -89,19 +89,16 @@ namespace UnityEngine
             // UI objects are moved through RectTransform, so every object gets one.
             _transform = new RectTransform();
             _transform.Attach(this);
-            components_Add(_transform);
+            this.components.Add(_transform);
             Engine.Objects.Add(this);
             foreach (Type t in components) AddComponent(t);
         }
-
-        private void components_Add(Component c) { components.Add(c); }
 
         public Transform transform { get { return _transform; } }
         public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return activeSelfFlag; } }
         public bool activeInHierarchy { get { return activeSelfFlag && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
-        public SceneManagement.Scene scene { get { return SceneManager_Active(); } }
-        private static SceneManagement.Scene SceneManager_Active() { return SceneManagement.SceneManager.GetActiveScene(); }
+        public SceneManagement.Scene scene { get { return SceneManagement.SceneManager.GetActiveScene(); } }
 
         public void SetActive(bool value)
         {

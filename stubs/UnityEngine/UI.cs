@@ -26,10 +26,10 @@ namespace UnityEngine.EventSystems
         public void Use() { used = true; }
     }
 
-    public enum PointerInputButton { Left, Right, Middle }
-
     public class PointerEventData : BaseEventData
     {
+        public enum InputButton { Left, Right, Middle }
+
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
@@ -38,7 +38,7 @@ namespace UnityEngine.EventSystems
         public int clickCount { get; set; } = 1;
         public GameObject pointerPress { get; set; }
         public GameObject pointerEnter { get; set; }
-        public PointerInputButton button { get; set; }
+        public InputButton button { get; set; }
     }
 
     public interface IEventSystemHandler { }
@@ -54,6 +54,12 @@ namespace UnityEngine.EventSystems
 
 namespace UnityEngine
 {
+    public class Canvas : Behaviour
+    {
+        public int sortingOrder;
+        public float scaleFactor = 1f;
+    }
+
     /// <summary>Hides (alpha 0) and blocks its children's GUI: the screen and clicks skip them.</summary>
     public class CanvasGroup : Behaviour
     {
@@ -190,12 +196,6 @@ namespace UnityEngine.UI
         public bool horizontal;
         public Vector2 velocity;
         public void StopMovement() { velocity = Vector2.zero; }
-    }
-
-    public class Canvas : Behaviour
-    {
-        public int sortingOrder;
-        public float scaleFactor = 1f;
     }
 
     public class CanvasScaler : UIBehaviour
